@@ -1,0 +1,21 @@
+/*
+ * Dialog for the gutter value that focuses its numeric spin box once its content has rendered.
+ */
+using System;
+using System.Windows;
+
+namespace EasyLayoutPrint.Views.Controls.EditPage.EditPages.CutSheet
+{
+    public partial class GutterWindow : Window
+    {
+        public GutterWindow()
+        {
+            InitializeComponent();
+        }
+
+        private void GutterWindowContentRendered(object sender, EventArgs e)
+        {
+            this.GutterSpinBox.MyNumericUpDown.Focus();
+        }
+    }
+}
