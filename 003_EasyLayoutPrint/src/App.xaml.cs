@@ -1,0 +1,38 @@
+/*
+ * The application: keeps the start arguments and the system culture for the view models, and
+ * raises ShutdownEvent before it shuts down with an exit code.
+ */
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Windows;
+using EasyLayoutPrint.ViewModels.Descriptions.EventArgs;
+
+namespace EasyLayoutPrint
+{
+    public partial class App : Application
+    {
+        /// <summary>起動引数</summary>
+        public static List<string> CommandLineArgs { get; private set; } = new List<string>();
+
+        /// <summary>起動時のシステムカルチャ</summary>
+        public static CultureInfo SystemCultureInfo { get; private set; }
+
+        /// <summary>終了通知(終了コード)</summary>
+        public event EventHandler<IntEventArgs> ShutdownEvent;
+
+        protected override void OnStartup(StartupEventArgs e)
+        {
+            SystemCultureInfo = CultureInfo.CurrentCulture;
+            CommandLineArgs.AddRange(e.Args);
+            base.OnStartup(e);
+        }
+
+        /// <summary>終了通知を出してからアプリを終了する</summary>
+        public void Applicaton_Shutdown(int exitCode = 0)
+        {
+            ShutdownEvent?.Invoke(this, new IntEventArgs(exitCode));
+            Shutdown(exitCode);
+        }
+    }
+}
