@@ -12,7 +12,7 @@ if [ ${#need[@]} -gt 0 ]; then
     apt-get update -q && DEBIAN_FRONTEND=noninteractive apt-get install -y -q "${need[@]}" || exit 1
 fi
 
-if [ -x stubs/build.sh ] || [ -f stubs/build.sh ]; then
+if [ -f stubs/build.sh ]; then
     bash stubs/build.sh || { echo "stub build failed"; exit 1; }
 fi
 dotnet build EasyLayoutPrint.sln -nologo -v q -clp:ErrorsOnly || { echo "build failed"; exit 1; }
