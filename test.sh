@@ -18,6 +18,10 @@ fi
 dotnet build EasyLayoutPrint.sln -nologo -v q -clp:ErrorsOnly || { echo "build failed"; exit 1; }
 
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+# The launcher's tests need the CUPS scheduler: start one when none runs, and end it at the end
+# (by its pid file: a test restarts it).
+cupsd_started=0
+if ! lpstat -r >/dev/null 2>&1; then cupsd && cupsd_started=1; fi
 export MONO_IOMAP=all
 passed=0; failed=0; status=0
 for dll in bin/Debug/*.Tests.dll; do
@@ -31,5 +35,6 @@ for dll in bin/Debug/*.Tests.dll; do
     passed=$((passed + ${total:-0} - ${fails:-0} - ${skips:-0})); failed=$((failed + ${fails:-0} + ${errors:-0}))
     rm -f "$log"
 done
+[ "$cupsd_started" -eq 1 ] && kill "$(cat /run/cups/cupsd.pid)"
 echo "$passed passed, $failed failed"
 [ "$failed" -eq 0 ] && [ "$status" -eq 0 ]

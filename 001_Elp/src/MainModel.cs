@@ -32,7 +32,7 @@ using Elp.Config;
 using Elp.Config.DirectPrint;
 using Elp.Config.ELEFile;
 using Elp.Config.IO;
-using Elp.Config.PrintModel;
+using static Elp.Config.PrintModel;
 using Elp.ContentsVisibilities;
 using Elp.ContentsVisibilities.Interfaces;
 using Elp.DL;
@@ -44,7 +44,9 @@ using Elp.Util;
 using static Elp.AP.AppAnalyzeDefine;
 using static Elp.ALM.ALMManager;
 using static Elp.Defines.ELEFileDefine;
+using static Elp.Util.DatFileReadUtil;
 using Elp.Defines;
+using Norrotia.Config.DirectPrint;
 
 namespace Elp {
     /// <summary>
@@ -148,6 +150,10 @@ namespace Elp {
         /// GetResolution and GetExculudeBlankRect.
         /// </summary>
         private static readonly object LOCK_OBJ = new object();
+        /// <summary>
+        /// ログに出すソースファイル名
+        /// </summary>
+        private const string SourceFile = nameof(MainModel);
 
         /// <summary>
         /// Shared by the analytics server check and AppVerCheck. APDispatch casts it back to
@@ -631,7 +637,7 @@ namespace Elp {
 
             set {
                 this.startPage = value;
-                NotifyPropertyChanged("startPage");
+                NotifyPropertyChanged(nameof(this.StartPage));
             }
         }
 
@@ -1511,7 +1517,7 @@ namespace Elp {
             }
         }
 
-        public ReadELEFileResult OpenProject(string projectFilePath, ReadConfirmCallback confirmCallback, CancellationToken cancellationToken, out string projectFileAppVersion) {
+        public ReadELEFileResult OpenProject(string projectFilePath, ReadConfirmCallback confirmCallback, CancellationToken cancellationToken, ref string projectFileAppVersion) {
             var configMgr = this.ConfigManagement;
             // The current mode's print settings are saved before the project replaces the
             // configuration through the ref argument.
@@ -3016,7 +3022,7 @@ namespace Elp {
                 });
             }
         }
-        public ReadELEFileResult RestorePrintHistory(DateTime historyPrintDate, ReadConfirmCallback confirmCallback, CancellationToken cancellationToken, out string historyFileAppVersion) {
+        public ReadELEFileResult RestorePrintHistory(DateTime historyPrintDate, ReadConfirmCallback confirmCallback, CancellationToken cancellationToken, ref string historyFileAppVersion) {
             // Project and history data are cleared before the restore, so only the restored
             // history is rebound afterwards.
             this.ClearProjectInfo();

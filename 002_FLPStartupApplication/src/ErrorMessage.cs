@@ -26,13 +26,11 @@ namespace FLPStartupApplication
                 // エラーダイアログ表示
                 RegistryKey hKey;
                 hKey = Registry.LocalMachine;
-                // If the subkey is missing, OpenSubKey returns null, the GetValue call below
-                // throws, and the catch ends the method without showing a dialog.
                 hKey = hKey.OpenSubKey(Define.regFlpSubKey);
                 string keyId = Define.errMsgNamePrefix;
-                // A missing Language value gives Define.defLangID, and the value must be a string
+                // A missing subkey or Language value gives Define.defLangID, and the value must be a string
                 // or the cast throws; with the default ID the key becomes errorMessage_0409.
-                keyId += (string)hKey.GetValue(Define.regLangValue, Define.defLangID);
+                keyId += ( hKey == null ) ? Define.defLangID : (string)hKey.GetValue(Define.regLangValue, Define.defLangID);
 
                 // 対象言語のカスタマイズエラーメッセージを取り出す
                 string errMsg = Resources.ResourceManager.GetString(keyId);

@@ -204,7 +204,7 @@ namespace FLPStartupApplication
         {
             // Runs on the spooler thread while the monitor thread may be blocked in
             // WaitForMultipleObjects on changeObjects.
-            if( 0 != changeObjects.Length )
+            if( changeObjects != null && 0 != changeObjects.Length )
             {
                 // 再起動したら、新規でプリンタを検出しなおす
                 resetFlag = true;

@@ -1,11 +1,13 @@
 /*
- * The application: keeps the start arguments and the system culture for the view models, and
+ * The application: keeps the start arguments and the system culture for the view models, shows
+ * its texts in the language of the installer's Language registry value, opens MainWindow, and
  * raises ShutdownEvent before it shuts down with an exit code.
  */
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Windows;
+using EasyLayoutPrint.Utils;
 using EasyLayoutPrint.ViewModels.Descriptions.EventArgs;
 
 namespace EasyLayoutPrint
@@ -23,7 +25,10 @@ namespace EasyLayoutPrint
 
         protected override void OnStartup(StartupEventArgs e)
         {
+            // ログ出力フォルダがあればログ出力を有効にする
+            Elp.Log.Logger.Initialize();
             SystemCultureInfo = CultureInfo.CurrentCulture;
+            EasyLayoutPrint.Properties.Resources.Culture = LCIDUtility.GetCultureInfo(RegistryUtility.GetLanguage());
             CommandLineArgs.AddRange(e.Args);
             base.OnStartup(e);
         }

@@ -3,8 +3,8 @@
  * disk. The constructor loads the external module from a path found in the registry, and the
  * module's CanCallFunc decides whether recording is enabled. When it is not, CountUp,
  * SetPropertiesValue and Save return false and change nothing. Save reads the file, merges the
- * session counts into it, fills the application fields, writes it back and starts an empty
- * session, so each count reaches the file once. GetPropertiesValue reads the saved file, not the
+ * session counts into it, fills the application fields, writes it back, hands it to the module
+ * when withSend is set and starts an empty session, so each count reaches the file once. GetPropertiesValue reads the saved file, not the
  * session.
  */
 using System;
@@ -323,6 +323,9 @@ namespace Elp.ALM{
       this.UpdateAppTags();
       //記録ファイル出力
       this.SaveTmpFile();
+      if(withSend) {
+        this.SendALMInfo();
+      }
 
       //新規登録に備えて、新規インスタンス作成
       this.info = new ALMInfo();

@@ -5,7 +5,6 @@
  * pair, while the copy constructor copies all seven.
  */
 using System.Linq;
-using Elp.Config.PropertyIO;
 
 namespace Elp.ALM {
   /// <summary>アプリケーション設定ファイル - ALMパート</summary>

@@ -31,7 +31,7 @@ namespace Elp.Config
         /// <param name="elementName">keyword</param>
         /// <returns>能力一覧</returns>
         [System.CLSCompliant(false)]
-        public static List<string> GetCapabilitiesCollectionString(CanonPrintingPrintTicket cppt, string elementName)
+        public static List<string> GetCapabilitiesCollectionString(this CanonPrintingPrintTicket cppt, string elementName)
         {
             // GetCapabilitiesCollection returns a new empty list for a null ticket, a missing
             // element or an element that is not a feature, so in those cases the caller gets an
@@ -56,7 +56,7 @@ namespace Elp.Config
         /// <param name="optName">除外NAME</param>
         /// <returns>該当名除外リスト</returns>
         [System.CLSCompliant(false)]
-        public static List<string> GetCollectionExcludeFromOptName(CanonPrintingPrintTicket cppt, string elementName, string optName)
+        public static List<string> GetCollectionExcludeFromOptName(this CanonPrintingPrintTicket cppt, string elementName, string optName)
         {
             // 特定のnameを持つオプション除外
             var fromOptList = GetCapabilitiesCollection(cppt, elementName).Where(opt => !opt.Name.Equals(optName)).ToList<CanonPrintSchemaOption>();
@@ -83,7 +83,7 @@ namespace Elp.Config
         /// <param name="dispName"></param>
         /// <returns></returns>
         [System.CLSCompliant(false)]
-        public static CanonPrintSchemaOption GetAllOption(CanonPrintingPrintTicket cppt, string elementName , string dispName)
+        public static CanonPrintSchemaOption GetAllOption(this CanonPrintingPrintTicket cppt, string elementName , string dispName)
         {
             // Constrained options are not filtered here, so a label the driver currently forbids
             // can still be returned.
@@ -116,7 +116,7 @@ namespace Elp.Config
         /// <param name="value">値</param>
         /// <returns>値が一致するプロパティの英語名（ない場合は""）</returns>
         [System.CLSCompliant(false)]
-        public static string GetOptionPropertyFromValue(CanonPrintingPrintTicket cppt, string elementName, string propName, int value)
+        public static string GetOptionPropertyFromValue(this CanonPrintingPrintTicket cppt, string elementName, string propName, int value)
         {
             // The result is the matching option's DisplayName, and it stays empty when no feature
             // exists or no option holds the value.
@@ -160,7 +160,7 @@ namespace Elp.Config
         /// <param name="target">比較値</param>
         /// <returns>値が一致するプロパティの英語名（ない場合は""）</returns>
         [System.CLSCompliant(false)]
-        public static string GetFitProximateValueNameFromTarget(CanonPrintingPrintTicket cppt, string elementName, string propName, int target)
+        public static string GetFitProximateValueNameFromTarget(this CanonPrintingPrintTicket cppt, string elementName, string propName, int target)
         {
             // The result is the label of the option whose value is the largest one not above
             // target.
@@ -208,7 +208,7 @@ namespace Elp.Config
         /// <param name="propName">keyword</param>
         /// <returns>選択中オプションの値</returns>
         [System.CLSCompliant(false)]
-        public static int GetSelectedOptionPropertyInt(CanonPrintingPrintTicket cppt, string elementName, string propName)
+        public static int GetSelectedOptionPropertyInt(this CanonPrintingPrintTicket cppt, string elementName, string propName)
         {
             // Each missing step (feature, selected option, property) returns 0, which callers
             // cannot tell apart from a real value of 0.
@@ -243,7 +243,7 @@ namespace Elp.Config
         /// <param name="elementName">入力対象の要素名</param>
         /// <returns>要素値を数値に変換した値</returns>
         [System.CLSCompliant(false)]
-        public static int GetParameterValueInt(CanonPrintingPrintTicket cppt, string elementName)
+        public static int GetParameterValueInt(this CanonPrintingPrintTicket cppt, string elementName)
         {
             // Expects a non-null cppt, since GetCpsParameter calls GetElement on it without a null
             // check.
@@ -269,7 +269,7 @@ namespace Elp.Config
         /// <param name="propName">入力対象のプロパティ名</param>
         /// <returns>Activeなオプションのプロパティ値</returns>
         [System.CLSCompliant(false)]
-        public static int GetOptionCurrentPropertyInt(CanonPrintingPrintTicket cppt, string elementName, string propName)
+        public static int GetOptionCurrentPropertyInt(this CanonPrintingPrintTicket cppt, string elementName, string propName)
         {
             // The selected option is found again in the Options list by matching DisplayName, and
             // propName is read from that list entry.
@@ -337,7 +337,7 @@ namespace Elp.Config
         /// <param name="propName">入力対象のプロパティ名</param>
         /// <returns>指定プロパティの値</returns>
         [System.CLSCompliant(false)]
-        public static int GetOptionPropertyInt(CanonPrintingPrintTicket cppt, string elementName, string optDispName, string propName)
+        public static int GetOptionPropertyInt(this CanonPrintingPrintTicket cppt, string elementName, string optDispName, string propName)
         {
             // Reads propName from the option whose label equals optDispName rather than from the
             // selected option; a missing feature or an unknown label gives 0.
@@ -381,7 +381,7 @@ namespace Elp.Config
         /// <param name="optDispName">入力対象オプション表示名（nullの場合は現在値を取得）</param>
         /// <returns>ピクセル変換したプロパティ値</returns>
         [System.CLSCompliant(false)]
-        public static double GetOptionPropertyByPixel(CanonPrintingPrintTicket cppt, string elementName, string propName, string optDispName = null)
+        public static double GetOptionPropertyByPixel(this CanonPrintingPrintTicket cppt, string elementName, string propName, string optDispName = null)
         {
             // The integer result is widened to double before conversion.
             var intValue = 0.0;
@@ -407,7 +407,7 @@ namespace Elp.Config
         /// <param name="elementName">入力対象の要素名</param>
         /// <returns>表示名取得した文字列</returns>
         [System.CLSCompliant(false)]
-        public static string GetCurrentDispName(CanonPrintingPrintTicket cppt, string elementName)
+        public static string GetCurrentDispName(this CanonPrintingPrintTicket cppt, string elementName)
         {
             // CPPTオブジェクトがない時
             if (cppt == null)
@@ -449,7 +449,7 @@ namespace Elp.Config
         /// <param name="dispName">表示名</param>
         /// <returns>現在選択中の英語名の文字列</returns>
         [System.CLSCompliant(false)]
-        public static string GetNameFromDispName(CanonPrintingPrintTicket cppt, string elementName, string dispName)
+        public static string GetNameFromDispName(this CanonPrintingPrintTicket cppt, string elementName, string dispName)
         {
             // Expects a non-null cppt, since GetElement is called on it without a check.
             string name = string.Empty;
@@ -486,7 +486,7 @@ namespace Elp.Config
         /// <param name="name">NAME</param>
         /// <returns>表示名取得した文字列</returns>
         [System.CLSCompliant(false)]
-        public static string GetDispNameFromName(CanonPrintingPrintTicket cppt, string elementName, string name)
+        public static string GetDispNameFromName(this CanonPrintingPrintTicket cppt, string elementName, string name)
         {
             // Reverse of GetNameFromDispName: maps an option Name to its label, and also expects a
             // non-null cppt.
@@ -523,7 +523,7 @@ namespace Elp.Config
         /// <param name="elementName">入力対象の要素名</param>
         /// <returns>表示名取得した文字列</returns>
         [System.CLSCompliant(false)]
-        public static string GetCurrentName(CanonPrintingPrintTicket cppt, string elementName)
+        public static string GetCurrentName(this CanonPrintingPrintTicket cppt, string elementName)
         {
             // CPPTオブジェクトがない時
             if (cppt == null)
@@ -562,7 +562,7 @@ namespace Elp.Config
         /// <param name="cppt">cpptオブジェクト</param>
         /// <returns>印刷設定オブジェクト</returns>
         [System.CLSCompliant(false)]
-        public static PrintTicket GetCurrentPrintTicket(CanonPrintingPrintTicket cppt)
+        public static PrintTicket GetCurrentPrintTicket(this CanonPrintingPrintTicket cppt)
         {
             // 現在XMLを用意して
             var xml = cppt.CurrentPrintTicketXml;
@@ -582,7 +582,7 @@ namespace Elp.Config
         /// <param name="propName">入力対象のプロパティ名</param>
         /// <returns>プロパティ値</returns>
         [System.CLSCompliant(false)]
-        public static int GetParameterPropertyValue(CanonPrintingPrintTicket cppt, string elementName, string propName)
+        public static int GetParameterPropertyValue(this CanonPrintingPrintTicket cppt, string elementName, string propName)
         {
             // Reads a property directly on a parameter element; a missing element, a non-parameter
             // element or a missing property gives 0.
@@ -617,7 +617,7 @@ namespace Elp.Config
         /// <param name="elementName">入力対象の要素名</param>
         /// <returns>Value</returns>
         [System.CLSCompliant(false)]
-        public static int GetParameterValue(CanonPrintingPrintTicket cppt, string elementName)
+        public static int GetParameterValue(this CanonPrintingPrintTicket cppt, string elementName)
         {
             // Unlike GetParameterValueInt, a missing element or a non-parameter returns 0 while
             // bad text throws.
@@ -649,7 +649,7 @@ namespace Elp.Config
         /// <param name="propName">入力対象のプロパティ名</param>
         /// <returns>値</returns>
         [System.CLSCompliant(false)]
-        public static int GetPropertyValue(CanonPrintingPrintTicket cppt, string elementName, string propName)
+        public static int GetPropertyValue(this CanonPrintingPrintTicket cppt, string elementName, string propName)
         {
             // Reads from an element of the third shape, CanonPrintSchemaProperty; a feature or
             // parameter with this name gives 0.
@@ -685,7 +685,7 @@ namespace Elp.Config
         /// <param name="propName">入力対象のプロパティ名</param>
         /// <returns>値</returns>
         [System.CLSCompliant(false)]
-        public static int GetPropertyValue(CanonPrintingPrintTicket cppt, string elementName, string scoredPropName, string propName)
+        public static int GetPropertyValue(this CanonPrintingPrintTicket cppt, string elementName, string scoredPropName, string propName)
         {
             // Two-level lookup: the scoredPropName property is fetched on the element, then
             // propName is fetched inside it; a miss at either level gives 0.
@@ -728,7 +728,7 @@ namespace Elp.Config
         /// <param name="propName">入力対象のプロパティ名</param>
         /// <returns>値</returns>
         [System.CLSCompliant(false)]
-        public static string GetPropertyValueString(CanonPrintingPrintTicket cppt, string elementName, string propName)
+        public static string GetPropertyValueString(this CanonPrintingPrintTicket cppt, string elementName, string propName)
         {
             // Returns the property text unparsed, so empty or non-numeric text comes back as it
             // is; every miss gives an empty string.
@@ -759,7 +759,7 @@ namespace Elp.Config
         /// <param name="scoredPropName">入力対象のキーワードを囲む名前（空白の場合取得時でない）</param>
         /// <returns>ピクセル変換したプロパティ値</returns>
         [System.CLSCompliant(false)]
-        public static double GetPropertyValueByPixel(CanonPrintingPrintTicket cppt, string elementName, string propName, string scoredPropName = null)
+        public static double GetPropertyValueByPixel(this CanonPrintingPrintTicket cppt, string elementName, string propName, string scoredPropName = null)
         {
             // The integer result is widened to double before conversion.
             var intValue = 0.0;
@@ -787,7 +787,7 @@ namespace Elp.Config
         /// <param name="optname">オプション名</param>
         /// <param name="commit">確定ファラグ（既定値true）</param>
         [System.CLSCompliant(false)]
-        public static void SetElementSelectOption(CanonPrintingPrintTicket cppt, string elementName, string optstr, string optname = null, bool commit = true)
+        public static void SetElementSelectOption(this CanonPrintingPrintTicket cppt, string elementName, string optstr, string optname = null, bool commit = true)
         {
             // optstr wins whenever it is not null, and optname is then ignored; only when optstr
             // is null is optname used.
@@ -828,7 +828,7 @@ namespace Elp.Config
         /// <param name="propValue">値</param>
         /// <param name="commit">確定ファラグ（既定値true）</param>
         [System.CLSCompliant(false)]
-        public static void SetElementProperty(CanonPrintingPrintTicket cppt, string elementName, int propValue, bool commit = true)
+        public static void SetElementProperty(this CanonPrintingPrintTicket cppt, string elementName, int propValue, bool commit = true)
         {
             // パラメータタイプに値を設定して確定
             var param = cppt.GetElement(elementName);
@@ -866,7 +866,7 @@ namespace Elp.Config
         /// <param name="cppt">CPPTオブジェクト</param>
         /// <returns>品質モード名前（動的条件）</returns>
         [System.CLSCompliant(false)]
-        public static string GetIsQualityMode(CanonPrintingPrintTicket cppt)
+        public static string GetIsQualityMode(this CanonPrintingPrintTicket cppt)
         {
             // きめ細かい品質モード系文字定数
             string txtqualityMode = string.Empty;
@@ -907,7 +907,7 @@ namespace Elp.Config
         /// <param name="optionName">オプション名</param>
         /// <returns>フラグ</returns>
         [System.CLSCompliant(false)]
-        public static bool GetConstrainedValue(CanonPrintingPrintTicket cppt, string elementName, string optionName)
+        public static bool GetConstrainedValue(this CanonPrintingPrintTicket cppt, string elementName, string optionName)
         {
             // Returns true only when an option with this Name exists and is not constrained, so a
             // missing option and a constrained option both give false.
@@ -926,7 +926,7 @@ namespace Elp.Config
         /// <param name="elementName">キーワード</param>
         /// <returns>有無フラグ</returns>
         [System.CLSCompliant(false)]
-        public static bool IsExistFeature(CanonPrintingPrintTicket cppt, string elementName)
+        public static bool IsExistFeature(this CanonPrintingPrintTicket cppt, string elementName)
         {
             // True only when the element exists and is a feature; a parameter or property with the
             // same name gives false.
@@ -946,7 +946,7 @@ namespace Elp.Config
         /// <param name="elementName">キーワード</param>
         /// <returns>有無フラグ</returns>
         [System.CLSCompliant(false)]
-        public static bool IsExistParameter(CanonPrintingPrintTicket cppt, string elementName)
+        public static bool IsExistParameter(this CanonPrintingPrintTicket cppt, string elementName)
         {
             // Needs a non-null cppt, since GetCpsParameter does not check it; a feature with the
             // same name gives false.

@@ -14,7 +14,6 @@ using System.Runtime.Serialization;
 using Elp.Util;
 using Elp.Common;
 using Elp.Defines;
-using Elp.Resources;
 using System.Xml.Serialization;
 using Canon.IJ.PrinterExtensionLibrary;
 using Elp.Config.FileIO;

@@ -6,7 +6,6 @@
  * degrees for side edges, and its Canvas offsets are corrected for that turn.
  */
 using Elp.Defines;
-using Elp.Resources;
 using Elp.Util;
 using System;
 using System.Windows;

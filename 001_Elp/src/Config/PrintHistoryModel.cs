@@ -35,8 +35,6 @@ namespace Elp.Config
     using Elp.OperationModels;
     using Elp.OperationModels.CutSheet;
     using Elp.Pages;
-    using Elp.Config.PrintSetting;
-    using Selnevel.Mic.Photo.NextGenExpress.OperationFlow.ELP;
 
     /// <summary>
     /// Owns the in-memory history list and hands job file reading and writing to one private
@@ -425,7 +423,7 @@ namespace Elp.Config
                     for (int i = 0; i < folder.Length; i++)
                     {
                         string folderPath = dateHistoryOld.ToString(DirectoryDefine.FORMAT_DATETIME);
-                        if (!string.IsNullOrEmpty(folderPath) ||
+                        if (!string.IsNullOrEmpty(folderPath) &&
                              (folder[i] != null && folderPath.Equals(folder[i].Remove(0, folder[i].LastIndexOf('\\') + 1))))
                         {
                             FilePathUtil.DeleteFolder(folder[i]);

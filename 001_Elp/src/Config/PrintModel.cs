@@ -588,13 +588,13 @@ namespace Elp.Config
 
             FixedDocument docRef = new FixedDocument();
             PrintParam baseParam = default(PrintParam);
-            // The first page's size sets the document-wide ticket, and every later page is
-            // compared against it.
-            var baseSize = GetPageSizeForPrint(printPageList[0].DesiredSize, context);
             try
             {
-                // Kept inside the try so that a failure creating the device context or ticket
-                // becomes a document-building error code instead of an exception.
+                // The first page's size sets the document-wide ticket, and every later page is
+                // compared against it. Kept inside the try, like the device context and ticket
+                // below, so that a list without a printable page becomes a document-building error
+                // code instead of an exception.
+                var baseSize = GetPageSizeForPrint(printPageList[0].DesiredSize, context);
                 PrintTicket baseTicket = GetPagePTForCreateImage(context, baseSize, out baseParam);
 
                 foreach (UIElement currentPage in printPageList)
@@ -793,7 +793,7 @@ namespace Elp.Config
             PrintSettingInfo printInfo = context.PrintConfig;
             var targetSize = context.PageSizeForPrinting;
 
-            PrintTicket printTicket = printInfo.CPPT;
+            var printTicket = printInfo.CPPT;
 
             List<UIElement> outCanvas = new List<UIElement>();
 

@@ -279,7 +279,7 @@ namespace Elp.Config {
         /// Page Borderless情報を取得します
         /// </summary>
         public List<string> PageBorderlessDic {
-            get { return CpptOperations.GetCapabilitiesCollectionString(CPPT, CPPTDefine.PAGE_OUTPUT_COLOR); }
+            get { return CpptOperations.GetCapabilitiesCollectionString(CPPT, CPPTDefine.PAGE_BORDERLESS); }
         }
 
         /// <summary>

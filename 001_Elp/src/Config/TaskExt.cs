@@ -13,7 +13,7 @@ namespace Elp.Config {
     public static class TaskExt {
         public static void FireAndForget(this Task task) {
             task.ForgetWithExceptionHandler(exh:
-                  (ex) => Logger.WriteLine(string.Format("Uncaught Exception in Task :\\n{0}", ex.StackTrace)));
+                  (ex) => Logger.WriteLine(string.Format("Uncaught Exception in Task :\n{0}", ex.StackTrace)));
         }
 
         public static void ForgetWithExceptionHandler(this Task task,Action<Exception> exh) {

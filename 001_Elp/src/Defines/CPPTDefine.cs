@@ -8,7 +8,6 @@
  * All fields are static and are filled once, in the order written, when the class initializes.
  */
 using Elp.Defines;
-using Elp.Print.Setting.CPPT;
 using System.Collections.Generic;
 
 namespace Elp.Defines

@@ -6,7 +6,6 @@
  * value and returns true to go on reading or false to stop. The project timeout of 1800000 ms is
  * 30 minutes; checked every 1000 ms, that is up to 1800 checks.
  */
-using Elp.Entities;
 using System.IO;
 using System.Windows.Media;
 

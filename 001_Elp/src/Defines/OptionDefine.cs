@@ -65,8 +65,8 @@ namespace Elp.Defines
             // result lets the returned string decide the unit.
             if (retInt != 0)
             {
-                //数値が1の場合はメートル法=ミリメートル
-                unit = (str.ToString().Equals("1")) ? SizeUnitTypes.Millimeter : SizeUnitTypes.Inch;
+                //数値が0の場合はメートル法=ミリメートル、1の場合はヤード・ポンド法=インチ
+                unit = (str.ToString().Equals("0")) ? SizeUnitTypes.Millimeter : SizeUnitTypes.Inch;
             }
 
             return unit;

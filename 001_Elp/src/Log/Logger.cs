@@ -47,6 +47,11 @@ namespace Elp.Log
         private static ILoggingFormat format = new TextLoggingFormat();
 
         /// <summary>
+        /// 行頭に付ける文字列
+        /// </summary>
+        public static string InitLine { get; set; }
+
+        /// <summary>
         /// ログ出力有効
         /// </summary>
         public static bool EnableTraceLog
@@ -145,7 +150,7 @@ namespace Elp.Log
                 details.Add(e.StackTrace);
                 // The four details are joined with '|' onto one line below the exception type
                 // name.
-                WriteLine(format.LayoutFormat(e.GetType().Name, null, details));
+                Trace.WriteLineIf(enableTraceLog, format.LayoutFormat(e.GetType().Name, null, details));
             }
         }
 

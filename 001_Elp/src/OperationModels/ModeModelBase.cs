@@ -12,10 +12,11 @@
  */
 using Canon.IJ.PrinterExtensionLibrary;
 using Elp.ALM;
-using Elp.ALM.ALMManager;
+using static Elp.ALM.ALMManager;
 using Elp.Command;
 using Elp.Command.EditImageCommands;
 using Elp.Command.Scaling;
+using ImageMove = Elp.Command.ImageMove;
 using Elp.Common;
 using Elp.Config;
 using Elp.Config.ELEFile;
@@ -23,6 +24,7 @@ using Elp.Config.IO;
 using Elp.Defines;
 using Elp.Pages;
 using Elp.Util;
+using static Elp.Util.DatFileReadUtil;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -868,7 +870,7 @@ namespace Elp.OperationModels
         //     popup表示有無
         [SuppressMessage("Microsoft.Usage", "CA1801:RemoveUnusedParameters", MessageId = "errorCode", Justification = "CS00011")]
         [SuppressMessage("Microsoft.Usage", "CA1801:RemoveUnusedParameters", MessageId = "obj", Justification = "CS00011")]
-        public virtual bool CanSwitchPrintSettingPage(out int errorCode, out object[] obj)
+        public virtual bool CanSwitchPrintSettingPage(ref int errorCode, ref object[] obj)
         {
             // Base behaviour always allows the switch, with error code 0 and an empty argument
             // array.
@@ -1732,8 +1734,8 @@ namespace Elp.OperationModels
         public virtual CompositeCommands GetPageBorderlessCommand(CanonPrintingPrintTicket cppt, Borderless dstBorderless)
         {
             string dstBorderlessDispName = null;
-            // Any value other than CobettaOn maps to the off option.
-            if (dstBorderless == Borderless.CobettaOn)
+            // Any value other than CobOn maps to the off option.
+            if (dstBorderless == Borderless.CobOn)
             {
                 dstBorderlessDispName = CpptOperations.GetDispNameFromName(this.CPPT, CPPTDefine.PAGE_BORDERLESS, CPPTDefine.OPTION_NAME_BORDERLESS_ON);
             }

@@ -17,7 +17,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Elp.Config;
 using Elp.Defines;
-using Elp.Main.Document;
 using Elp.Util;
 
 namespace Elp.Pages
@@ -874,14 +873,14 @@ namespace Elp.Pages
 				return new Size();
 			}
 			string datFilePath = FilePathUtil.GetDatFilePath(srcXpsFilePath);
-			int width = (pageNum <= 0) ? 0 : int.Parse(DatFileReadUtil.GetValueFromDat(datFilePath, 1 + pageNum, (int)DatFileReadUtil.Sheet.Width));
-			int height = (pageNum <= 0) ? 0 : int.Parse(DatFileReadUtil.GetValueFromDat(datFilePath, 1 + pageNum, (int)DatFileReadUtil.Sheet.Height));
+			int width = (pageNum <= 0) ? 0 : int.Parse(DatFileReadUtil.GetValueFromDat(datFilePath, 1 + pageNum, (int)DatFileReadUtil.DatValueNumberJobPageInfo.MILLI_WIDTH));
+			int height = (pageNum <= 0) ? 0 : int.Parse(DatFileReadUtil.GetValueFromDat(datFilePath, 1 + pageNum, (int)DatFileReadUtil.DatValueNumberJobPageInfo.MILLI_HEIGHT));
 			double newWidth = SizeUnitConvertUtil.ConvertToPixel(width, SizeUnitTypes.Micrometer);
 			double newHeight = SizeUnitConvertUtil.ConvertToPixel(height, SizeUnitTypes.Micrometer);
 
 			if (pageNum > 0)
 			{
-				int orient = int.Parse(DatFileReadUtil.GetValueFromDat(datFilePath, 1 + pageNum, (int)DatFileReadUtil.Sheet.Orien));
+				int orient = int.Parse(DatFileReadUtil.GetValueFromDat(datFilePath, 1 + pageNum, (int)DatFileReadUtil.DatValueNumberJobPageInfo.ORIENT));
 				if (orient == 1)
 				{
 					return new Size(newWidth, newHeight);
@@ -1463,7 +1462,7 @@ namespace Elp.Pages
 				}
 				newMatrix.Scale(rate, rate);
 			}
-			Matrix mergedMatrix = Matrix.Multiply(newMatrix, originalMatrix);
+			Matrix mergedMatrix = System.Windows.Media.Matrix.Multiply(newMatrix, originalMatrix);
 			Matrix = new MatrixTransform(mergedMatrix);
 		}
 

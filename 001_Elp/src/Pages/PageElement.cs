@@ -152,6 +152,12 @@ namespace Elp.Pages
 
 
 		/// <summary>
+		/// LogicalPageとして取得します（LogicalPageでなければnull）。
+		/// </summary>
+		public LogicalPage AsLogicalPage => this as LogicalPage;
+
+
+		/// <summary>
 		/// 元ページ幅を取得または設定します。
 		/// </summary>
 		public double OrgWidth

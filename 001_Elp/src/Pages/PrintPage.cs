@@ -199,22 +199,24 @@ namespace Elp.Pages
             e.NewItemsAction<PhysicalPage>(pp =>
             {
                 // Forwards each added page's element changes as a change of this print page.
-                pp.PageElementCollectionChanged += (pes, pee) =>
-                {
-                    this.InvokePhysicalPageCollectionChanged(); // Fire PhysicalPageCollectionChanged
-                };
+                pp.PageElementCollectionChanged += OnPageElementCollectionChanged;
             });
 
             e.OldItemsAction<PhysicalPage>(pp =>
             {
-                pp.PageElementCollectionChanged -= (pes, pee) =>
-                {
-                    this.InvokePhysicalPageCollectionChanged(); // Fire PhysicalPageCollectionChanged
-                };
+                pp.PageElementCollectionChanged -= OnPageElementCollectionChanged;
             });
 
             // Fire PageElementCollectionChanged.
             this.InvokePhysicalPageCollectionChanged();
+        }
+
+        /// <summary>
+        /// PhysicalPage の要素変更発生時コールバック
+        /// </summary>
+        private void OnPageElementCollectionChanged(object sender, EventArgs e)
+        {
+            this.InvokePhysicalPageCollectionChanged(); // Fire PhysicalPageCollectionChanged
         }
         #endregion コールバック
 

@@ -176,10 +176,11 @@ namespace Elp.Util {
                 var major = Convert.ToInt32(verStr.Substring(0, verStr.IndexOf(".")));
                 verStr = verStr.Remove(0, verStr.IndexOf(".") + 1);
 
-				// Minor is exactly one character. For example, "1.23.4" gives minor 2 and leaves
-				// "3.4", which becomes build 3 and revision 4.
-				minor = Convert.ToInt32(verStr.Substring(0, 1));
-				verStr = verStr.Remove(0, 1);
+				// Minor runs up to the next dot. For example, "1.23.4" gives minor 23 and leaves
+				// ".4", which becomes build 4.
+				int minorLength = verStr.Contains(".") ? verStr.IndexOf(".") : verStr.Length;
+				minor = Convert.ToInt32(verStr.Substring(0, minorLength));
+				verStr = verStr.Remove(0, minorLength);
 
 				if (verStr.Contains(".") && verStr.IndexOf(".") == 0) {
 					//	minorがNのバージョン

@@ -24,7 +24,7 @@ namespace Elp.Util {
             return ret;
         }
 
-        public static void NewItemsAction<T>(NotifyCollectionChangedEventArgs e, Action<T> newItemsAction) {
+        public static void NewItemsAction<T>(this NotifyCollectionChangedEventArgs e, Action<T> newItemsAction) {
             switch (e.Action) {
             case NotifyCollectionChangedAction.Add:
                 // For Add, OldItems is null and becomes an empty list, so every non-null new item
@@ -39,7 +39,7 @@ namespace Elp.Util {
             }
         }
 
-        public static void OldItemsAction<T>(NotifyCollectionChangedEventArgs e, Action<T> oldItemsAction) {
+        public static void OldItemsAction<T>(this NotifyCollectionChangedEventArgs e, Action<T> oldItemsAction) {
             switch (e.Action) {
             case NotifyCollectionChangedAction.Remove :
                 // Mirror of NewItemsAction: Remove and Replace pass the old items that are not

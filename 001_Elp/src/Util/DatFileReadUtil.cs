@@ -61,7 +61,16 @@ namespace Elp.Util
             DOC_NAME,
 
             /// <summary>ページ数</summary>
-            PAGE_NUM
+            PAGE_NUM,
+
+            /// <summary>アプリケーション識別子</summary>
+            IDENTIFIER,
+
+            /// <summary>ロール紙幅指定</summary>
+            SPECIFIED_ROLLWIDTH,
+
+            /// <summary>枠線印刷フラグ</summary>
+            GRIDLINES_FLAG
         }
 
         /// <summary>
@@ -76,7 +85,8 @@ namespace Elp.Util
             MILLI_HEIGHT,
 
             /// <summary>ページの向き</summary>
-            ORIENT
+            ORIENT,
+            ORIENTATION = ORIENT
         }
 
         /// <summary>
@@ -106,7 +116,11 @@ namespace Elp.Util
             BLANK_RIGHT,
 
             /// <summary>非印字可能域の下端</summary>
-            BLANK_BOTTOM
+            BLANK_BOTTOM,
+
+            /// <summary>XPSの分解能</summary>
+            XPS_X_RESOLUTION = RESOLUTION_WIDTH,
+            XPS_Y_RESOLUTION = RESOLUTION_HEIGHT
         }
     }
 }

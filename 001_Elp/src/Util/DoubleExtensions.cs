@@ -101,7 +101,7 @@ namespace Elp.Util
         /// <param name="self">対象の値</param>
         /// <param name="digits">桁数</param>
         /// <returns>丸められた値</returns>
-        public static double ToRoundUp(this double self, int digits)
+        public static double ToRoundUp(this double self, int digits = 0)
         {
             double coefficient = Math.Pow(CarryNum, digits);
             // Rounds away from zero: 1.231 at 2 digits gives ceiling(123.1)/100 = 1.24, and -1.231
@@ -138,11 +138,16 @@ namespace Elp.Util
         }
 
         /// <summary>
+        /// 指定した小数点以下桁数で四捨五入する（float）
+        /// </summary>
+        public static double ToHalfAdjust(this float self, int digits) => ((double)self).ToHalfAdjust(digits);
+
+        /// <summary>
         /// 値の入れ替えを行う
         /// </summary>
         /// <param name="replaceArgsLeft"></param>
         /// <param name="replaceArgsRight"></param>
-        public static void Swap(ref double replaceArgsLeft, ref double replaceArgsRight)
+        public static void Swap(this ref double replaceArgsLeft, ref double replaceArgsRight)
         {
             double tmp = replaceArgsLeft;
             replaceArgsLeft = replaceArgsRight;

@@ -7,7 +7,6 @@
  * EnumForms passes, and always releases the handle and the buffer.
  */
 using Elp.Config;
-using Elp.Drawing;
 using Elp.Log;
 using System;
 using System.Printing;
@@ -109,9 +108,9 @@ namespace Elp.Util
             }
             else if (startTime.Hour == endTime.Hour)
             {
-                // When both bounds share an hour, the next-day shift depends on whether the start
-                // minute is later than the current local minute, not on the end minute.
-                if (startTime.Minute > localTime.Minute)
+                // When both bounds share an hour, a start minute later than the end minute means
+                // the window crosses midnight.
+                if (startTime.Minute > endTime.Minute)
                 {
                     endTime = endTime.AddDays(1);
                 }
@@ -119,7 +118,7 @@ namespace Elp.Util
 
             //印刷開始時刻にLocalTimeがあるかどうか
             //日付指定がある場合
-            if (endTime.Day > startTime.Day)
+            if (endTime.Date > startTime.Date)
             {
                 // Overnight branch: ret becomes false (inside the window) when the local hour is
                 // after the start hour or before the end hour. The start hour counts from its

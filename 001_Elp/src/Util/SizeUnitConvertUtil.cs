@@ -5,7 +5,6 @@
  * 0.1 mm, cut through DoubleExtensions.ToRoundDown, Math.Floor or Math.Ceiling. A unit that no
  * switch handles yields 0. GetAccuracy supplies the display decimal places for each unit.
  */
-using Elp.Drawing;
 using System;
 
 namespace Elp.Util
@@ -39,7 +38,7 @@ namespace Elp.Util
         /// <summary>
         /// 値をピクセルから該当の寸法単位に変換します。
         /// </summary>
-        public static double ConvertFromPixel(double value, SizeUnitTypes destinationTypes)
+        public static double ConvertFromPixel(this double value, SizeUnitTypes destinationTypes)
         {
             // result starts at 0, so a SizeUnitTypes value without a case returns 0 instead of
             // throwing.

@@ -665,6 +665,12 @@ namespace EasyLayoutPrint.Properties {
             }
         }
         
+        public static string DLGRollPaperMaxLengthOver {
+            get {
+                return ResourceManager.GetString("DLGRollPaperMaxLengthOver", resourceCulture);
+            }
+        }
+        
         public static string DLGVersionTitle {
             get {
                 return ResourceManager.GetString("DLGVersionTitle", resourceCulture);

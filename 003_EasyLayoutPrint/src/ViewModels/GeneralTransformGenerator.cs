@@ -19,7 +19,7 @@ namespace EasyLayoutPrint.ViewModels
        /// <param name="child">子要素</param>
        /// <param name="isTransformChildToParent">子から親への行列が欲しいか</param>
        /// <returns>子から見たら親、親から見たら子への行列</returns>
-       public GeneralTransform Generate(UIElement parent, UIElement child, bool isTransformChildToParent)
+       public GeneralTransform Generate(UIElement parent, UIElement child, bool isTransformChildToParent = true)
        {
            GeneralTransform transform = null;
 

@@ -723,7 +723,7 @@ namespace EasyLayoutPrint.ViewModels
             set
             {
                 this.mainWindowVisibility = value;
-                this.NotifyPropertyChanged("mainWindowVisibility");
+                this.NotifyPropertyChanged("MainWindowVisibility");
             }
         }
 
@@ -1022,12 +1022,12 @@ namespace EasyLayoutPrint.ViewModels
                     if (dialogVM.IsOkButtonClicked)
                     {
                         Process.Start(HtmlUtil.GetHtmlDLPageUrl());
-                        mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.SETTING_UPDATE_NOTIFICATION_OK, null);
+                        mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.UPDATE_YES, null);
                         mainModel.OnAPSendEvent("update_notifications", "OK");
                     }
                     else
                     {
-                        mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.SETTING_UPDATE_NOTIFICATION_CANCEL, null);
+                        mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.UPDATE_NO, null);
                         mainModel.OnAPSendEvent("update_notifications", "Cancel");
                     }
 
@@ -1131,7 +1131,7 @@ namespace EasyLayoutPrint.ViewModels
             // the guide.
             if (e == null)
             {
-                this.mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.MENU_HELP_WALK_THROUGH, null);
+                this.mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.PUSH_GUIDE, null);
             }
 
             // Whatever the check box shows when the window closes becomes the new
@@ -1165,7 +1165,7 @@ namespace EasyLayoutPrint.ViewModels
             this.mainModel.OnAPSendScreenView(this.getScreenName());
             if (e == null)
             {
-                this.mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.MENU_HELP_DATA_IMPORT_GUIDE, null);
+                this.mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.PUSH_INPUT_GUIDE, null);
             }
         }
 
@@ -1331,7 +1331,7 @@ namespace EasyLayoutPrint.ViewModels
             // everything as it was.
             if (isCancel == false)
             {
-                this.mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.SETTING_CLEAR_ALL_HISTORY, null);
+                this.mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.DELETE_HISTORY, null);
                 this.mainModel.OnAPSendEvent("remove_history");
                 this.mainModel.PrintHistoryModel.ClearAllHistory();
             }
@@ -3024,8 +3024,8 @@ namespace EasyLayoutPrint.ViewModels
                 }
 
                 // Usage Survey Log
-                this.mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.SETTING_SAVE_PRINTING_HISTORY, this.mainModel.ConfigManagement.OptionInfo.IsSavePrintHistory ? "1" : "0");
-                this.mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.SAVED_FAVORITE, this.mainModel.ConfigManagement.FavoriteCollection.Count.ToString());
+                this.mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.OPT_HISTORY_SETTING, this.mainModel.ConfigManagement.OptionInfo.IsSavePrintHistory ? "1" : "0");
+                this.mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.FAVOITES_NUM, this.mainModel.ConfigManagement.FavoriteCollection.Count.ToString());
 
                 this.hasExited = true;
             }
@@ -3799,7 +3799,7 @@ namespace EasyLayoutPrint.ViewModels
                         this.mainModel.OnAPSendScreenView(this.getScreenName());
                         this.mainModel.OnAPSendEvent("print_setting");
                         this.mainModel.OnAPSendTiming("create_job", $"{sw.Elapsed.TotalSeconds}");
-                        string volume = this.mainModel.almMng.GetPropertiesValue(Elp.ALM.ALMManager.ALMTag.PAGE_COUNT);
+                        string volume = this.mainModel.almMng.GetPropertiesValue(Elp.ALM.ALMManager.ALMTag.PRINT_TOTAL);
                         this.mainModel.OnAPSendUserProperties("print_volume", volume);
                     }
                     catch (FLPException exception)
@@ -4461,7 +4461,7 @@ namespace EasyLayoutPrint.ViewModels
                             mainModel.OnAPSendScreenView("Direct_Poster");
                             break;
                         case "PORTAL":
-                            mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.APP_START_PORTAL, null);
+                            mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.LAUNCH_FROM_PO, null);
                             this.mainModel.ConfigManagement.StartFromAPP = StartFromAPP.PORTAL;
                             break;
 
@@ -4634,7 +4634,7 @@ namespace EasyLayoutPrint.ViewModels
                     this.CurrentModeType = null;
                     this.ClearCurrentModeType(true);
                     this.mainModel.ConfigManagement.ALMSettingInfo.RestorePrintHistoryFlg = true;
-                    this.mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.SETTING_RESTORE_PRINTING_HISTORY, null);
+                    this.mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.LOAD_HISTORY, null);
                     this.mainModel.TransitionMode = TransitionMode.RestoreHistory;
                     this.OnSelectLayoutMode(null, null);
                 }

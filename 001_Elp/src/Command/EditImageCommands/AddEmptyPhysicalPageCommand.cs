@@ -12,10 +12,7 @@ using Elp.Command.Scaling;
 using Elp.Config;
 using Elp.Pages;
 using Elp.Pages.Interfaces;
-using Elp.Pages.ObjectValidationResults;
-using Elp.Pages.Rddt;
 using Elp.Util;
-using static Elp.Util.PrinterDataUtil;
 
 namespace Elp.Command.EditImageCommands
 {

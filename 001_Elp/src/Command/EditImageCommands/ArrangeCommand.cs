@@ -4,10 +4,8 @@
  * container and Z order stay as they are, and a snapshot without a Target is skipped.
  */
 using System.Collections.Generic;
-using Elp.Common.Logger;
 using Elp.Pages;
 using Elp.Pages.Interfaces;
-using Elp.Views.Result;
 
 namespace Elp.Command.EditImageCommands
 {

@@ -6,10 +6,8 @@
  */
 using System.Collections.Generic;
 using System.Windows;
-using Elp.Common.Logger;
 using Elp.Pages;
 using Elp.Pages.Interfaces;
-using Elp.Views.Result;
 
 namespace Elp.Command.EditImageCommands
 {

@@ -6,9 +6,7 @@
  */
 using System.Collections.Generic;
 using System.Linq;
-using Elp.Common.Logger;
 using Elp.Pages.Interfaces;
-using Elp.Views.Result;
 
 namespace Elp.Command.EditImageCommands
 {

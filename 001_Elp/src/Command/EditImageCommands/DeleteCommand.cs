@@ -60,9 +60,12 @@ namespace Elp.Command.EditImageCommands
                     objectCollection.AddRange(logicalPage.ObjectCollection);
                     // Do removes the page by reference, while Redo removes it by position.
                     page.PhysicalPageCollection.Remove(physicalPage);
-                    objectCollection.ForEach(element => { logicalPage.ObjectCollection.Add(element); });
+                    // A view listening to the removal empties the page; only what it took out is
+                    // put back, so Undo restores the page whole and never doubled.
+                    objectCollection.ForEach(element => { if (!logicalPage.ObjectCollection.Contains(element)) logicalPage.ObjectCollection.Add(element); });
 
-                    container.OwnerPhysicalPage.PageElementCollection.Add(logicalPage);
+                    if (!container.OwnerPhysicalPage.PageElementCollection.Contains(logicalPage))
+                        container.OwnerPhysicalPage.PageElementCollection.Add(logicalPage);
                 }
                 else
                 {
@@ -171,9 +174,10 @@ namespace Elp.Command.EditImageCommands
                     objectCollection.AddRange(logicalPage.ObjectCollection);
                     // Removal by position assumes the page list matches its state at Do time.
                     page.PhysicalPageCollection.RemoveAt(physicalPageCount);
-                    objectCollection.ForEach(element => { logicalPage.ObjectCollection.Add(element); });
+                    objectCollection.ForEach(element => { if (!logicalPage.ObjectCollection.Contains(element)) logicalPage.ObjectCollection.Add(element); });
 
-                    container.OwnerPhysicalPage.PageElementCollection.Add(logicalPage);
+                    if (!container.OwnerPhysicalPage.PageElementCollection.Contains(logicalPage))
+                        container.OwnerPhysicalPage.PageElementCollection.Add(logicalPage);
                 }
                 else
                 {

@@ -14,9 +14,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Elp.Pages;
 using Elp.Pages.Interfaces;
-using Elp.Pages.Utils;
 using Elp.Util;
-using Elp.Util.CalcUtil;
 using System.Windows;
 
 namespace Elp.Command.EditImageCommands

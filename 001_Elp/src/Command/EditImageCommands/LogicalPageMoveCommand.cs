@@ -5,7 +5,6 @@
  * source rectangle back. A snapshot with no DoParam or no container is skipped.
  */
 using System.Collections.Generic;
-using Elp.Common.Extentions;
 using Elp.Pages;
 using Elp.Pages.Interfaces;
 

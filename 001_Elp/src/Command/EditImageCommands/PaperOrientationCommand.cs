@@ -5,7 +5,6 @@
  * is its own inverse, so an Undo after a Do returns every size to what it was.
  */
 using System.Collections.Generic;
-using Elp.Common.Extentions;
 using Elp.Defines;
 using Elp.Pages;
 using Elp.Pages.Interfaces;

@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using Elp.Defines;
 using Elp.Pages;
-using Elp.Pages.Dao;
 using Elp.Pages.Interfaces;
 using Elp.Util;
 

@@ -10,8 +10,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Elp.Command.PageCollectionInfo;
-using Elp.Command.PosterCommands;
-using Elp.Common.Logger;
 using Elp.Pages;
 using Elp.Pages.Interfaces;
 using Elp.Util;

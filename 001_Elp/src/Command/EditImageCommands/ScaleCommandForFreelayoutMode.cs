@@ -26,9 +26,9 @@ namespace Elp.Command.EditImageCommands
         public ScaleCommandForFreelayoutMode(IEnumerable<EditSnapShot> snapShot) : base(snapShot) { }
 
         /// <summary>
-        /// The flag value the image had before the last Do; only DoDetail fills it.
+        /// The flag value each snapshot's image had before the last Do; only DoDetail fills it.
         /// </summary>
-        bool SrcIsScalChangeByDialog { get; set; }
+        Dictionary<EditSnapShot, bool> SrcIsScalChangeByDialog { get; } = new Dictionary<EditSnapShot, bool>();
         public bool DstIsScalChangeByDialog { get; set; }
 
         protected override void DoDetail(EditSnapShot snapShot)
@@ -46,7 +46,7 @@ namespace Elp.Command.EditImageCommands
             if (ii == null || e == null) return;
 
             // IsScalChangeByDialog対して処理
-            this.SrcIsScalChangeByDialog = ii.IsScalChangeByDialog;
+            this.SrcIsScalChangeByDialog[snapShot] = ii.IsScalChangeByDialog;
             ii.IsScalChangeByDialog = this.DstIsScalChangeByDialog;
 
             // The flag changes before scaling in Do, and only after the scale is reversed in Undo,
@@ -71,7 +71,7 @@ namespace Elp.Command.EditImageCommands
             if (ii == null || e == null) return;
 
             // IsScalChangeByDialog対して処理
-            ii.IsScalChangeByDialog = this.SrcIsScalChangeByDialog;
+            ii.IsScalChangeByDialog = this.SrcIsScalChangeByDialog[snapShot];
         }
     }
 }

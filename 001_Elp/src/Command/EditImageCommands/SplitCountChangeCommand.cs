@@ -6,12 +6,10 @@
  * pages up to the wanted count and renumbers their Z order. Undo also restores the poster image's
  * scale, position and size.
  */
+using System;
 using System.Collections.Generic;
 using System.Windows;
-using Elp.Common.Extentions;
-using Elp.ContextMenu;
 using Elp.Pages;
-using Elp.Pages.Dao;
 using Elp.Pages.Interfaces;
 using Elp.Util;
 

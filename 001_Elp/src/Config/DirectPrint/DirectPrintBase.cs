@@ -11,11 +11,17 @@ using System;
 using System.IO;
 using System.Printing;
 using System.Xml;
+using Norrotia.Config.DirectPrint;
 
 namespace Elp.Config.DirectPrint
 {
     public abstract class DirectPrintBase : IDirectPrint
     {
+        /// <summary>1インチのセンチメートル</summary>
+        protected const double CentemeterOfInch = 2.54;
+        /// <summary>ミリメートルからマイクロメートルへの倍率</summary>
+        protected const int THOUSAND = 1000;
+
         private string _virtualDriverFriendlyName;
 
         protected MainModel mainModel;

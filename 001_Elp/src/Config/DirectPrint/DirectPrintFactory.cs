@@ -1,7 +1,7 @@
 /*
  * Maps an extension group number to a new direct printer bound to the given main model.
  */
-using Elp.Defines;
+using Norrotia.Config.DirectPrint;
 
 namespace Elp.Config.DirectPrint
 {

@@ -9,7 +9,6 @@
  * path ends.
  */
 using Elp.Log;
-using Elp.Log.Exceptions;
 using Elp.Log.LogginFormat;
 using Elp.Util;
 using System;

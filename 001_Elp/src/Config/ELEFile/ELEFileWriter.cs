@@ -144,7 +144,7 @@ namespace Elp.Config.ELEFile
             if ((xpsFiles != null) && (xpsFiles.Count > 0))
             {
                 // For three selected entries a, b and c the loop yields "a, b, c": the separator
-                // is appended only when the index is not the last one in the list.
+                // is appended only when a selected entry follows.
                 for (var i = 0; i < xpsFiles.Count(); i++)
                 {
                     XpsFileManagement xpsFile = xpsFiles[i];
@@ -154,7 +154,7 @@ namespace Elp.Config.ELEFile
                         if (xpsFile.IsSelected)
                         {
                             printHistoryFileNames += string.Format("{0}", xpsFile.XpsFileName);
-                            if (i < (xpsFiles.Count() - 1))
+                            if (xpsFiles.Skip(i + 1).Any(x => x != null && x.IsSelected))
                             {
                                 printHistoryFileNames += ", ";
                                 // The length check runs only after a separator, so the string can

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using static Elp.Util.DatFileReadUtil;
 
 namespace Elp.Config.IO
 {

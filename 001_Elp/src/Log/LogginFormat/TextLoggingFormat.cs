@@ -24,7 +24,7 @@ namespace Elp.Log.LogginFormat
         /// <param name="value">key:に続く文字列</param>
         /// <param name="notes">注釈的略語リスト</param>
         /// <returns>key:value*notes</returns>
-        public string DetailsFormat(string key, string value, IDictionary<string, string> notes)
+        public string DetailsFormat(string key, string value, IDictionary<string, string> notes = null)
         {
             // Example: key Return, value 5 and notes {type: Int32} give 'Return:5', then a new
             // line and 'type:Int32'; a null value leaves just 'Return:'.
@@ -78,6 +78,24 @@ namespace Elp.Log.LogginFormat
             }
 
             return string.Format("{0}:{1}{2}{3}", logTime, title, sNotes, sDetails);
+        }
+
+        /// <summary>
+        /// 処理開始の ##処理名-----> の文字列
+        /// </summary>
+        /// <param name="title">処理名</param>
+        public string FuncStartFormat(string title)
+        {
+            return string.Format("##{0}----->", title);
+        }
+
+        /// <summary>
+        /// 処理終了の ##処理名-----< の文字列
+        /// </summary>
+        /// <param name="title">処理名</param>
+        public string FuncEndFormat(string title)
+        {
+            return string.Format("##{0}-----<", title);
         }
 
         /// <summary>

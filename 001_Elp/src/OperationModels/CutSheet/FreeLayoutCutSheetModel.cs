@@ -24,7 +24,6 @@ namespace Elp.OperationModels.CutSheet
     using Elp.Command.Scaling;
     using Elp.Config;
     using Elp.Config.ELEFile;
-    using Elp.Config.Printer;
     using Elp.Defines;
     using Elp.Pages;
     using Elp.Pages.Interfaces;
@@ -373,7 +372,7 @@ namespace Elp.OperationModels.CutSheet
         /// <param name="errorCode">Error code.</param>
         /// <param name="obj">parameters.</param>
         /// <returns>If able to move to the printsetting page return true, else return false.</returns>
-        public override bool CanSwitchPrintSettingPage(out int errorCode, out object[] obj)
+        public override bool CanSwitchPrintSettingPage(ref int errorCode, ref object[] obj)
         {
             // Checks run in a fixed priority: no images, then a drag in progress, then a resize in
             // progress, then an empty sheet. Only the first failing check sets errorCode, whose

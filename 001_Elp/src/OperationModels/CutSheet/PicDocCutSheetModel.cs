@@ -17,7 +17,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using Canon.IJ.PrinterExtensionLibrary;
-using Elp.ALM.ALMManager;
+using static Elp.ALM.ALMManager;
 using Elp.Command;
 using Elp.Command.EditImageCommands;
 using Elp.Command.ImageMove;
@@ -241,7 +241,7 @@ namespace Elp.OperationModels.CutSheet
         /// </summary>
         /// <param name="errorCode"></param>
         /// <param name="obj"></param>
-        public override bool CanSwitchPrintSettingPage(out int errorCode, out object[] obj)
+        public override bool CanSwitchPrintSettingPage(ref int errorCode, ref object[] obj)
         {
             // Refuses with error code 64 while a drag is in progress; otherwise returns true with
             // code 0. obj is always an empty array.

@@ -31,6 +31,7 @@ using Elp.Command.EditImageCommands;
 using Elp.Command.ImageMove;
 using Elp.Command.Scaling;
 using Elp.Config;
+using ELEFile = Elp.Config.ELEFile;
 using Elp.Defines;
 using Elp.Pages;
 using Elp.Pages.Interfaces;
@@ -652,7 +653,7 @@ namespace Elp.OperationModels.CutSheet
         /// <param name="errorCode">エラーコード</param>
         /// <param name="obj">The information about error occurs.</param>
         /// <returns>切り替え可能ならtrue</returns>
-        public override bool CanSwitchPrintSettingPage(out int errorCode, out object[] obj)
+        public override bool CanSwitchPrintSettingPage(ref int errorCode, ref object[] obj)
         {
             bool result = true;
             errorCode = 0;

@@ -8,34 +8,21 @@
  * mode model and its first logical page. RemoveCollectionPropertyChanged detaches those mode-model
  * handlers, so the two calls pair up around each mode model.
  */
-using EasyLayoutPrint.CaptureImporter.CaptureDB;
-using EasyLayoutPrint.PdfImporter.Models;
 using EasyLayoutPrint.Utils;
 using EasyLayoutPrint.ViewModels.BarViewModels;
 using EasyLayoutPrint.ViewModels.Interfaces.PageType;
 using EasyLayoutPrint.ViewModels.Interfaces;
 using EasyLayoutPrint.ViewModels.ModeType;
 using EasyLayoutPrint.ViewModels.ModeType.Interfaces;
-using EasyLayoutPrint.ViewModels.MultiPageViewModes;
 using EasyLayoutPrint.ViewModels.PageType;
 using EasyLayoutPrint.Views.Controls;
-using EasyLayoutPrint.Views.Pages;
-using EasyLayoutPrint.Windows;
 using Elp;
 using Elp.ALM;
 using Elp.Common;
-using Elp.Common.Models.ModeModels;
-using Elp.Common.Models;
 using Elp.Config;
 using Elp.Defines;
-using Elp.DirectPrint.Defines;
-using Elp.Exceptions;
-using Elp.Operation;
-using Elp.Operation.Conditions;
 using Elp.OperationModels.CutSheet;
 using Elp.Pages;
-using Elp.PreferenceFiles;
-using Elp.Presentation;
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -704,7 +691,7 @@ namespace EasyLayoutPrint.ViewModels.BarViewModels
             // alone: a same-named property from either source takes the same branch.
             switch (e.PropertyName)
             {
-                case nameof(ModeModel.IsTrimmingMode):
+                case nameof(Elp.OperationModels.ModeModelBase.IsTrimmingMode):
                     this.selectedAllCommand?.OnCanExecuteChanged();
                     break;
 
@@ -713,7 +700,7 @@ namespace EasyLayoutPrint.ViewModels.BarViewModels
                 case nameof(OptionInfo.GridVisibility):
                     this.NotifyPropertyChanged(nameof(this.IsVisibleGrid));
                     break;
-                case nameof(OptionData.IsSavePrintHistory):
+                case nameof(OptionInfo.IsSavePrintHistory):
                     // Turning history saving on or off changes whether restore is offered, so the
                     // restore property is re-notified.
                     this.NotifyPropertyChanged(nameof(this.IsEnableRestoreHistory));
@@ -1033,7 +1020,7 @@ namespace EasyLayoutPrint.ViewModels.BarViewModels
             Process.Start(filePath);
 
             //ALMターゲット実行処理
-            mainModel.OnAlmTargetExecuted(ALMManager.ALMTag.OUTPUT_HELP_WEB_MANUAL, null);
+            mainModel.OnAlmTargetExecuted(ALMManager.ALMTag.PUSH_HELP, null);
         }
 
         /// <summary>

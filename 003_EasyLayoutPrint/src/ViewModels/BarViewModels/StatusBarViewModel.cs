@@ -61,7 +61,7 @@ namespace EasyLayoutPrint.ViewModels.BarViewModels
             private set
             {
                 this.statusLeft = value;
-                NotifyPropertyChanged();
+                NotifyPropertyChanged(nameof(StatusLeft));
             }
         }
 
@@ -74,7 +74,7 @@ namespace EasyLayoutPrint.ViewModels.BarViewModels
             private set
             {
                 this.statusRight = value;
-                NotifyPropertyChanged();
+                NotifyPropertyChanged(nameof(StatusRight));
             }
         }
 

@@ -22,7 +22,6 @@ using EasyLayoutPrint.ViewModels.ModeType.Interfaces;
 using EasyLayoutPrint.ViewModels.PageType;
 using EasyLayoutPrint.Utils;
 using Elp.ContentsVisibilities.Interfaces;
-using Elp.ViewModels;
 using EasyLayoutPrint.ViewModels;
 
 namespace EasyLayoutPrint.ViewModels.BarViewModels

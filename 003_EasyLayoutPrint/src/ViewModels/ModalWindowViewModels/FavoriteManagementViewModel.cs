@@ -385,7 +385,7 @@ namespace EasyLayoutPrint.ViewModels.ModalWindowViewModels
                 // example, stored A, B, C and edited A, C intersect to two names against three
                 // stored, and renaming B to D has the same result. Intersect also drops
                 // duplicates, so a stored list with a repeated name triggers it too.
-                this.MainModel.OnAlmTargetExecuted(ALMTag.GUI057000);
+                this.MainModel.OnAlmTargetExecuted(ALMTag.PUSH_FAVO_CHANGE);
             }
 
             // The working copy becomes the stored collection before saving, so it stays in

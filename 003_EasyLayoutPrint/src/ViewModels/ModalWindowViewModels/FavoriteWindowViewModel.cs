@@ -328,7 +328,7 @@ namespace EasyLayoutPrint.ViewModels.ModalWindowViewModels
             }
 
             // Reached only after a successful save.
-            MainModel.OnAlmTargetExecuted(ALMManager.ALMTag.ManualStatus_64);
+            MainModel.OnAlmTargetExecuted(ALMManager.ALMTag.PUSH_FAVORITES);
         }
 
         #endregion

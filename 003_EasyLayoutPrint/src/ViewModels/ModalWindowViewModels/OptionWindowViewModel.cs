@@ -15,6 +15,7 @@ using System.Linq;
 using Elp;
 using Elp.ALM;
 using Elp.Config;
+using Elp.Defines;
 using Elp.Util;
 using System.Reflection;
 
@@ -572,18 +573,18 @@ namespace EasyLayoutPrint.ViewModels.ModalWindowViewModels
             var list = new List<ALMManager.ALMTag>();
             // 単位設定
             if (!currentOptionInfo.ViewSizeUnit.Equals(this.ViewSizeUnit))
-                list.Add(ALMManager.ALMTag.ManualStatus_57);
+                list.Add(ALMManager.ALMTag.OPT_UNIT);
 
             // グリッド線の間隔設定
             if (!DoubleExtensions.SafeEquals(currentOptionInfo.GridSpacingPixel, viewOptionInfo.GridSpacingPixel, 1e-05))
-                list.Add(ALMManager.ALMTag.ManualStatus_58);
+                list.Add(ALMManager.ALMTag.OPT_GRID);
 
             // 配置間隔の間隔設定
             if (!DoubleExtensions.SafeEquals(currentOptionInfo.AutoArrangeSpacingPixel, viewOptionInfo.AutoArrangeSpacingPixel, 1e-05))
-                list.Add(ALMManager.ALMTag.ManualStatus_59);
+                list.Add(ALMManager.ALMTag.OPT_ARRAY_SPACE);
             // 配置の整列順
             if (!currentOptionInfo.ArrangeOrderTypes.Equals(this.ArrangeOrderTypes))
-                list.Add(ALMManager.ALMTag.ManualStatus_60);
+                list.Add(ALMManager.ALMTag.OPT_ARRAY_ORDER);
 
             // 送信
             list.ForEach(tag => { mainModel.OnAlmTargetExecuted(tag); });

@@ -19,7 +19,6 @@ using EasyLayoutPrint.Utils;
 using EasyLayoutPrint.Utils.MessageDialog;
 using EasyLayoutPrint.Utils.MessageDialog.ViewModel;
 using System.Printing;
-using EasyLayoutPrint.ViewModels.DataArea;
 
 namespace EasyLayoutPrint.ViewModels.OperationAreaViewModels
 {

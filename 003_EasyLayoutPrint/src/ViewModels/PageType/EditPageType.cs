@@ -4,7 +4,6 @@
  */
 using System.Windows;
 using EasyLayoutPrint.Properties;
-using EasyLayoutPrint.Resources;
 using EasyLayoutPrint.ViewModels.Interfaces.PageType;
 
 namespace EasyLayoutPrint.ViewModels.PageType

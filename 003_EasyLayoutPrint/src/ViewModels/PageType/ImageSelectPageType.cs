@@ -3,7 +3,6 @@
  * print button.
  */
 using EasyLayoutPrint.Properties;
-using EasyLayoutPrint.Resources;
 using EasyLayoutPrint.ViewModels.Interfaces.PageType;
 using System.Windows;
 

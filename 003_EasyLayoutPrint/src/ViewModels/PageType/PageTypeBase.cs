@@ -8,7 +8,6 @@
 using EasyLayoutPrint.ViewModels.Interfaces.PageType;
 using System.Windows;
 using EasyLayoutPrint.Properties;
-using EasyLayoutPrint.Resources;
 
 namespace EasyLayoutPrint.ViewModels.PageType
 {

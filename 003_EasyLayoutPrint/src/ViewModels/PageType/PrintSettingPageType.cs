@@ -5,7 +5,6 @@
 using EasyLayoutPrint.ViewModels.Interfaces.PageType;
 using System.Windows;
 using EasyLayoutPrint.Properties;
-using EasyLayoutPrint.Resources;
 
 namespace EasyLayoutPrint.ViewModels.PageType
 {

@@ -9,21 +9,17 @@
  * name and rotation, and a borderless check against MainModel.PrintSettingInfo.CPPT raises a
  * dialog through DialogMessenger.
  */
-using Canon.Communication.PortInformation;
 using Canon.IJ.PrinterExtensionLibrary;
 using Elp;
 using Elp.Common;
 using Elp.Config;
 using Elp.Defines;
-using Elp.Events;
 using Elp.Pages;
 using Elp.Util;
-using EasyLayoutPrint.Models;
 using EasyLayoutPrint.Properties;
 using EasyLayoutPrint.Utils;
 using EasyLayoutPrint.Utils.MessageDialog;
 using EasyLayoutPrint.ViewModels.BarViewModels;
-using EasyLayoutPrint.ViewModels.Converters.Mode;
 using EasyLayoutPrint.ViewModels.Defines;
 using EasyLayoutPrint.ViewModels.Descriptions;
 using EasyLayoutPrint.ViewModels.OperationAreaViewModels;

@@ -10,17 +10,13 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
-using CNELE;
-using CNELE.Element;
 using Elp;
 using Elp.Config;
 using Elp.Util;
-using EasyLayoutPrint.Observable;
 using EasyLayoutPrint.Utils;
 using EasyLayoutPrint.Utils.MessageDialog;
 using EasyLayoutPrint.ViewModels.Defines;
 using EasyLayoutPrint.ViewModels.OperationAreaViewModels;
-using EasyLayoutPrint.AutoMationScript.Data;
 using EasyLayoutPrint.ViewModels.ModeType.Interfaces;
 
 namespace EasyLayoutPrint.ViewModels.PageViewModels

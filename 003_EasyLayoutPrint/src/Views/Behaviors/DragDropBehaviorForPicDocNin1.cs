@@ -8,11 +8,9 @@
  * VisualSourceCanvas ends that ghost's use for hit testing.
  */
 using Elp;
-using Elp.Logger;
+using Elp.Log;
 using Elp.Pages;
 using Elp.Pages.Interfaces;
-using Elp.Pages.Templates;
-using Elp.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,18 +21,9 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using EasyLayoutPrint.Utils;
 using System.Windows.Ink;
-using Elp.Pages.Canvases;
 using System.Windows.Threading;
 using EasyLayoutPrint.Views.Adorners;
-using EasyLayoutPrint.Controls;
-using EasyLayoutPrint.Views.UIElementModel;
-using EasyLayoutPrint.Views.Canvases;
-using Elp.Pages.LayoutCanvases;
-using EasyLayoutPrint.Models;
 using EasyLayoutPrint.ViewModels.PageViewModels;
-using EasyLayoutPrint.ViewModels.ToolBarViewModels;
-using Elp.Utils.HWrapper;
-using EasyLayoutPrint.Extensions;
 
 namespace EasyLayoutPrint.Views.Behaviors
 {
@@ -50,7 +39,7 @@ namespace EasyLayoutPrint.Views.Behaviors
 		protected override List<FrameworkElement> GetDropTarget( UIElement axisBaseElement, MouseEventArgs e, bool clearVisualSourceCanvas = true )
 		{
 			//ドラッグ＆ドロップ先のAdornerの矩形を取得する
-			Log.WriteLine( "GetDropTarget start.", LogType.DEBUG );
+			Logger.WriteLine( "GetDropTarget start." );
 			// An empty list is returned when no ghost exists, or when the ghost canvas does not
 			// hold exactly one child per dragged item, because the loop below pairs rectangles
 			// with dragged frames.

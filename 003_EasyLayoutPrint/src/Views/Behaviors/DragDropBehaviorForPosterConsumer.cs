@@ -5,11 +5,8 @@
  * adorner grid, and a new AdsorptionModel is built from them for the rest of the drag.
  */
 using Elp;
-using Elp.Logger;
 using Elp.Pages;
 using Elp.Pages.Interfaces;
-using Elp.Pages.Templates;
-using Elp.Utils;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -17,17 +14,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using EasyLayoutPrint.Utils;
 using System.Windows.Ink;
-using Elp.Pages.Canvases;
 using System.Windows.Threading;
 using EasyLayoutPrint.Views.Adorners;
-using EasyLayoutPrint.Controls;
-using EasyLayoutPrint.Views.UIElementModel;
-using EasyLayoutPrint.Views.Canvases;
-using Elp.Pages.LayoutCanvases;
-using EasyLayoutPrint.Models;
 using EasyLayoutPrint.ViewModels.PageViewModels;
-using EasyLayoutPrint.ViewModels.ToolBarViewModels;
-using EasyLayoutPrint.Extensions;
 using System.Windows.Interactivity;
 using Elp.OperationModels;
 

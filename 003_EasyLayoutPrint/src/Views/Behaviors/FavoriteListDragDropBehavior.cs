@@ -8,6 +8,7 @@
  * hook is removed and the indexes are reset to -1.
  */
 using EasyLayoutPrint.Utils;
+using NativeMethods = EasyLayoutPrint.Utils.NativeMethods;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,9 +18,7 @@ using System.Windows.Interactivity;
 using System.Windows.Media;
 using System.Runtime.InteropServices;
 using System.Collections.ObjectModel;
-using Elp.Logger;
 using Elp.Config;
-using EasyLayoutPrint.Extensions;
 using System.Windows.Input;
 
 namespace EasyLayoutPrint.Views.Behaviors

@@ -6,7 +6,6 @@
 using System.Windows.Controls;
 using System.Windows.Interactivity;
 using System.Windows;
-using Elp.ViewModels;
 using System.Windows.Input;
 
 namespace EasyLayoutPrint.Views.Behaviors

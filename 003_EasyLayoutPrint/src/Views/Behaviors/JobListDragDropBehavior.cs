@@ -18,6 +18,7 @@ using System.Windows.Interactivity;
 using System.Windows.Media;
 using Elp.Config;
 using EasyLayoutPrint.Utils;
+using NativeMethods = EasyLayoutPrint.Utils.NativeMethods;
 
 namespace EasyLayoutPrint.Views.Behaviors
 {

@@ -266,6 +266,11 @@ namespace EasyLayoutPrint.Views.Behaviors
 
             #region IDeferredCommand
 
+            /// <summary>
+            /// No key: the command is found by its event args type only.
+            /// </summary>
+            public object Key => null;
+
             public bool NotifyConditionChanged(object o)
             {
                 // Compares exact runtime types, so a derived args type doesn't match. Example: a

@@ -30,7 +30,7 @@ namespace EasyLayoutPrint.Views.Behaviors
 
     public static readonly DependencyProperty ScalingRateProperty =
         DependencyProperty.Register(nameof(ScalingRate), typeof(double), typeof(ScrollFixBehavior),
-        new PropertyMetadata(null));
+        new PropertyMetadata(0.0));
 
     public double ScalingRate
     {
@@ -42,7 +42,7 @@ namespace EasyLayoutPrint.Views.Behaviors
 
     public static readonly DependencyProperty ElementHeightProperty =
         DependencyProperty.Register(nameof(ElementHeight), typeof(double), typeof(ScrollFixBehavior),
-        new PropertyMetadata(null));
+        new PropertyMetadata(0.0));
 
     public double ElementHeight
     {
@@ -53,7 +53,7 @@ namespace EasyLayoutPrint.Views.Behaviors
 
     public static readonly DependencyProperty BottomMarginProperty =
       DependencyProperty.Register(nameof(BottomMargin), typeof(double), typeof(ScrollFixBehavior),
-        new PropertyMetadata(null));
+        new PropertyMetadata(0.0));
 
     public double BottomMargin
     {

@@ -13,8 +13,10 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.IO;
 using Microsoft.Win32;
-using Norrotia.Log;
-using Norrotia.Utility;
+using Elp;
+using Elp.Config.DirectPrint;
+using Elp.Log;
+using LogginFormat = Elp.Log.LogginFormat;
 using Norrotia.Config.DirectPrint;
 using Excel = Microsoft.Office.Interop.Excel;
 
@@ -249,11 +251,11 @@ namespace Norrotia.Config.DirectPrint
         {
             try
             {
-                if (Norrotia.Log.Logger.EnableTraceLog)
+                if (Logger.EnableTraceLog)
                 {
                     var logHeadFormat = new LogginFormat.TextLoggingFormat();
-                    Norrotia.Log.Logger.WriteLineBeginEnd("***** Excel Direct Start *****");
-                    Norrotia.Log.Logger.WriteLine(logHeadFormat.DetailsFormat("---- WorkSheet Print Info (Papersize/Orientation) ----",
+                    Logger.WriteLineBeginEnd("***** Excel Direct Start *****");
+                    Logger.WriteLine(logHeadFormat.DetailsFormat("---- WorkSheet Print Info (Papersize/Orientation) ----",
                        "", null));
                 }
 
@@ -314,7 +316,7 @@ namespace Norrotia.Config.DirectPrint
                                 worksheetObj.Activate();
                                 //シートの印刷条件を変更する
                                 SelectPaperSizeAndOrientation(worksheetObj);
-                                if (Norrotia.Log.Logger.EnableTraceLog)
+                                if (Logger.EnableTraceLog)
                                 {
                                     var logText2 = new LogginFormat.TextLoggingFormat();
                                     string paperSizeName = null;
@@ -344,7 +346,7 @@ namespace Norrotia.Config.DirectPrint
                                         {
                                             pageOrientationName = "Landscape";
                                         }
-                                        Norrotia.Log.Logger.WriteLine(logText2.DetailsFormat(string.Format("WorkSheet[{0}] ", pageCounter),
+                                        Logger.WriteLine(logText2.DetailsFormat(string.Format("WorkSheet[{0}] ", pageCounter),
                                             string.Format(" {0} / {1} ", paperSizeName, pageOrientationName),
                                             null));
                                         pageCounter++;
@@ -388,9 +390,9 @@ namespace Norrotia.Config.DirectPrint
                 // but before anything prints; the result is 11.
                 if (this.mainModel.IsOpenFileCancel)
                 {
-                    if (Norrotia.Log.Logger.EnableTraceLog)
+                    if (Logger.EnableTraceLog)
                     {
-                        Norrotia.Log.Logger.WriteLineBeginEnd("Canceled");
+                        Logger.WriteLineBeginEnd("Canceled");
                     }
                     return 11;
                 }
@@ -402,7 +404,7 @@ namespace Norrotia.Config.DirectPrint
                 WorkBookObj.PrintOut(Type.Missing, Type.Missing,
                                     objPrintNum, Type.Missing, VirtualDriverFriendlyName,
                                     true, false, printNameLog);
-                if (Norrotia.Log.Logger.EnableTraceLog)
+                if (Logger.EnableTraceLog)
                 {
                     var logText2 = new LogginFormat.TextLoggingFormat();
                     try
@@ -427,17 +429,17 @@ namespace Norrotia.Config.DirectPrint
                             }
                         }
 
-                        Norrotia.Log.Logger.WriteLine(logText2.DetailsFormat("---- Sheet Info ----", "",
+                        Logger.WriteLine(logText2.DetailsFormat("---- Sheet Info ----", "",
                             null));
-                        Norrotia.Log.Logger.WriteLine(logText2.DetailsFormat("MacroSheet(NotPrint)", macroSheetCount.ToString(),
+                        Logger.WriteLine(logText2.DetailsFormat("MacroSheet(NotPrint)", macroSheetCount.ToString(),
                             null));
-                        Norrotia.Log.Logger.WriteLine(logText2.DetailsFormat("WorkSheet", workSheetCount.ToString(),
+                        Logger.WriteLine(logText2.DetailsFormat("WorkSheet", workSheetCount.ToString(),
                             null));
-                        Norrotia.Log.Logger.WriteLine(logText2.DetailsFormat("DialogSheet(NotPrint)", dialogSheetCount.ToString(),
+                        Logger.WriteLine(logText2.DetailsFormat("DialogSheet(NotPrint)", dialogSheetCount.ToString(),
                             null));
-                        Norrotia.Log.Logger.WriteLine(logText2.DetailsFormat("ChartSheet(DefaultPrintSetting)", chartSheetCount.ToString(),
+                        Logger.WriteLine(logText2.DetailsFormat("ChartSheet(DefaultPrintSetting)", chartSheetCount.ToString(),
                             null));
-                        Norrotia.Log.Logger.WriteLine(logText2.DetailsFormat(":::　PrintSheet / AllSheet ",
+                        Logger.WriteLine(logText2.DetailsFormat(":::　PrintSheet / AllSheet ",
                             string.Format(" {0} / {1}  :::", printSheetCount, allSheetCount),
                             null));
                     }
@@ -456,9 +458,9 @@ namespace Norrotia.Config.DirectPrint
             }
             finally
             {
-                if (Norrotia.Log.Logger.EnableTraceLog)
+                if (Logger.EnableTraceLog)
                 {
-                    Norrotia.Log.Logger.WriteLineBeginEnd("***** Excel Direct End *****");
+                    Logger.WriteLineBeginEnd("***** Excel Direct End *****");
                 }
             }
 

@@ -7,10 +7,12 @@
  * file. Every exception, including AggregateException from the STA helper used by the WPF
  * FixedDocument path, ends in ConvertToDirectReadError.
  */
-using Norrotia.Defines;
-using Norrotia.Log;
-using Norrotia.Log.LogginFormat;
-using Norrotia.Util;
+using Elp;
+using Elp.Config.DirectPrint;
+using Elp.Defines;
+using Elp.Log;
+using Elp.Log.LogginFormat;
+using Elp.Util;
 using System;
 using System.ComponentModel;
 using System.Drawing;

@@ -13,8 +13,11 @@ using System.IO;
 using System.Threading;
 using Microsoft.Win32;
 using System.Diagnostics;
-using Norrotia.Log;
-using Norrotia.Utility;
+using Elp;
+using Elp.Config.DirectPrint;
+using Elp.Defines;
+using Elp.Log;
+using LogginFormat = Elp.Log.LogginFormat;
 using PowerPoint = Microsoft.Office.Interop.PowerPoint;
 
 namespace Norrotia.Config.DirectPrint
@@ -170,9 +173,9 @@ namespace Norrotia.Config.DirectPrint
         {
             try
             {
-                if (Norrotia.Log.Logger.EnableTraceLog)
+                if (Logger.EnableTraceLog)
                 {
-                    Norrotia.Log.Logger.WriteLineBeginEnd("***** PowerPoint Direct Start *****");
+                    Logger.WriteLineBeginEnd("***** PowerPoint Direct Start *****");
                 }
 
                 if (PresentationObj == null)
@@ -189,9 +192,9 @@ namespace Norrotia.Config.DirectPrint
 
                 if (this.mainModel.IsOpenFileCancel)
                 {
-                    if (Norrotia.Log.Logger.EnableTraceLog)
+                    if (Logger.EnableTraceLog)
                     {
-                        Norrotia.Log.Logger.WriteLineBeginEnd("Canceld");
+                        Logger.WriteLineBeginEnd("Canceld");
                     }
                     return 11;
                 }
@@ -200,7 +203,7 @@ namespace Norrotia.Config.DirectPrint
                 // print-to-file target and one copy is printed.
                 PresentationObj.PrintOut(-1, -1, printName, 1);
 
-                if (Norrotia.Log.Logger.EnableTraceLog)
+                if (Logger.EnableTraceLog)
                 {
                     var logText2 = new LogginFormat.TextLoggingFormat();
                     try
@@ -211,11 +214,11 @@ namespace Norrotia.Config.DirectPrint
                         var sizeWidth = PresentationObj.PageSetup.SlideWidth * 2.54 / 72;
                         var sizeHeight = PresentationObj.PageSetup.SlideHeight * 2.54 / 72;
 
-                        Norrotia.Log.Logger.WriteLine(logText2.DetailsFormat("Slide", slidenum.ToString(),
+                        Logger.WriteLine(logText2.DetailsFormat("Slide", slidenum.ToString(),
                             null));
-                        Norrotia.Log.Logger.WriteLine(logText2.DetailsFormat("SlideWidth(cm)", sizeWidth.ToString(),
+                        Logger.WriteLine(logText2.DetailsFormat("SlideWidth(cm)", sizeWidth.ToString(),
                             null));
-                        Norrotia.Log.Logger.WriteLine(logText2.DetailsFormat("SlideHeight(cm)", sizeHeight.ToString(),
+                        Logger.WriteLine(logText2.DetailsFormat("SlideHeight(cm)", sizeHeight.ToString(),
                             null));
                     }
                     catch
@@ -232,9 +235,9 @@ namespace Norrotia.Config.DirectPrint
             }
             finally
             {
-                if (Norrotia.Log.Logger.EnableTraceLog)
+                if (Logger.EnableTraceLog)
                 {
-                    Norrotia.Log.Logger.WriteLineBeginEnd("***** PowerPoint Direct End *****");
+                    Logger.WriteLineBeginEnd("***** PowerPoint Direct End *****");
                 }
 
             }
@@ -372,7 +375,7 @@ namespace Norrotia.Config.DirectPrint
         public override string GetDocumentName()
         {
             // PowerPoint用の接頭辞を付ける
-            return this.filePath != null ? Norrotia.Defines.OfficeFileNamePrefix.POWERPOINT_PREFIX + Path.GetFileName(this.filePath) : null;
+            return this.filePath != null ? OfficeFileNamePrefix.POWERPOINT_PREFIX + Path.GetFileName(this.filePath) : null;
         }
 
         /// <summary>  

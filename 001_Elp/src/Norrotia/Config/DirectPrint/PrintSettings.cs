@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 using System.Runtime.InteropServices;
-using Norrotia.Printer;
+using Elp.Config;
 
 namespace Norrotia.Config.DirectPrint
 {
@@ -219,16 +219,19 @@ namespace Norrotia.Config.DirectPrint
         public bool FindMaxPaperSizeID(ref UInt32 pID)
         {
             // Starts from the first item and replaces it with any non-zero-ID item that is
-            // strictly taller, so on equal heights the earlier item is kept; pID is written at
-            // each replacement.
+            // strictly taller, so on equal heights the earlier item is kept; pID is written with
+            // the item kept, the first one included.
             PaperSizeItem tmpPaperSizeItem = m_PaperSizeItemList.FirstOrDefault();
             foreach (PaperSizeItem paperSizeItem in m_PaperSizeItemList)
             {
                 if (paperSizeItem.uiPaperSize != 0 && paperSizeItem.sizPaperSize.Height > tmpPaperSizeItem.sizPaperSize.Height)
                 {
                     tmpPaperSizeItem = paperSizeItem;
-                    pID = tmpPaperSizeItem.uiPaperSize;
                 }
+            }
+            if (tmpPaperSizeItem != null)
+            {
+                pID = tmpPaperSizeItem.uiPaperSize;
             }
             // True whenever the list holds at least one item; false only for an empty list.
             return tmpPaperSizeItem != null ? true : false;

@@ -6,7 +6,6 @@
  * first thumbnail of the first selected folder is used instead.
  */
 using Elp.Config;
-using Elp.CutSheetPage;
 using Elp.OperationModels.CutSheet;
 using EasyLayoutPrint.ViewModels.BarViewModels;
 using EasyLayoutPrint.ViewModels.Defines;

@@ -4,7 +4,8 @@
  * command from outside. Each static field registers one property with its default value, and each
  * instance property is a thin GetValue/SetValue wrapper over that registration. No change
  * callbacks are registered, so nothing in this class reacts when a value changes; any reaction
- * happens in the control's markup or in whatever is bound to these properties.
+ * happens in the control's markup or in whatever is bound to these properties. A selection in
+ * the drop-down runs SelectedChanged with the chosen item.
  */
 using System.Collections;
 using System.Windows;
@@ -101,6 +102,14 @@ namespace EasyLayoutPrint.Views.Controls.Common
             // Loads the control's markup; any constructor code that touches elements named in that
             // markup has to come after this call.
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// 選択変更時に、選択されたアイテムを引数にSelectedChangedコマンドを実行する
+        /// </summary>
+        private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            this.SelectedChanged?.Execute(this.MyComboBox.SelectedItem);
         }
 
         #region DependencyProperty

@@ -94,6 +94,14 @@ namespace EasyLayoutPrint.Views.Controls.Common
             InitializeComponent();
         }
 
+        /// <summary>
+        /// 選択変更時に、選択されたアイテムを引数にSelectedChangedコマンドを実行する
+        /// </summary>
+        private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            this.SelectedChanged?.Execute(this.MyComboBox.SelectedItem);
+        }
+
         #region DependencyProperty
 
         /// <summary>

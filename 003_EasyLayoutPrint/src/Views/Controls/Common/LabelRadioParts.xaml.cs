@@ -53,7 +53,7 @@ namespace EasyLayoutPrint.Views.Controls.Common
             DependencyProperty.Register("RadioUpperIsChecked",
             typeof(bool),
             typeof(LabelRadioParts),
-            new PropertyMetadata(null));
+            new PropertyMetadata(false));
 
         /// <summary>
         /// 下側用ラジオボタンのチェック状態にバインドするプロパティの設定
@@ -62,7 +62,7 @@ namespace EasyLayoutPrint.Views.Controls.Common
             DependencyProperty.Register("RadioUnderIsChecked",
             typeof(bool),
             typeof(LabelRadioParts),
-            new PropertyMetadata(null));
+            new PropertyMetadata(false));
 
         /// <summary>
         /// ラジオボタンの選択時実行メソッドにバインドするプロパティの設定

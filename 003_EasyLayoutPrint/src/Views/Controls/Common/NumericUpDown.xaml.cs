@@ -141,7 +141,7 @@ namespace EasyLayoutPrint.Views.Controls.Common
 			set { SetValue(IsDuplexEnabledProperty, value); }
 		}
 	
-		public bool IsGuuterEnabled
+		public bool IsGutterEnabled
 		{
 			get { return (bool)GetValue(IsGutterEnabledProperty); }
 			set { SetValue(IsGutterEnabledProperty, value); }

@@ -1,5 +1,6 @@
 /*
- * Hosts the page navigation area, which only loads its markup.
+ * Hosts the page navigation area: back, next and print buttons bound to the page view model's
+ * PageNavigateAreaViewModel.
  */
 using System.Windows.Controls;
 

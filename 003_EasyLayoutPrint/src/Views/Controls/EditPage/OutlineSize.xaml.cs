@@ -4,7 +4,7 @@
  */
 using System.Windows;
 using System.Windows.Controls;
-using Elp;
+using Util = Elp.Util;
 
 namespace EasyLayoutPrint.Views.Controls.EditPage
 {

@@ -1,6 +1,6 @@
 /*
- * Window holding a single FavoriteContents control in a Grid; the constructor only loads that
- * XAML.
+ * Window holding a FavoriteContents control with register and cancel buttons; register closes
+ * it after the view model has stored the favourite.
  */
 namespace EasyLayoutPrint.Views.Controls.Favorite
 {
@@ -15,6 +15,11 @@ namespace EasyLayoutPrint.Views.Controls.Favorite
 		public FavoriteRecordWindow(  )
 		{
 			this.InitializeComponent(  );
+		}
+
+		private void OkButton_Click( object sender, System.Windows.RoutedEventArgs e )
+		{
+			this.DialogResult = true;
 		}
 
 	}

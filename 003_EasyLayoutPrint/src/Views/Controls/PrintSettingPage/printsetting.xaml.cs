@@ -1,7 +1,10 @@
 /*
- * Code-behind that only loads the XAML combining the print-range and copy-count controls.
+ * Code-behind that loads the XAML combining the print-range and copy-count controls; leaving the
+ * print range hands its text to the view model's PrintRangeTextCommand.
  */
+using System.Windows;
 using System.Windows.Controls;
+using EasyLayoutPrint.ViewModels.OperationAreaViewModels;
 
 namespace EasyLayoutPrint.Views.Controls.PrintSettingPage
 {
@@ -13,6 +16,11 @@ namespace EasyLayoutPrint.Views.Controls.PrintSettingPage
         public PrintSetting()
         {
             InitializeComponent();
+        }
+
+        private void PrintRangeText_LostFocus(object sender, RoutedEventArgs e)
+        {
+            (this.DataContext as PrintSettingAreaViewModel)?.PrintRangeTextCommand.Execute(this.PrintRangeText.PrintRangeTextBox);
         }
     }
 }

@@ -1,7 +1,7 @@
 /*
  * Declares bindable properties for a document selection area: the document list, the current
- * preview index, the thumbnail path list and the checkbox command. It has no logic of its own, and
- * its XAML root is an empty grid, so the values are only stored for bindings to read and write.
+ * preview index, the thumbnail path list and the checkbox command. It has no logic of its own; its
+ * XAML hands the values on to the DocumentSelect list it holds.
  */
 using System.Windows;
 using System.Windows.Controls;

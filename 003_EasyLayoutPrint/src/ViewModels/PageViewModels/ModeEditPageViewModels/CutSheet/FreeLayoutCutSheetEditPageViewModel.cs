@@ -15,13 +15,11 @@ using Elp.Command.Scaling;
 using Elp.Common;
 using Elp.Config;
 using Elp.Defines;
-using Elp.Extensions;
 using Elp.OperationModels.CutSheet;
 using Elp.Pages;
 using Elp.Pages.Interfaces;
 using Elp.Util;
 using EasyLayoutPrint.Properties;
-using EasyLayoutPrint.Setting;
 using EasyLayoutPrint.Utils;
 using EasyLayoutPrint.Utils.MessageDialog;
 using EasyLayoutPrint.Utils.MessageDialog.ViewModel;
@@ -423,7 +421,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
         /// Read straight from the option settings on every access; SetArrangeOptionValue copies it
         /// into the mode model.
         /// </summary>
-        private Elp.Config.ArrangeOrderTypes ArrangeOrder
+        private Elp.Defines.ArrangeOrderTypes ArrangeOrder
         {
             get { return this.MainModel.ConfigManagement.OptionInfo.ArrangeOrderTypes; }
         }

@@ -369,7 +369,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
         /// After the base class applies the new scale, the scrollable width is recalculated and
         /// both ruler sizes are re-notified, because both depend on ViewScalingRate.
         /// </summary>
-        public sealed override void ViewScalingExec(EasyLayoutPrint.ViewModels.Defines.ViewScalingTypes selectedValue)
+        public sealed override void ViewScalingExec(EasyLayoutPrint.ViewModels.ViewScalingTypes selectedValue)
         {
             base.ViewScalingExec(selectedValue);
             ResetScrollableAreaWidth();
@@ -403,7 +403,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
         /// FitWidth is removed from the scaling choices offered on this screen.
         /// </summary>
         internal override System.Collections.IEnumerable GetEditPageViewScaleDic()
-            => EasyLayoutPrint.ViewModels.Defines.ViewScalingDefines.ViewScalingDic.Where(dic => dic.Key != EasyLayoutPrint.ViewModels.Defines.ViewScalingTypes.FitWidth);
+            => EasyLayoutPrint.ViewModels.Defines.ViewScalingDefines.ViewScalingDic.Where(dic => dic.Key != EasyLayoutPrint.ViewModels.ViewScalingTypes.FitWidth);
 
         /// <summary>
         /// Navigation runs first. Then the scaling type is reset to ModeOriginalValue and the ruler
@@ -412,7 +412,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
         internal override void OnPageLoaded(object param)
         {
             OnNavigatePage();
-            CurrentScalingType = EasyLayoutPrint.ViewModels.Defines.ViewScalingTypes.ModeOriginalValue;
+            CurrentScalingType = EasyLayoutPrint.ViewModels.ViewScalingTypes.ModeOriginalValue;
             NotifyPropertyChanged("RulerHeight");
             UpdateStatusBar();
             base.OnPageLoaded(param);
@@ -1194,7 +1194,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
             refresh();
             NotifyPropertyChanged("RulerHeight");
             refresh();
-            if (CurrentScalingType == EasyLayoutPrint.ViewModels.Defines.ViewScalingTypes.Overall || CurrentScalingType == EasyLayoutPrint.ViewModels.Defines.ViewScalingTypes.FitWidth)
+            if (CurrentScalingType == EasyLayoutPrint.ViewModels.ViewScalingTypes.Overall || CurrentScalingType == EasyLayoutPrint.ViewModels.ViewScalingTypes.FitWidth)
             {
                 ViewScalingExec(CurrentScalingType);
                 refresh();
@@ -1286,7 +1286,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
                 ModeModel.ViewLine(Elp.Defines.PreviewOrderType.Normal);
             }
             ResetScrollableAreaWidth();
-            if (CurrentScalingType == EasyLayoutPrint.ViewModels.Defines.ViewScalingTypes.Overall || CurrentScalingType == EasyLayoutPrint.ViewModels.Defines.ViewScalingTypes.FitWidth)
+            if (CurrentScalingType == EasyLayoutPrint.ViewModels.ViewScalingTypes.Overall || CurrentScalingType == EasyLayoutPrint.ViewModels.ViewScalingTypes.FitWidth)
             {
                 ViewScalingExec(CurrentScalingType);
             }
@@ -1300,7 +1300,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
                 ModeModel.ViewLine(Elp.Defines.PreviewOrderType.OneColumn);
             }
             ResetScrollableAreaWidth();
-            if (CurrentScalingType == EasyLayoutPrint.ViewModels.Defines.ViewScalingTypes.Overall || CurrentScalingType == EasyLayoutPrint.ViewModels.Defines.ViewScalingTypes.FitWidth)
+            if (CurrentScalingType == EasyLayoutPrint.ViewModels.ViewScalingTypes.Overall || CurrentScalingType == EasyLayoutPrint.ViewModels.ViewScalingTypes.FitWidth)
             {
                 ViewScalingExec(CurrentScalingType);
             }
@@ -1313,7 +1313,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
                 ModeModel.ViewLine(Elp.Defines.PreviewOrderType.TwoColumn);
             }
             ResetScrollableAreaWidth();
-            if (CurrentScalingType == EasyLayoutPrint.ViewModels.Defines.ViewScalingTypes.Overall || CurrentScalingType == EasyLayoutPrint.ViewModels.Defines.ViewScalingTypes.FitWidth)
+            if (CurrentScalingType == EasyLayoutPrint.ViewModels.ViewScalingTypes.Overall || CurrentScalingType == EasyLayoutPrint.ViewModels.ViewScalingTypes.FitWidth)
             {
                 ViewScalingExec(CurrentScalingType);
             }

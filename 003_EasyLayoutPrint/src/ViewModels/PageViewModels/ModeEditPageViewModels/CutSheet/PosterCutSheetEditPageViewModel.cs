@@ -26,10 +26,8 @@ using Elp.Command.ImageMove;
 using Elp.Command.Scaling;
 using Elp.Command.EditImageCommands;
 using Elp.Config;
-using Elp.Config.ManageUnit;
 using Elp.Defines;
 using Elp.OperationModels.CutSheet;
-using Elp.OperationModels.Layout;
 using Elp.Pages;
 using Elp.Pages.Interfaces;
 using Elp.Util;
@@ -651,11 +649,11 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
                     this.NotifyPropertyChanged(nameof(RulerHeight));
                     this.UpdateStatusBar();
                     break;
-                case nameof(EditPageViewModelBase.MEDIA_SIZE_CHANGE):
+                case "MEDIA_SIZE_CHANGE":
                     this.NotifyPropertyChanged(nameof(RulerWidth));
                     this.NotifyPropertyChanged(nameof(RulerHeight));
                     break;
-                case nameof(EditPageViewModelBase.PAGE_ORIENTATION_CHANGE):
+                case "PAGE_ORIENTATION_CHANGE":
                     this.NotifyPropertyChanged(nameof(RulerWidth));
                     this.NotifyPropertyChanged(nameof(RulerHeight));
                     break;
@@ -1526,7 +1524,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
                     mediaType, changePageBorderless, Properties.Resources.MEBConflictMessage)) {
                     CpptOperations.SetElementSelectOption(this.MainModel.PrintSettingInfo.CPPT, CPPTDefine.PAGE_BORDERLESS,
                         null, CPPTDefine.OPTION_NAME_BORDERLESS_OFF, true);
-                    this.NotifyPropertyChanged(nameof(PAGE_BORDERLESS_CHANGE));
+                    this.NotifyPropertyChanged("PAGE_BORDERLESS_CHANGE");
                 } else {
                     this.ModeModel.PageBorderlessChanged(this.MainModel.PrintSettingInfo.CPPT, (Borderless)e.Param);
                 }
@@ -1832,7 +1830,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
                     e.Param, pageBorderless, Properties.Resources.MEBNonSuportMedia4Borderless)) {
                     CpptOperations.SetElementSelectOption(this.MainModel.PrintSettingInfo.CPPT,
                         CPPTDefine.PAGE_MEDIA_TYPE, mediaType, null, true);
-                    this.NotifyPropertyChanged(nameof(MEDIA_TYPE_CHANGE));
+                    this.NotifyPropertyChanged("MEDIA_TYPE_CHANGE");
                 } else {
                     this.ModeModel.MediaTypeChange(e.Param);
                 }

@@ -1,7 +1,8 @@
 /*
  * Backs the object-size dialog. On load, each spin box's text length is limited to the length of
  * its range maximum. After the first render, focus goes to the height box. The view model supplies
- * the ranges and the unit, and OK closes the dialog with DialogResult true.
+ * the ranges and the unit, and OK closes the dialog with DialogResult true. Leaving a spin box
+ * runs the view model's lost-focus command for it.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -70,6 +71,21 @@ namespace EasyLayoutPrint.Views.Controls.EditPage.EditPages.CutSheet
         {
             //高さにフォーカス
             this.ObjectHeightSpinBox.MyNumericUpDown.Focus();
+        }
+
+        private void ObjectHeightSpinBox_LostFocus(object sender, RoutedEventArgs e)
+        {
+            (this.DataContext as ChangeObjectSizeWindowViewModel)?.ObjectHeightLostFocusCommand.Execute(null);
+        }
+
+        private void ObjectWidthSpinBox_LostFocus(object sender, RoutedEventArgs e)
+        {
+            (this.DataContext as ChangeObjectSizeWindowViewModel)?.ObjectWidthLostFocusCommand.Execute(null);
+        }
+
+        private void ObjectScaleSpinBox_LostFocus(object sender, RoutedEventArgs e)
+        {
+            (this.DataContext as ChangeObjectSizeWindowViewModel)?.ObjectScaleLostFocusCommand.Execute(null);
         }
     }
 }

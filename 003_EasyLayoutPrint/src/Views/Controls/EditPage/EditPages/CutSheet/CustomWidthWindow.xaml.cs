@@ -1,6 +1,6 @@
 /*
  * Backs the custom width dialog; once its content has first rendered, keyboard focus goes to the
- * width spin box so the user can type at once.
+ * width spin box so the user can type at once. OK closes it.
  */
 using System.Windows;
 using EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSheet;
@@ -37,6 +37,11 @@ namespace EasyLayoutPrint.Views.Controls.EditPage.EditPages.CutSheet
         /// <param name="e">イベント</param>
         private void MyCustomSizeWindow_Loaded(object sender, RoutedEventArgs e)
         {
+        }
+
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
         }
     }
 }

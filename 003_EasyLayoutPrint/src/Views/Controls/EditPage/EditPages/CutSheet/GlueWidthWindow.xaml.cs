@@ -1,6 +1,6 @@
 /*
  * Dialog for the glue width that puts keyboard focus in its numeric spin box once its content has
- * rendered.
+ * rendered; OK closes it.
  */
 using System;
 using System.Windows;
@@ -17,6 +17,11 @@ namespace EasyLayoutPrint.Views.Controls.EditPage.EditPages.CutSheet
         private void GlueWidthWindowContentRendered(object sender, EventArgs e)
         {
             this.GlueWidthSpinBox.MyNumericUpDown.Focus();
+        }
+
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
         }
     }
 }

@@ -1,5 +1,6 @@
 /*
- * Dialog for the gutter value that focuses its numeric spin box once its content has rendered.
+ * Dialog for the gutter value that focuses its numeric spin box once its content has rendered;
+ * OK closes it.
  */
 using System;
 using System.Windows;
@@ -16,6 +17,11 @@ namespace EasyLayoutPrint.Views.Controls.EditPage.EditPages.CutSheet
         private void GutterWindowContentRendered(object sender, EventArgs e)
         {
             this.GutterSpinBox.MyNumericUpDown.Focus();
+        }
+
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
         }
     }
 }

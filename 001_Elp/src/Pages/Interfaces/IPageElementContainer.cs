@@ -1,0 +1,16 @@
+/*
+ * A page that holds page elements: a logical page or a physical page.
+ */
+namespace Elp.Pages.Interfaces
+{
+    public interface IPageElementContainer
+    {
+        void Add(PageElement pageElement);
+
+        void InsertAt(PageElement pageElement, int index);
+
+        void Remove(PageElement pageElement);
+
+        void RemoveAt(int index);
+    }
+}
