@@ -21,7 +21,7 @@ runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.cons
 # The launcher's tests need the CUPS scheduler: start one when none runs, and end it at the end
 # (by its pid file: a test restarts it).
 cupsd_started=0
-if ! lpstat -r >/dev/null 2>&1; then cupsd && cupsd_started=1; fi
+if ! kill -0 "$(cat /run/cups/cupsd.pid 2>/dev/null)" 2>/dev/null; then cupsd && cupsd_started=1; fi
 export MONO_IOMAP=all
 passed=0; failed=0; status=0
 for dll in bin/Debug/*.Tests.dll; do

@@ -152,7 +152,7 @@ static char *scan_printers(void)
     return s;
 }
 
-/* Whether 'line' (a queue's line of a snapshot) names a queue that stands in 'snapshot', and unchanged. */
+/* 0 when the queue of 'line' stands unchanged in 'snapshot', SET when it changed, else if_missing. */
 static DWORD compare_line(const char *line, const char *snapshot, DWORD if_missing)
 {
     size_t name = strcspn(line, "\t"), all = strcspn(line, "\n");

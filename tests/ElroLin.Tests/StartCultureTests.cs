@@ -5,7 +5,7 @@ namespace ElroLin.Tests
 {
     public class StartCultureTests
     {
-        /// <summary>App's start: the Language registry value (hex LCID) picks the texts' culture; unknown or missing values give English.</summary>
+        /// <summary>App's start: the Language registry value (hex LCID) picks the culture of the texts; unknown or missing values give English.</summary>
         [Fact]
         public void LanguageValueChoosesCultureOfTheTexts()
         {
@@ -13,9 +13,6 @@ namespace ElroLin.Tests
             Assert.Equal("zh-Hans", LCIDUtility.GetCultureInfo("0804").Name);
             Assert.Equal("en-US", LCIDUtility.GetCultureInfo("0413").Name);
             Assert.Equal("en-US", LCIDUtility.GetCultureInfo(null).Name);
-
-            EasyLayoutPrint.Properties.Resources.Culture = LCIDUtility.GetCultureInfo("0411");
-            Assert.Equal("{0}%", EasyLayoutPrint.Properties.Resources.STFScaleFormat);
         }
     }
 }

@@ -45,7 +45,7 @@ namespace FLPStartupApplication.Tests
 
         public void Print(string queue, string user = null)
         {
-            Run("lp", (user != null ? "-U " + user : "") + " -d " + queue + " " + ppd);
+            Run("lp", (user != null ? "-U " + user : "") + " -o raw -d " + queue + " " + ppd);
         }
 
         /// <summary>Stops the scheduler, waits until it has gone, and starts it again.</summary>

@@ -4,7 +4,7 @@
  * a job of its own name, marks XPS creation finished, finds that job in the queue, polling every
  * CHECK_INTERVAL_MILLISEC for at most TIMEOUT_COUNT milliseconds, then prints the numbered bitmaps
  * that the virtual driver renders for the job on a device context of the target printer through
- * PrintBMPAsync, and deletes that context. A failure is recorded in ErrorCode.
+ * PrintBMPAsync, and deletes that context. A failure is recorded in ErrorCode, not thrown.
  */
 using System;
 using System.Collections.Generic;
@@ -105,6 +105,13 @@ namespace Elp.Config
                 {
                     NativeMethods.DeleteDC(printerDC);
                 }
+            }
+            catch (Exception e)
+            {
+                // Like PrintBMPAsync, a failure is recorded rather than thrown, so the run does not
+                // end as a success.
+                Logger.WriteException(e);
+                ErrorCode = (int)FatalErrorCodeDefine.Code.TimeOut_PrintJobInPrintRunProcess;
             }
             finally
             {

@@ -86,6 +86,9 @@ namespace Elp.Defines
             /// プリンタのマージン設定不一致
             /// </summary>
             PrinterMarginMismatch,
+
+            IsDifferentAppVersion = PrinterNotFound,
+            IsOldFileVersion = PrinterMarginMismatch,
         }
 
         #endregion
@@ -121,6 +124,15 @@ namespace Elp.Defines
             /// 上位バージョン
             /// </summary>
             UpperVersionError,
+            /// <summary>
+            /// タイムアウト
+            /// </summary>
+            Timeout,
+
+            Normal = Success,
+            NotPrintEditData = Success_DataOnly,
+            ToolLowerVersionELEP = InvalidFileError,
+            ToolUpperVersionELEP = UpperVersionError,
         }
 
         /// <summary>
@@ -144,6 +156,13 @@ namespace Elp.Defines
             /// ディスク容量不足
             /// </summary>
             DiskFullError,
+            /// <summary>
+            /// タイムアウト
+            /// </summary>
+            Timeout,
+
+            Normal = Success,
+            FailureOfStartCreatingProject = DiskFullError,
         }
 
         #endregion

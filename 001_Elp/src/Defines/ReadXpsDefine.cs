@@ -29,7 +29,7 @@ namespace Elp.Defines
         /// </summary>
         public static readonly string DAT_FILE_FORMAT = "{0}_{1:D3}" + DAT_EXTENSION;
         public static readonly string PNG_FILE_FORMAT = "{0}_{1:D3}" + IMAGE_EXTENSION;
-        public static readonly string LOADING_IMAGE_URI = "pack://application:,,,/PELRADEX;component/Resources/Loading.jpg";
+        public static readonly string LOADING_IMAGE_URI = "pack://application:,,,/Elp;component/Resources/Loading.png";
         public static readonly int LOADING_IMAGE_WIDTH = 1122;
         public static readonly int LOADING_IMAGE_HEIGHT = 793;
         public static readonly double ROLLPAPER_PHYSICAL_PAGE_LENGTH = 2304;

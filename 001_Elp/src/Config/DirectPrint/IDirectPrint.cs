@@ -23,7 +23,6 @@ namespace Elp.Config.DirectPrint
         void Close();
         string GetDocumentName();
         string GetDocumentSize();
-        int GetPageNum();
         int GetResolution();
     }
 }

@@ -7,9 +7,7 @@ namespace Elp.Log.LogginFormat
     /// </summary>
     public interface ILoggingFormat
     {
-        string DetailsFormat(string key, string value, IDictionary<string, string> notes = null);
-
-        string DetailsFormat(string title, IEnumerable<string> details);
+        string DetailsFormat(string key, string value, IDictionary<string, string> notes);
 
         string LayoutFormat(string title, IDictionary<string, string> notes, IEnumerable<string> details);
     }

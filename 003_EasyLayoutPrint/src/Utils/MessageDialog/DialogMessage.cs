@@ -1,7 +1,9 @@
 /*
- * A modal dialog request: title, kind, text and icon. Response holds the dialog's view model once
+ * A modal dialog request: title, kind, text, icon and an optional picture. Response holds the dialog's view model once
  * the dialog has closed, so the callback reads which button was pressed.
  */
+using System;
+
 namespace EasyLayoutPrint.Utils.MessageDialog
 {
     /// <summary>
@@ -17,9 +19,10 @@ namespace EasyLayoutPrint.Utils.MessageDialog
             this.Icon = icon;
         }
 
-        public DialogMessage(string title, DialogType dialogType, string message)
-            : this(title, dialogType, message, IconType.None)
+        public DialogMessage(string title, DialogType dialogType, string message, Uri image, IconType icon)
+            : this(title, dialogType, message, icon)
         {
+            this.Image = image;
         }
 
         public string Title { get; }
@@ -29,6 +32,11 @@ namespace EasyLayoutPrint.Utils.MessageDialog
         public string Message { get; }
 
         public IconType Icon { get; }
+
+        /// <summary>
+        /// 本文に添える画像(アプリケーションのリソース)
+        /// </summary>
+        public Uri Image { get; }
 
         /// <summary>
         /// 閉じたダイアログのViewModel(DialogViewModel)

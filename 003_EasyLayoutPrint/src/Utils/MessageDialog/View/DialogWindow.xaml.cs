@@ -3,6 +3,7 @@
  * the progress dialogs (loading/saving with a running bar, printing with a percentage). Which
  * parts show depends on the dialog type of its DialogViewModel.
  */
+using System;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Interop;
@@ -53,6 +54,12 @@ namespace EasyLayoutPrint.Utils.MessageDialog.View
                     this.Progress.Visibility = Visibility.Visible;
                     this.Progress.IsIndeterminate = vm.ShowDialogType == DialogType.Progressing;
                     break;
+            }
+
+            if (vm.Image != null)
+            {
+                this.MessageImage.Source = new BitmapImage(new Uri(new Uri("pack://application:,,,/"), vm.Image));
+                this.MessageImage.Visibility = Visibility.Visible;
             }
 
             if (vm.Icon != IconType.None)

@@ -26,6 +26,7 @@ namespace EasyLayoutPrint.Utils.MessageDialog.ViewModel
             this.title = dialogMessage.Title;
             this.message = dialogMessage.Message;
             this.Icon = dialogMessage.Icon;
+            this.Image = dialogMessage.Image;
 
             // 本文を持たないダイアログの本文
             switch (this.ShowDialogType)
@@ -51,6 +52,8 @@ namespace EasyLayoutPrint.Utils.MessageDialog.ViewModel
         public DialogType ShowDialogType { get; }
 
         public IconType Icon { get; }
+
+        public Uri Image { get; }
 
         public string Title
         {

@@ -1,6 +1,7 @@
 /*
- * User control that stacks two ChangeButtonWithLabelControl and two CountUpDownWithLabelControl
- * instances vertically; the constructor only loads that XAML.
+ * User control that stacks the edit settings of the current mode vertically: the drop-down
+ * settings, two ChangeButtonWithLabelControl and two CountUpDownWithLabelControl instances; the
+ * constructor only loads that XAML.
  */
 namespace EasyLayoutPrint.Views.Controls.EditPage
 {
