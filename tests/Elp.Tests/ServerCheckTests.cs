@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Elp.AP;
 using Elp.Defines;
 using Elp.DL;
@@ -25,9 +24,7 @@ namespace Elp.Tests
                 File.WriteAllText(Path.Combine(server.Folder, "app_config.xml"), appConfigXml);
                 try
                 {
-                    Type type = typeof(AppVerCheck).Assembly.GetType("Elp.Util.GASendServerCheck");
-                    object check = Activator.CreateInstance(type, UpdateCheckTests.NewDownloadLibrary(handler));
-                    return (bool)type.GetMethod("GASendCheck").Invoke(check, null);
+                    return new GASendServerCheck(new DownloadLibrary(new ProxyInfo(), handler)).GASendCheck();
                 }
                 finally
                 {

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using Elp.AP;
 using Elp.Defines;
 using Elp.DL;
 using Elp.Util;
@@ -11,7 +10,7 @@ namespace Elp.Tests
     public class UpdateCheckTests
     {
         /// <summary>The release list the update server would serve: one record for every OS entry this machine could report.</summary>
-        internal static string AppXml(string ver)
+        private static string AppXml(string ver)
         {
             Version os = Environment.OSVersion.Version;
             string entries = "";
@@ -19,12 +18,6 @@ namespace Elp.Tests
                 foreach (string arch in new[] { "0", "1" })
                     entries += $"<cover_os><os_ver>{prefix}{os.Major}.{os.Minor}</os_ver><lower>0.0</lower><arch>{arch}</arch></cover_os>";
             return $"<manage_inf><record_set><record ver=\"{ver}\"><cover_os_set>{entries}</cover_os_set></record></record_set></manage_inf>";
-        }
-
-        internal static IDownloadLibrary NewDownloadLibrary(AppAnalyzeHandler handler)
-        {
-            return (IDownloadLibrary)Activator.CreateInstance(typeof(IDownloadLibrary).Assembly.GetType("Elp.DL.DownloadLibrary"),
-                new ProxyInfo(), handler);
         }
 
         [Fact]
@@ -36,9 +29,9 @@ namespace Elp.Tests
                 File.WriteAllText(Path.Combine(server.Folder, "app.xml"), AppXml("1.10.0"));
                 try
                 {
-                    Assert.True(new AppVerCheck(NewDownloadLibrary(null)).hasNewVersion("1.9.0.0"));
+                    Assert.True(new AppVerCheck(new DownloadLibrary(new ProxyInfo(), null)).hasNewVersion("1.9.0.0"));
                     Assert.True(File.Exists(saved));
-                    Assert.False(new AppVerCheck(NewDownloadLibrary(null)).hasNewVersion("1.10.0.0"));
+                    Assert.False(new AppVerCheck(new DownloadLibrary(new ProxyInfo(), null)).hasNewVersion("1.10.0.0"));
                 }
                 finally
                 {
@@ -52,7 +45,7 @@ namespace Elp.Tests
         {
             using (var server = new LoopbackServer())
             {
-                var check = new AppVerCheck(NewDownloadLibrary(null));
+                var check = new AppVerCheck(new DownloadLibrary(new ProxyInfo(), null));
                 Assert.False(check.hasNewVersion("1.0.0.0"));
                 Assert.False(check.IsSuccessfulDL);
             }

@@ -4,8 +4,8 @@
  * module's CanCallFunc decides whether recording is enabled. When it is not, CountUp,
  * SetPropertiesValue and Save return false and change nothing. Save reads the file, merges the
  * session counts into it, fills the application fields, writes it back, hands it to the module
- * when withSend is set and starts an empty session, so each count reaches the file once. GetPropertiesValue reads the saved file, not the
- * session.
+ * when withSend is set and starts an empty session, so each count reaches the file once.
+ * GetPropertiesValue reads the saved file, not the session.
  */
 using System;
 using System.IO;
