@@ -137,7 +137,7 @@ namespace Elp.Pages
                 if (this.pageOrientation != value)
                 {
                     this.pageOrientation = value;
-                    NotifyPropertyChanged(nameof(this.PageOrientation));
+                    NotifyPropertyChanged("PageOrientation");
                     NotifyPropertyChanged("IsPageOrientationPortrait"); // 縦向きの判定も変わるので、併せて通知する。
                 }
             }

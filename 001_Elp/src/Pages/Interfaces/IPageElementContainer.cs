@@ -7,10 +7,6 @@ namespace Elp.Pages.Interfaces
     {
         void Add(PageElement pageElement);
 
-        void InsertAt(PageElement pageElement, int index);
-
         void Remove(PageElement pageElement);
-
-        void RemoveAt(int index);
     }
 }

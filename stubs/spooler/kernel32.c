@@ -1,13 +1,13 @@
 /*
  * Stand-in for the kernel32.dll functions that Elp.Config.NativeMethods declares, for Elp.dll under
- * Mono on Linux: free disk space (statvfs), the user locale's measurement system (LOCALE_IMEASURE
+ * Mono on Linux, built into the launcher's kernel32/winspool stand-in libwinspool.so: free disk space (statvfs), the user locale's measurement system (LOCALE_IMEASURE
  * only: "0" metric, "1" U.S.), and module loading (dlopen/dlsym/dlclose).
  */
 #define _GNU_SOURCE
 #include <string.h>
 #include <dlfcn.h>
 #include <sys/statvfs.h>
-#include "wstr.h"
+#include "../elp-modules/wstr.h"
 
 int GetDiskFreeSpaceExW(const uint16_t *dir, uint64_t *freeBytes, uint64_t *total, uint64_t *totalFree)
 {
