@@ -127,7 +127,7 @@ namespace Elp.Defines
             /// <summary>
             /// タイムアウト
             /// </summary>
-            Timeout,
+            Timeout = GeneralError,
 
             Normal = Success,
             NotPrintEditData = Success_DataOnly,
@@ -159,7 +159,7 @@ namespace Elp.Defines
             /// <summary>
             /// タイムアウト
             /// </summary>
-            Timeout,
+            Timeout = GeneralError,
 
             Normal = Success,
             FailureOfStartCreatingProject = DiskFullError,

@@ -124,7 +124,6 @@ namespace Elp.Defines
         TWO_IN_ONE = Cob2in1,
         WHEN2IN1 = Cob2in1,
         Simple = Cob2in1,
-        HasNin1Mode = Cob2in1,
         FOUR_IN_ONE = Cob4in1,
         SIX_IN_ONE = Cob6in1,
         NINE_IN_ONE = Cob9in1,

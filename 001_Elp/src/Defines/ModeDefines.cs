@@ -53,8 +53,6 @@ namespace Elp.Defines
         /// 通常（ジョブから）
         /// </summary>
         Normal = 0,
-        Null = Normal,
-        None = Normal,
 
         /// <summary>
         /// プロジェクトファイルを開く
@@ -73,14 +71,11 @@ namespace Elp.Defines
         /// お気に入りの適用
         /// </summary>
         Favorite = 3,
-        TransitionThumbnail = Favorite,
-        AddJobs = Favorite,
 
         /// <summary>
         /// 印刷履歴の復元
         /// </summary>
         History = 4,
-        RestoreHistory = History,
 
         /// <summary>
         /// 画面を飛ばす遷移（どこからも設定されない）

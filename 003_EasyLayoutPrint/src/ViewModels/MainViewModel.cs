@@ -3220,7 +3220,7 @@ namespace EasyLayoutPrint.ViewModels
                     this.mainModel.ClearProjectInfo();
                 }
 
-                if (mainModel.TransitionMode == TransitionMode.RestoreHistory &
+                if (mainModel.TransitionMode == TransitionMode.History &
                     !isPrepareRestoreHistory)
                 {
                     this.mainModel.ClearHistoryInfo();
@@ -3228,7 +3228,7 @@ namespace EasyLayoutPrint.ViewModels
 
                 // The transition, start page and page count are reset so that later mode entries
                 // no longer follow the startup arguments.
-                this.mainModel.TransitionMode = TransitionMode.Null;
+                this.mainModel.TransitionMode = TransitionMode.Normal;
 
                 this.TopVM.UpdateEnabled(null);
                 this.mainModel.StartPage = StartPage.Normal;
@@ -4026,7 +4026,7 @@ namespace EasyLayoutPrint.ViewModels
             // No message is shown when the mode model says not to, or while a history restore or
             // project open is under way.
             if (this.mainModel?.ModeModel?.IsShowAddJobMessage == false ||
-               this.mainModel.TransitionMode == TransitionMode.RestoreHistory ||
+               this.mainModel.TransitionMode == TransitionMode.History ||
                this.mainModel.TransitionMode == TransitionMode.OpenProject)
             {
                 return;
@@ -4507,7 +4507,7 @@ namespace EasyLayoutPrint.ViewModels
                 return;
             }
 
-            mainModel.TransitionMode = TransitionMode.RestoreHistory;
+            mainModel.TransitionMode = TransitionMode.History;
             // The save button is hidden at once, before any page change.
             this.ModeBarSaveButtonVisibility = Visibility.Collapsed;
 
@@ -4635,7 +4635,7 @@ namespace EasyLayoutPrint.ViewModels
                     this.ClearCurrentModeType(true);
                     this.mainModel.ConfigManagement.ALMSettingInfo.RestorePrintHistoryFlg = true;
                     this.mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.LOAD_HISTORY, null);
-                    this.mainModel.TransitionMode = TransitionMode.RestoreHistory;
+                    this.mainModel.TransitionMode = TransitionMode.History;
                     this.OnSelectLayoutMode(null, null);
                 }
                 else if (result == ELEFileDefine.ReadELEFileResult.NotPrintEditData)
@@ -4822,7 +4822,7 @@ namespace EasyLayoutPrint.ViewModels
             {
                 // A forward move into the edit page while adding jobs reports 'Favorite_Flow',
                 // except in poster mode; the layout select page does the same in any mode.
-                if (mainModel.TransitionMode == TransitionMode.AddJobs &&
+                if (mainModel.TransitionMode == TransitionMode.Favorite &&
                    this.EnumModeType != EnumModeType.Poster &&
                    isNext)
                 {
@@ -4841,7 +4841,7 @@ namespace EasyLayoutPrint.ViewModels
             }
             else if (screen.Contains("LayoutSelect"))
             {
-                if (mainModel.TransitionMode == TransitionMode.AddJobs && isNext)
+                if (mainModel.TransitionMode == TransitionMode.Favorite && isNext)
                 {
                     return "Favorite_Flow";
                 }

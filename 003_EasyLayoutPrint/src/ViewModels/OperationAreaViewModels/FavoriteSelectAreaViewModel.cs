@@ -436,7 +436,7 @@ namespace EasyLayoutPrint.ViewModels.OperationAreaViewModels
                 UpdateELPSettingInfoToFavariteInfo(favoriteInfo.ELPSettingInfo, currentModeVisibility);
             }
 
-            MainModel.TransitionMode = TransitionMode.TransitionThumbnail;
+            MainModel.TransitionMode = TransitionMode.Favorite;
             OnSelectLayoutMode?.Invoke(sender, null);
 
             // Clearing the cache after a successful run makes the next popup or execution resolve

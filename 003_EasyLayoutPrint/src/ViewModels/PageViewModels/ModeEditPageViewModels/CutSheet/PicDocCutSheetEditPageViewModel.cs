@@ -1063,7 +1063,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
 
             if (ModeModel != null)
             {
-                if (MainModel.ModeModel.Nin1Mode == Elp.Defines.Nin1Mode.HasNin1Mode)
+                if (MainModel.ModeModel.Nin1Mode != Elp.Defines.Nin1Mode.CobOff)
                 {
                     switch (MainModel.ModeModel.Nin1ModePageOrder)
                     {

@@ -459,7 +459,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
                 this.MainModel.ClearHistoryInfo();
             }
 
-            this.MainModel.TransitionMode = TransitionMode.None;
+            this.MainModel.TransitionMode = TransitionMode.Normal;
 
             this.MainModel.ConfigManagement.ALMSettingInfo.ResetModeSetting();
         }
