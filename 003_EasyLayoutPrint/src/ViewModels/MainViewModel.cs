@@ -4634,7 +4634,6 @@ namespace EasyLayoutPrint.ViewModels
                     this.CurrentModeType = null;
                     this.ClearCurrentModeType(true);
                     this.mainModel.ConfigManagement.ALMSettingInfo.RestorePrintHistoryFlg = true;
-                    this.mainModel.OnAlmTargetExecuted(Elp.ALM.ALMManager.ALMTag.LOAD_HISTORY, null);
                     this.mainModel.TransitionMode = TransitionMode.History;
                     this.OnSelectLayoutMode(null, null);
                 }
