@@ -1,6 +1,6 @@
 /*
- * Code-behind that loads the XAML combining the print-range and copy-count controls; leaving the
- * print range hands its text to the view model's PrintRangeTextCommand.
+ * Code-behind that loads the XAML combining the print settings, print-range and copy-count
+ * controls; leaving the print range hands its text to the view model's PrintRangeTextCommand.
  */
 using System.Windows;
 using System.Windows.Controls;

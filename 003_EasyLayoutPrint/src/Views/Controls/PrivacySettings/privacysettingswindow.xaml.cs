@@ -1,6 +1,7 @@
 /*
  * Makes a window that the user cannot close through the system menu or Alt+F4. Clearing WS_SYSMENU
- * removes the title-bar menu and close button, and a message hook swallows Alt+F4.
+ * removes the title-bar menu and close button, and a message hook swallows Alt+F4; only the agree
+ * and disagree buttons close it.
  */
 using System;
 using System.Windows;
@@ -33,6 +34,11 @@ namespace EasyLayoutPrint.Views.Controls.PrivacySettings
                     hSource.AddHook(WndProc);
                 }
             };
+        }
+
+        private void CloseButton_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
         }
 
         private static IntPtr WndProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
