@@ -347,6 +347,16 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
 		}
 
 		/// <summary>
+		/// コンストラクタです。
+		/// ページのロード・アンロードをViewModelのコマンドへ渡します。
+		/// </summary>
+		protected EditPageBase()
+		{
+			this.Loaded += ( sender, e ) => ( this.DataContext as MainPageViewModelBase )?.PageLoadedCommand.Execute( this );
+			this.Unloaded += ( sender, e ) => ( this.DataContext as MainPageViewModelBase )?.PageUnloadedCommand.Execute( this );
+		}
+
+		/// <summary>
 		/// データコンテキストを更新したときに呼び出されます。
 		/// </summary>
 		private static void OnDataContextChanged( DependencyObject d, DependencyPropertyChangedEventArgs e )

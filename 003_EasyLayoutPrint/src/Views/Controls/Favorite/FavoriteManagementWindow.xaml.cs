@@ -20,7 +20,8 @@ namespace EasyLayoutPrint.Views.Controls.Favorite
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            (this.DataContext as FavoriteManagementViewModel)?.LoadedCommand.Execute(null);
+            (this.DataContext as FavoriteManagementViewModel)?.LoadedCommand.Execute(this);
+            (this.DataContext as FavoriteManagementViewModel)?.LoadedCommand.Execute(this.FavoriteListBox);
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)

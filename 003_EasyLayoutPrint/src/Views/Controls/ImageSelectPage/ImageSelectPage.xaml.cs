@@ -1,8 +1,11 @@
 /*
  * Image selection page of the poster mode: the guide bar with its scale choice, the documents
- * and their page thumbnails to choose from, and the page navigation buttons.
+ * and their page thumbnails to choose from, and the page navigation buttons. Loading and
+ * unloading run the view model's page commands.
  */
+using System.Windows;
 using System.Windows.Controls;
+using EasyLayoutPrint.ViewModels.PageViewModels;
 
 namespace EasyLayoutPrint.Views.Controls.ImageSelectPage
 {
@@ -14,6 +17,16 @@ namespace EasyLayoutPrint.Views.Controls.ImageSelectPage
         public ImageSelectPage()
         {
             InitializeComponent();
+        }
+
+        private void Page_Loaded(object sender, RoutedEventArgs e)
+        {
+            (this.DataContext as MainPageViewModelBase)?.PageLoadedCommand.Execute(this);
+        }
+
+        private void Page_Unloaded(object sender, RoutedEventArgs e)
+        {
+            (this.DataContext as MainPageViewModelBase)?.PageUnloadedCommand.Execute(this);
         }
     }
 }

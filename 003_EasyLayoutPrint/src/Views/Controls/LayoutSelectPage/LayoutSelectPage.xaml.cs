@@ -1,8 +1,10 @@
 /*
  * Layout selection page of the poster mode: the choice between glued and separated pieces, and
- * the page navigation buttons.
+ * the page navigation buttons. Loading and unloading run the view model's page commands.
  */
+using System.Windows;
 using System.Windows.Controls;
+using EasyLayoutPrint.ViewModels.PageViewModels;
 
 namespace EasyLayoutPrint.Views.Controls.LayoutSelectPage
 {
@@ -14,6 +16,16 @@ namespace EasyLayoutPrint.Views.Controls.LayoutSelectPage
         public LayoutSelectPage()
         {
             InitializeComponent();
+        }
+
+        private void Page_Loaded(object sender, RoutedEventArgs e)
+        {
+            (this.DataContext as MainPageViewModelBase)?.PageLoadedCommand.Execute(this);
+        }
+
+        private void Page_Unloaded(object sender, RoutedEventArgs e)
+        {
+            (this.DataContext as MainPageViewModelBase)?.PageUnloadedCommand.Execute(this);
         }
     }
 }

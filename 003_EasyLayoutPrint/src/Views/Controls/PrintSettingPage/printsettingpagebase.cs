@@ -4,6 +4,7 @@
  */
 using System.Windows;
 using System.Windows.Controls;
+using EasyLayoutPrint.ViewModels.PageViewModels;
 
 namespace EasyLayoutPrint.Views.Controls.PrintSettingPage
 {
@@ -27,6 +28,13 @@ namespace EasyLayoutPrint.Views.Controls.PrintSettingPage
                 typeof(PrintSettingPageBase),
                 new FrameworkPropertyMetadata(typeof(PrintSettingPageBase))
             );
+        }
+
+        protected PrintSettingPageBase()
+        {
+            // ページのロード・アンロードをViewModelのコマンドへ渡す
+            this.Loaded += (sender, e) => (this.DataContext as MainPageViewModelBase)?.PageLoadedCommand.Execute(this);
+            this.Unloaded += (sender, e) => (this.DataContext as MainPageViewModelBase)?.PageUnloadedCommand.Execute(this);
         }
 
         public int PageNum
