@@ -1,7 +1,8 @@
 /*
  * Window for managing favourites: a reorderable list, the selected favourite's contents, and
- * delete, OK and cancel buttons bound to FavoriteManagementViewModel. OK closes the window after
- * the view model has saved the edited list. Loading runs the view model's LoadedCommand.
+ * delete, OK and cancel buttons bound to FavoriteManagementViewModel. OK applies the typed name
+ * through FixedFavoritNameCommand and closes the window, and the view model then saves the edited
+ * list. Loading runs the view model's LoadedCommand.
  */
 using System.Windows;
 using EasyLayoutPrint.ViewModels.ModalWindowViewModels;
@@ -26,6 +27,10 @@ namespace EasyLayoutPrint.Views.Controls.Favorite
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
         {
+            // Enter leaves the focus in the name box, so the typed name is applied here, before
+            // OkCommand saves the list.
+            var viewModel = this.DataContext as FavoriteManagementViewModel;
+            viewModel?.FixedFavoritNameCommand.Execute(viewModel.FavoriteName);
             DialogResult = true;
         }
     }

@@ -1,9 +1,10 @@
 /*
- * Code-behind for the favourites panel; it only loads XAML with a custom context menu and an items
- * control.
+ * Code-behind for the favourites panel: it loads XAML with a custom context menu and an items
+ * control, and hands a favourite button's row index to the view model when its tooltip opens.
  */
 using System.Windows;
 using System.Windows.Controls;
+using EasyLayoutPrint.ViewModels.OperationAreaViewModels;
 
 namespace EasyLayoutPrint.Views.Controls.TopPage
 {
@@ -18,6 +19,16 @@ namespace EasyLayoutPrint.Views.Controls.TopPage
         public FavoriteSelect()
         {
             this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// Hands the hovered button's row index to ToolTipOpeningCommand, which fills the details
+        /// the tooltip shows.
+        /// </summary>
+        private void FavoriteButton_ToolTipOpening(object sender, ToolTipEventArgs e)
+        {
+            (this.DataContext as FavoriteSelectAreaViewModel)?.ToolTipOpeningCommand.Execute(
+                this.FavoriteItemControl.Items.IndexOf(((FrameworkElement)sender).DataContext));
         }
     }
 }
