@@ -332,8 +332,8 @@ namespace EasyLayoutPrint.Views.Controls.Common
         #endregion
 
         /// <summary>
-        /// Handler shared by the button declared in XAML and by any button using the
-        /// ScaleButtonStyle resource, whose EventSetter routes Click here. When the sender is a
+        /// Handler for the buttons using the ScaleButtonStyle resource, whose EventSetter
+        /// routes Click here. When the sender is a
         /// Button, it asks WPF to move keyboard focus from ViewScaleComboBox to the element lying
         /// in the downward direction.
         /// </summary>
