@@ -99,6 +99,8 @@ namespace EasyLayoutPrint.Views.Controls.Common
         /// </summary>
         private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // A selection cleared by a new ComboBoxSource is not a user's pick, so no command runs.
+            if (this.MyComboBox.SelectedItem == null) return;
             this.SelectedChanged?.Execute(this.MyComboBox.SelectedItem);
         }
 
