@@ -1,7 +1,10 @@
 /*
  * Covers the element it is attached to with a MaskAdorner once the element has loaded, and
- * redraws the mask with the current Opacity whenever UpdateMask is called or the element resizes.
+ * redraws the mask with the current Opacity whenever UpdateMask is called, the element resizes or
+ * its Clip is replaced (MaskGrid sets a new one when the elements it leaves uncovered move).
  */
+using System;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Interactivity;
@@ -23,6 +26,9 @@ namespace EasyLayoutPrint.Views.Behaviors
             typeof(MaskBehavior),
             new PropertyMetadata(1.0));
 
+        private static readonly DependencyPropertyDescriptor ClipDescriptor =
+            DependencyPropertyDescriptor.FromProperty(UIElement.ClipProperty, typeof(UIElement));
+
         private MaskAdorner maskAdorner;
 
         /// <summary>
@@ -39,12 +45,14 @@ namespace EasyLayoutPrint.Views.Behaviors
             base.OnAttached();
             this.AssociatedObject.Loaded += this.OnLoaded;
             this.AssociatedObject.SizeChanged += this.OnSizeChanged;
+            ClipDescriptor.AddValueChanged(this.AssociatedObject, this.OnClipChanged);
         }
 
         protected override void OnDetaching()
         {
             this.AssociatedObject.Loaded -= this.OnLoaded;
             this.AssociatedObject.SizeChanged -= this.OnSizeChanged;
+            ClipDescriptor.RemoveValueChanged(this.AssociatedObject, this.OnClipChanged);
             base.OnDetaching();
         }
 
@@ -69,6 +77,11 @@ namespace EasyLayoutPrint.Views.Behaviors
         }
 
         private void OnSizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            this.UpdateMask();
+        }
+
+        private void OnClipChanged(object sender, EventArgs e)
         {
             this.UpdateMask();
         }
