@@ -246,6 +246,9 @@ namespace EasyLayoutPrint.Views.Behaviors
             {
                 FavoriteInfo info = (FavoriteInfo)favoriteButton.DataContext;
                 CurrentFavoriteInfo = info;
+                // Setting the same info again raises no change, though the view model may since
+                // hold another favorite (a hovered one), so the value is pushed every time.
+                System.Windows.Data.BindingOperations.GetBindingExpression(this, CurrentFavoriteInfoProperty)?.UpdateSource();
             }
         }
     }
