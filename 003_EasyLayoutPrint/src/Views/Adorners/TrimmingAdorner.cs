@@ -1,5 +1,5 @@
 /*
- * Lays the trimming handle control over a TrimmingCanvas, sized to the canvas's desired size.
+ * Lays the trimming handle control over a TrimmingCanvas, sized to the canvas's Width and Height.
  * TrimmingCanvas builds it from its handle template and adds or removes it on the adorner layer;
  * the handle thumbs find the canvas they crop through GetAdornedElementFromTemplateChild.
  */
@@ -44,13 +44,15 @@ namespace EasyLayoutPrint.Views.Adorners
 
         protected override Size MeasureOverride(Size constraint)
         {
-            return this.AdornedElement.DesiredSize;
+            // The canvas is collapsed while no handle is pressed, so its DesiredSize is 0x0.
+            var canvas = (FrameworkElement)this.AdornedElement;
+            return new Size(canvas.Width, canvas.Height);
         }
 
         protected override Size ArrangeOverride(Size finalSize)
         {
-            this.content.Arrange(new Rect(this.AdornedElement.DesiredSize));
-            return this.AdornedElement.DesiredSize;
+            this.content.Arrange(new Rect(finalSize));
+            return finalSize;
         }
 
         protected override Visual GetVisualChild(int index)

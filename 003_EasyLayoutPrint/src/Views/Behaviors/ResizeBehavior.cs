@@ -121,7 +121,8 @@ namespace EasyLayoutPrint.Views.Behaviors
                 if (!(target.DataContext is ImageInfo imageInfo)) continue;
 
                 var oldPos = new Point(imageInfo.Left, imageInfo.Top);
-                var newPos = new Point(imageInfo.Left + target.ScaleCanvasLeft - rc.OrgPoint.X, imageInfo.Top + target.ScaleCanvasTop - rc.OrgPoint.Y);
+                // ScaleCommand adds the new position to the old Left/Top, so it is the frame's offset.
+                var newPos = new Point(target.ScaleCanvasLeft - rc.OrgPoint.X, target.ScaleCanvasTop - rc.OrgPoint.Y);
                 args.ElementList.Add(new ResizeEventArgsElement(target, oldPos, newPos, rc.OrgSize,
                     new Size(target.Width, target.Height), rc.ImageContainer, rc.ImageCtrl, false));
             }

@@ -225,8 +225,8 @@ namespace EasyLayoutPrint.Views.Behaviors
                     // offset, using the gap-inclusive height, ready for the next drag.
                     tri.ScaleCanvasTop = 0;
                     tri.ScaleCanvasLeft = 0;
-                    tri.Width = imageInfo.Width;
-                    tri.Height = imageInfo.HeightWithGaps;
+                    tri.SetCurrentValue(FrameworkElement.WidthProperty, imageInfo.Width);
+                    tri.SetCurrentValue(FrameworkElement.HeightProperty, imageInfo.HeightWithGaps);
                 }
             }
         }
@@ -584,8 +584,8 @@ namespace EasyLayoutPrint.Views.Behaviors
         /// </summary>
         protected virtual void SetTrimmingCanvasProperties(TrimmingCanvas adored, double width, double height, bool isChangeLeft, bool isChangeTop)
         {
-            adored.Width = width;
-            adored.Height = height;
+            adored.SetCurrentValue(FrameworkElement.WidthProperty, width);
+            adored.SetCurrentValue(FrameworkElement.HeightProperty, height);
 
             if (isChangeLeft)
             {

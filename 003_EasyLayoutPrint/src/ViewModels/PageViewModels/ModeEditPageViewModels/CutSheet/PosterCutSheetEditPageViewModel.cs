@@ -1412,9 +1412,13 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
             var canvasElement = this.UIElementManageList.First().ImageInfoBindCanvas;
             var imageElement = this.UIElementManageList.First().ObjectImage;
 
+            // TrimmingBehavior hands the frame in logical-page coordinates, while this page's image
+            // canvas starts at the image's Left/Top.
+            var imageInfo = (ImageInfo)((FrameworkElement)imageElement).DataContext;
+            var origin = new Vector(imageInfo.Left, imageInfo.Top);
             var setTransform = this.GeneralTransformGenerator.Generate(canvasElement, imageElement, false);
-            var pageTopLeft = setTransform.Transform(e.StartPos);
-            var pageBottomRight = setTransform.Transform(e.EndPos);
+            var pageTopLeft = setTransform.Transform(e.StartPos - origin);
+            var pageBottomRight = setTransform.Transform(e.EndPos - origin);
             var getTransform = this.GeneralTransformGenerator.Generate(canvasElement, imageElement, true);
             var angle = (imageElement as FrameworkElement)?.DataContext.AsCast<ImageInfo>()?.RotateAngle;
 
