@@ -283,20 +283,21 @@ namespace EasyLayoutPrint.Views.Behaviors
 
 
                         double height;
+                        // Like the width, the vertical size starts from the current frame, since the
+                        // thumb follows it and each change counts from where the thumb now sits. The
+                        // canvas height also contains the gap space added below, so that is taken off.
+                        double frameHeight = trimming.Height - parentImageModel.GapCount * (parentImageModel.GapLength * parentImageModel.ScaleRate);
                         if (thumb.Name.Equals("TrimmingThumb_LT")
                             || thumb.Name.Equals("TrimmingThumb_RT")
                             || thumb.Name.Equals("TrimmingThumb_Top"))
                         {
-                            // The vertical size starts from the image model's Height, not from the
-                            // canvas Height, because the canvas height also contains the gap space
-                            // added below.
-                            height = RoundResizeHandlerMarginSize(parentImageModel.Height - e.VerticalChange);
+                            height = RoundResizeHandlerMarginSize(frameHeight - e.VerticalChange);
                         }
                         else if (thumb.Name.Equals("TrimmingThumb_LB")
                             || thumb.Name.Equals("TrimmingThumb_RB")
                             || thumb.Name.Equals("TrimmingThumb_Bottom"))
                         {
-                            height = RoundResizeHandlerMarginSize(parentImageModel.Height + e.VerticalChange);
+                            height = RoundResizeHandlerMarginSize(frameHeight + e.VerticalChange);
                             isSubHeight = false;
                         }
                         else
