@@ -3238,7 +3238,8 @@ namespace Elp.OperationModels.CutSheet
                 {
                     Target = image,
                     Scale = finalScaleRatio,
-                    PostRect = new Rect(image.Left, image.Top, imageWidth, imageHeight),
+                    // ScaleCommand adds PostRect's Left/Top to the image's position as an offset, so the position is kept with 0.
+                    PostRect = new Rect(0, 0, imageWidth, imageHeight),
                     IsPostRectIncludeGap = true,
                     SrcPos = image.Points[PointDefine.LEFT_TOP_INDEX],
                     EditObjectIndex = lp.ObjectCollection.IndexOf(image)
