@@ -286,7 +286,8 @@ namespace EasyLayoutPrint.Views.Behaviors
                         // Like the width, the vertical size starts from the current frame, since the
                         // thumb follows it and each change counts from where the thumb now sits. The
                         // canvas height also contains the gap space added below, so that is taken off.
-                        double frameHeight = trimming.Height - parentImageModel.GapCount * (parentImageModel.GapLength * parentImageModel.ScaleRate);
+                        double gapHeight = parentImageModel.GapCount * (parentImageModel.GapLength * parentImageModel.ScaleRate);
+                        double frameHeight = trimming.Height - gapHeight;
                         if (thumb.Name.Equals("TrimmingThumb_LT")
                             || thumb.Name.Equals("TrimmingThumb_RT")
                             || thumb.Name.Equals("TrimmingThumb_Top"))
@@ -323,7 +324,7 @@ namespace EasyLayoutPrint.Views.Behaviors
                         // add 5 to the height.
                         if (parentImageModel.GapCount > 0)
                         {
-                            height += parentImageModel.GapCount * (parentImageModel.GapLength * parentImageModel.ScaleRate);
+                            height += gapHeight;
                         }
 
                         SetTrimmingCanvasProperties(trimming, width, height, isSubWidth, isSubHeight);
