@@ -4,7 +4,8 @@
  * wrapping panel one gap more than the ruler, so exactly the calculated columns fit. Bound to
  * ViewScalingRate for a Thickness, it gives a sheet's margin: the page-index label height (a
  * fixed screen size) above it, the gap to its right and the gap below it. The parameter
- * "DuplexFront" gives the narrower gap between a duplex front and its back.
+ * "DuplexFront" gives the narrower gap between a duplex front and its back; "PageIndexLabel" gives
+ * the label's top, relative to the sheet, where PageIndexGrid draws the sheet's number.
  */
 using System;
 using System.Globalization;
@@ -19,6 +20,11 @@ namespace EasyLayoutPrint.Utils
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             double source = System.Convert.ToDouble(value);
+            if ("PageIndexLabel".Equals(parameter))
+            {
+                // ページ番号ラベルは用紙の上、ラベルの高さ(画面上の高さなので表示倍率で割る)分
+                return source > 0 ? -PageLayoutDefine.PHYSICAL_PAGE_INDEX_LABEL_HEIGHT / source : 0.0;
+            }
             if (targetType != typeof(Thickness))
             {
                 // 定規幅 + 間隔1つ

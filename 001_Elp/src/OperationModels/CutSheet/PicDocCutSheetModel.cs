@@ -1088,12 +1088,15 @@ namespace Elp.OperationModels.CutSheet
         {
             // Returns a copy built by the ImageInfo copy constructor, with the file path cleared
             // and the original size zeroed. WhitePageInsert places it as the blank content of a
-            // new page.
+            // new page. The copied bitmap is dropped and the thumbnail, which LoadContent shows
+            // for a zero original size, is one transparent pixel, so the page is drawn blank.
             return new ImageInfo(ii)
             {
                 ImageFilePath = string.Empty,
                 ImageOrgHeight = 0,
-                ImageOrgWidth = 0
+                ImageOrgWidth = 0,
+                BitmapSource = null,
+                ThumbnailBmpSource = System.Windows.Media.Imaging.BitmapSource.Create(1, 1, 96, 96, System.Windows.Media.PixelFormats.Bgra32, null, new byte[4], 4)
             };
         }
 

@@ -1000,7 +1000,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
 
         /// <summary>
         /// Ruler sizes depend on the viewport, so they are re-announced after every viewport
-        /// resize.
+        /// resize, and the side areas and panel size are rebuilt from them.
         /// </summary>
         protected override void OnScrollViewerViewportSizeChanged()
         {
@@ -1008,6 +1008,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
 
             this.NotifyPropertyChanged(nameof(RulerWidth));
             this.NotifyPropertyChanged(nameof(RulerHeight));
+            this.ResetScrollableAreaWidth();
         }
 
         protected override void OnViewScalingRateChanged()

@@ -613,13 +613,14 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
 
         /// <summary>
         /// Ruler size depends on the viewport, so both rulers are re-notified after the base
-        /// handling.
+        /// handling, and the side areas (centring in one and two columns) are rebuilt from them.
         /// </summary>
         protected override void OnScrollViewerViewportSizeChanged()
         {
             base.OnScrollViewerViewportSizeChanged();
             NotifyPropertyChanged(nameof(RulerWidth));
             NotifyPropertyChanged(nameof(RulerHeight));
+            ResetScrollableAreaWidth();
         }
 
         /// <summary>
