@@ -331,5 +331,14 @@ namespace EasyLayoutPrint.Views.Controls.EditPage.EditPages.CutSheet
             // Every size change is passed on to the page index grid, including the first one.
             this.PageIndexGridPanel.TargetUIElement_SizeChanged(sender, e);
         }
+
+        /// <summary>
+        /// A sheet added or removed without changing the panel size raises no SizeChanged or
+        /// ScrollChanged, so its label position coming or going redraws the page numbers.
+        /// </summary>
+        private void PageIndexLabelPosition_LoadedOrUnloaded(object sender, RoutedEventArgs e)
+        {
+            this.PageIndexGridPanel.TargetUIElement_SizeChanged(sender, null);
+        }
     }
 }

@@ -121,6 +121,15 @@ namespace EasyLayoutPrint.Views.Controls.EditPage.EditPages.CutSheet
             // The event is forwarded on every resize, whether or not a size was stored above.
             PageIndexGridPanel.TargetUIElement_SizeChanged(sender, e);
         }
+
+        /// <summary>
+        /// A sheet added or removed without changing the panel size raises no SizeChanged or
+        /// ScrollChanged, so its label position coming or going redraws the page numbers.
+        /// </summary>
+        private void PageIndexLabelPosition_LoadedOrUnloaded(object sender, RoutedEventArgs e)
+        {
+            PageIndexGridPanel.TargetUIElement_SizeChanged(sender, null);
+        }
         
     }
 }
