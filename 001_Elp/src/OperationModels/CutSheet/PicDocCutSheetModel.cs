@@ -16,6 +16,8 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using Canon.IJ.PrinterExtensionLibrary;
 using static Elp.ALM.ALMManager;
 using Elp.Command;
@@ -1096,7 +1098,7 @@ namespace Elp.OperationModels.CutSheet
                 ImageOrgHeight = 0,
                 ImageOrgWidth = 0,
                 BitmapSource = null,
-                ThumbnailBmpSource = System.Windows.Media.Imaging.BitmapSource.Create(1, 1, 96, 96, System.Windows.Media.PixelFormats.Bgra32, null, new byte[4], 4)
+                ThumbnailBmpSource = BitmapSource.Create(1, 1, 96, 96, PixelFormats.Bgra32, null, new byte[4], 4)
             };
         }
 
