@@ -1261,7 +1261,8 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
         }
 
         /// <summary>
-        /// The wait cursor and layout wait happen only when the model allows the insert.
+        /// The wait cursor and layout wait happen only when the model allows the insert. The side
+        /// areas are rebuilt after it, as after a rotation, so the layout is centred anew.
         /// </summary>
         private void WhitePageInsertClicked(object sender, System.EventArgs e)
         {
@@ -1270,6 +1271,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
                 using (new EasyLayoutPrint.Utils.WaitCursor())
                 {
                     ModeModel.WhitePageInsert(0);
+                    ResetScrollableAreaWidth();
                     EasyLayoutPrint.Utils.WindowUtility.WaitForUpdateLayout();
                 }
             }
