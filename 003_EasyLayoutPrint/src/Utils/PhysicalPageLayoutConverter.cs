@@ -20,10 +20,12 @@ namespace EasyLayoutPrint.Utils
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             double source = System.Convert.ToDouble(value);
+            // ページ番号ラベルは画面上の高さなので表示倍率で割る(定規計算と同じく倍率が0の間は加えない)
+            double labelHeight = source > 0 ? PageLayoutDefine.PHYSICAL_PAGE_INDEX_LABEL_HEIGHT / source : 0;
             if ("PageIndexLabel".Equals(parameter))
             {
-                // ページ番号ラベルは用紙の上、ラベルの高さ(画面上の高さなので表示倍率で割る)分
-                return source > 0 ? -PageLayoutDefine.PHYSICAL_PAGE_INDEX_LABEL_HEIGHT / source : 0.0;
+                // ページ番号ラベルは用紙の上、ラベルの高さ分
+                return -labelHeight;
             }
             if (targetType != typeof(Thickness))
             {
@@ -34,8 +36,6 @@ namespace EasyLayoutPrint.Utils
             double rightGap = "DuplexFront".Equals(parameter)
                 ? PageLayoutDefine.PHYSICAL_PAGE_GAPQUANTITY_DUPLEX_BACK
                 : PageLayoutDefine.PHYSICAL_PAGE_GAPQUANTITY;
-            // ページ番号ラベルは画面上の高さなので表示倍率で割る(定規計算と同じく倍率が0の間は加えない)
-            double labelHeight = source > 0 ? PageLayoutDefine.PHYSICAL_PAGE_INDEX_LABEL_HEIGHT / source : 0;
             return new Thickness(0, labelHeight, rightGap, PageLayoutDefine.PHYSICAL_PAGE_GAPQUANTITY_BOTTOM);
         }
 
