@@ -661,7 +661,11 @@ namespace Elp.ALM
       // The text is encoded as UTF-8 bytes to feed the serializer.
       MemoryStream memStream = new MemoryStream(Encoding.UTF8.GetBytes(xml));
       // Deserialize throws InvalidOperationException when the text is not valid XML for this type.
-      return (ALMInfo)serializer.Deserialize(memStream);
+      try {
+        return (ALMInfo)serializer.Deserialize(memStream);
+      } catch (InvalidOperationException) {
+        return null;
+      }
     }
   }
 }
