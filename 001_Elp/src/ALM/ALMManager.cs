@@ -250,9 +250,9 @@ namespace Elp.ALM{
     }
     ///<summary>デストラクタ Disposeされていないインスタンスを処理する</summary>
     ~ALMManager() {
-      // The finalizer takes the same path as Dispose(), and the Disposed flag lets the module be
-      // released at most once across both.
-      this.Dispose(true);
+      // The finalizer passes false, so only Dispose() releases the module, and the Disposed flag
+      // lets the module be released at most once.
+      this.Dispose(false);
     }
     
     /// <summary>破棄済みならtrue、まだならfalse</summary>
@@ -298,7 +298,7 @@ namespace Elp.ALM{
       Int32 num = 0;
 
       //指定要素値取得
-      Int32.TryParse((string)info.GetValue(tmpInfo), System.Globalization.NumberStyles.HexNumber, null, out num);
+      Int32.TryParse(tmpInfo == null ? null : (string)info.GetValue(tmpInfo), System.Globalization.NumberStyles.HexNumber, null, out num);
 
       // The stored hex string is returned as decimal text, e.g. "1a" yields "26". A null or
       // non-hex value leaves num at 0 and gives "0".
@@ -317,7 +317,7 @@ namespace Elp.ALM{
       //記録ファイルのインスタンス取得
       ALMInfo tmpInfo = this.LoadTmpFile();
       //取得した記録ファイルに情報をマージ
-      this.info.Merge(tmpInfo);
+      this.info.Merge(tmpInfo ?? new ALMInfo());
 
       //プロパティ編集
       this.UpdateAppTags();
