@@ -74,6 +74,10 @@ namespace Elp.Command.EditImageCommands
 			if (doParam == null || editContainer == null)
 				return;
 
+			// Do inserted nothing in this case, so there is nothing to remove.
+			if (editContainer.OwnerPhysicalPage == null || editContainer.OwnerLogicalPage == null || editContainer.Index < 0)
+				return;
+
 			//指定された配置領域を削除
 			var parentList = (PageInfo)doParam;
 			// Removes at the same Index that Do used. This undoes the insertion only if the
