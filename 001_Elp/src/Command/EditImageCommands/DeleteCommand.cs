@@ -94,13 +94,13 @@ namespace Elp.Command.EditImageCommands
                 {
                     elementCollection = container.EditObjectCollention.Cast<PageElement>().ToList();
                     //登録済みの場合
-                    targetImage = (ImageInfo)elementCollection[container.EditObjectIndex];
+                    targetImage = (ImageInfo)elementCollection.ElementAtOrDefault(container.EditObjectIndex);
                 }
                 else if (container.OwnerLogicalPage != null)
                 {
                     //論理ページからもってくる
                     elementCollection = container.OwnerLogicalPage.ObjectCollection;
-                    targetImage = (ImageInfo)elementCollection[container.EditObjectIndex];
+                    targetImage = (ImageInfo)elementCollection.ElementAtOrDefault(container.EditObjectIndex);
                 }
                 else if (container.Target != null)
                 {
@@ -120,6 +120,8 @@ namespace Elp.Command.EditImageCommands
                     return;
 
                 elementCollection.Remove(targetImage);
+                page.PhysicalPageCollection.SelectMany(pp => pp.PageElementCollection.OfType<LogicalPage>())
+                    .FirstOrDefault(lp => lp.ObjectCollection.Contains(targetImage))?.ObjectCollection.Remove(targetImage);
 
                 // After removal the remaining images are sorted by ZOrderIndex and renumbered from
                 // zero, so z values 0, 2, 3 become 0, 1, 2. Undo depends on this gapless
@@ -202,13 +204,13 @@ namespace Elp.Command.EditImageCommands
                 {
                     elementCollection = container.EditObjectCollention.Cast<PageElement>().ToList();
                     //登録済みの場合
-                    targetImage = (ImageInfo)elementCollection[container.EditObjectIndex];
+                    targetImage = (ImageInfo)elementCollection.ElementAtOrDefault(container.EditObjectIndex);
                 }
                 else if (container.OwnerLogicalPage != null)
                 {
                     //論理ページからもってくる
                     elementCollection = container.OwnerLogicalPage.ObjectCollection;
-                    targetImage = (ImageInfo)elementCollection[container.EditObjectIndex];
+                    targetImage = (ImageInfo)elementCollection.ElementAtOrDefault(container.EditObjectIndex);
                 }
                 else if (container.Target != null)
                 {
@@ -225,6 +227,8 @@ namespace Elp.Command.EditImageCommands
 
                 // No renumbering here, unlike Do.
                 elementCollection.Remove(targetImage);
+                page.PhysicalPageCollection.SelectMany(pp => pp.PageElementCollection.OfType<LogicalPage>())
+                    .FirstOrDefault(lp => lp.ObjectCollection.Contains(targetImage))?.ObjectCollection.Remove(targetImage);
 
             }
             else if (obj is PrintPage && dstElement is LogicalPage)
