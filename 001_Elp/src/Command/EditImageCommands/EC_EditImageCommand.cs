@@ -512,15 +512,18 @@ namespace Elp.Command.EditImageCommands
                 return;
 
             // When the image changes container, it is removed from the source and appended to the
-            // destination, which must be a LogicalPage. Its ZOrderIndex becomes the last slot
+            // destination. When that is a LogicalPage, its ZOrderIndex becomes the last slot
             // there.
             if (!src.Equals(dst))
             {
 				src.Remove(imgInfo);
 				dst.Add(imgInfo);
                 // ZIndex（ZOrder）を追加したレイヤーの末尾に変更する
-                int ZIndex = (dst as LogicalPage).ObjectCollection.Count - 1;
-                imgInfo.ZOrderIndex = ZIndex;
+                if (dst is LogicalPage)
+                {
+                    int ZIndex = (dst as LogicalPage).ObjectCollection.Count - 1;
+                    imgInfo.ZOrderIndex = ZIndex;
+                }
             }
 
             // The drag delta is divided by Scale to convert view units to page units. A 100-unit
