@@ -208,8 +208,8 @@ namespace Elp.Command.EditImageCommands
         /// <summary>
         /// Copies the first physical page's size and orientation and its logical page's position
         /// and size into a new page. The new page is inserted at Count minus one, so the final page
-        /// stays last; with 3 pages it goes in at index 2. The index is counted over all print
-        /// pages, but the insert goes into the first print page. Nothing is added and null is
+        /// stays last; with 3 pages it goes in at index 2. The insert goes into the print page
+        /// that holds the final page, just before that page. Nothing is added and null is
         /// returned when there are no pages or the first page has no logical page.
         /// </summary>
         public PhysicalPage AddEmptyPhysicalPage(System.Windows.Thickness printerMargin)
@@ -239,7 +239,10 @@ namespace Elp.Command.EditImageCommands
                 addPage.Margin = printerMargin;
                 addPage.Add(dstLogicalPage);
 
-                PrintPageCollection?.FirstOrDefault()?.PhysicalPageCollection?.Insert(pageNum, addPage);
+                PhysicalPage lastPage = PhysicalPageCollection[pageNum];
+                PrintPage lastPrintPage = PrintPageCollection?
+                    .LastOrDefault(pp => pp?.PhysicalPageCollection != null && pp.PhysicalPageCollection.Contains(lastPage));
+                lastPrintPage?.PhysicalPageCollection.Insert(lastPrintPage.PhysicalPageCollection.IndexOf(lastPage), addPage);
                 // Page z-order is renumbered after every insertion so that it still follows list
                 // position.
                 SetPhysicalPageZOrderIndex();
