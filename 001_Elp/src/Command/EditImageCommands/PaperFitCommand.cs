@@ -56,7 +56,7 @@ namespace Elp.Command.EditImageCommands
                 this.ChangeLogicalPage(tgtLp, edit.DstLogicalPageRect, edit.DstLogicalPageFrameRect); // 論理ページ変更
 
                 // 画像オブジェクトリストのイメージオブジェクト部分だけを型変換
-                var iiList = tgtLp.ObjectCollection.Select(pe => pe as ImageInfo).ToList();
+                var iiList = tgtLp.ObjectCollection.OfType<ImageInfo>().ToList();
 
                 iiList.ForEach(ii =>
                 {
@@ -88,14 +88,14 @@ namespace Elp.Command.EditImageCommands
                     this.ChangePhysicalPage(pp, edit.DstPaperWidth, edit.DstPaperHeight); // 物理ページ変更
 
                     // 物理ページのページエレメントコレクションをLogicalPageにキャストしたのち
-                    var lpList = pp.PageElementCollection.Select(pe => pe as LogicalPage).ToList();
+                    var lpList = pp.PageElementCollection.OfType<LogicalPage>().ToList();
                     lpList.ForEach(lp => {
                         // Every logical page on the sheet receives the same DstLogicalPageRect, so
                         // all of them end up with the same Left, Top and size.
                         this.ChangeLogicalPage(lp, edit.DstLogicalPageRect, edit.DstLogicalPageFrameRect); // 論理ページ変更
 
                         // 画像オブジェクトリストのイメージオブジェクト部分だけを型変換
-                        var iiList = lp.ObjectCollection.Select(pe => pe as ImageInfo).ToList();
+                        var iiList = lp.ObjectCollection.OfType<ImageInfo>().ToList();
 
                         iiList.ForEach(ii =>
                         {
@@ -133,7 +133,7 @@ namespace Elp.Command.EditImageCommands
                 this.ChangeLogicalPage(tgtLp, edit.SrcLogicalPageRect, edit.SrcLogicalPageFrameRect); // 論理ページ変更
 
                 // 画像オブジェクトリストのイメージオブジェクト部分だけを型変換
-                var iiList = tgtLp.ObjectCollection.Select(pe => pe as ImageInfo).ToList();
+                var iiList = tgtLp.ObjectCollection.OfType<ImageInfo>().ToList();
 
                 iiList.ForEach(ii =>
                 {
@@ -154,12 +154,12 @@ namespace Elp.Command.EditImageCommands
                     this.ChangePhysicalPage(pp, edit.SrcPaperWidth, edit.SrcPaperHeight); // 物理ページ変更
 
                     // 物理ページのページエレメントコレクションをLogicalPageにキャストしたのち
-                    var lpList = pp.PageElementCollection.Select(pe => pe as LogicalPage).ToList();
+                    var lpList = pp.PageElementCollection.OfType<LogicalPage>().ToList();
                     lpList.ForEach(lp => {
                         this.ChangeLogicalPage(lp, edit.SrcLogicalPageRect, edit.SrcLogicalPageFrameRect); // 論理ページ変更
 
                         // 画像オブジェクトリストのイメージオブジェクト部分だけを型変換
-                        var iiList = lp.ObjectCollection.Select(pe => pe as ImageInfo).ToList();
+                        var iiList = lp.ObjectCollection.OfType<ImageInfo>().ToList();
 
                         iiList.ForEach(ii =>
                         {
