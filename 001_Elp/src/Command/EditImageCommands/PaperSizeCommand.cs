@@ -71,7 +71,7 @@ namespace Elp.Command.EditImageCommands
                 this.ChangeLogicalPage(tgtLp, edit.DstLogicalPageRect, edit.DstLogicalPageFrameRect); // 論理ページ変更
 
                 // 画像オブジェクトリストのイメージオブジェクト部分だけを型変換
-                var iiList = tgtLp.ObjectCollection.Select(pe => pe as ImageInfo).ToList();
+                var iiList = tgtLp.ObjectCollection.OfType<ImageInfo>().ToList();
 
                 iiList.ForEach(ii =>
                 {
@@ -121,7 +121,7 @@ namespace Elp.Command.EditImageCommands
                 this.ChangeLogicalPage(tgtLp, edit.SrcLogicalPageRect, edit.SrcLogicalPageFrameRect); // 論理ページ変更
 
                 // 画像オブジェクトリストのイメージオブジェクト部分だけを型変換
-                var iiList = tgtLp.ObjectCollection.Select(pe => pe as ImageInfo).ToList();
+                var iiList = tgtLp.ObjectCollection.OfType<ImageInfo>().ToList();
 
                 iiList.ForEach(ii =>
                 {
