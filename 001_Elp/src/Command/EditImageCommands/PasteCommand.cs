@@ -47,12 +47,13 @@ namespace Elp.Command.EditImageCommands
         {
             var doParam = snapShot.DoParam;
             var editinfo = snapShot.EditContainer;
-            var target = editinfo.Target;
 
             if (doParam == null || editinfo == null)
             {
                 return;
             }
+
+            var target = editinfo.Target;
 
             if (doParam is PrintPage && target is PhysicalPage)
             {
@@ -116,12 +117,13 @@ namespace Elp.Command.EditImageCommands
         {
             var doParam = snapShot.DoParam;
             var editinfo = snapShot.EditContainer;
-            var target = editinfo.Target;
 
             if (doParam == null || editinfo == null)
             {
                 return;
             }
+
+            var target = editinfo.Target;
 
             // Removal uses the index saved by Do, so Do must have run on this snapshot first. An
             // empty collection is left unchanged.
@@ -140,7 +142,10 @@ namespace Elp.Command.EditImageCommands
                 var imageInfo = (ImageInfo)editinfo.Target;
                 var lp = collectionInfo.PhysicalPageCollection[editinfo.IndexofPP].PageElementCollection[0] as LogicalPage;
                 
-                lp.ObjectCollection.Remove(imageInfo);
+                if (lp != null)
+                {
+                    lp.ObjectCollection.Remove(imageInfo);
+                }
                 // Resetting the flag lets the next Do clear the selection before it adds the
                 // images again.
                 firstDo = true;
