@@ -242,10 +242,11 @@ namespace Elp.Command.EditImageCommands
             {
                 // For an element that is not a LogicalPage, the null-conditional passes null to
                 // RemoveObjectCollection, which then returns at once.
-                var lastLogicalPage = logicalPages[logicalPages.Count - 1] as LogicalPage;
+                var lastElement = logicalPages[logicalPages.Count - 1];
+                var lastLogicalPage = lastElement as LogicalPage;
                 RemoveObjectCollection(lastLogicalPage?.ObjectCollection, 0);
                 logicalPages.RemoveAt(logicalPages.Count - 1);
-                lastLogicalPage.Dispose();
+                lastElement.Dispose();
             }
         }
 
