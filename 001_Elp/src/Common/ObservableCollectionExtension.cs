@@ -18,11 +18,13 @@ namespace Elp.Common {
         private static ObservableCollection<T> SortEnumrable<T>(ObservableCollection<T> collection, System.Collections.Generic.IEnumerable<T> enumrable) {
             var sortedList = enumrable.ToList();
 
-            foreach (var item in sortedList) {
+            for (var i = 0; i < sortedList.Count; i++) {
                 // Items are placed in sorted order, so every position before the current one is
                 // already final. For example, [c,a,b] sorted to [a,b,c]: a moves from 1 to 0
                 // giving [a,c,b], b moves from 2 to 1 giving [a,b,c], and c stays at 2.
-                collection.Move(collection.IndexOf(item), sortedList.IndexOf(item));
+                var from = i;
+                while (!EqualityComparer<T>.Default.Equals(collection[from], sortedList[i])) from++;
+                collection.Move(from, i);
             }
 
             return collection;
