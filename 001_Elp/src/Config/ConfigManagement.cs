@@ -111,7 +111,19 @@ namespace Elp.Config
             get { return printSettingInfo; }
             set
             {
-                printSettingInfo = value;
+                if (printSettingInfo != value)
+                {
+                    if (printSettingInfo != null)
+                    {
+                        printSettingInfo.PropertyChanged -= OnPropertyChanged;
+                        printSettingInfo.Dispose();
+                    }
+                    printSettingInfo = value;
+                    if (printSettingInfo != null)
+                    {
+                        printSettingInfo.PropertyChanged += OnPropertyChanged;
+                    }
+                }
                 NotifyPropertyChanged("PrintSettingInfo");
             }
         }
@@ -166,7 +178,7 @@ namespace Elp.Config
             set
             {
                 recentSelectDirectory = value;
-                NotifyPropertyChanged("recentSelectDirectory");
+                NotifyPropertyChanged("RecentSelectDirectory");
             }
         }
 
