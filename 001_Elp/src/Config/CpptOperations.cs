@@ -137,7 +137,7 @@ namespace Elp.Config
                 var prop = option.GetProperty(propName);
 
                 // 空文字分岐
-                if (prop.Value.Count() != 0)
+                if (prop != null && prop.Value.Count() != 0)
                 {
                     // 数値文字列を比較
                     if (int.Parse(prop.Value) == value)
@@ -179,6 +179,10 @@ namespace Elp.Config
             foreach (CanonPrintSchemaOption option in cpsFeature.Options)
             {
                 var prop = option.GetProperty(propName);
+                if (prop == null)
+                {
+                    continue;
+                }
 
                 bool isInt;
                 int value;
@@ -313,7 +317,7 @@ namespace Elp.Config
                     var prop = option.GetProperty(propName);
 
                     // 空文字分岐
-                    if (prop.Value.Count() != 0)
+                    if (prop != null && prop.Value.Count() != 0)
                     {
                         // int.Parse throws FormatException on non-numeric text; empty text is
                         // skipped above and leaves 0.
@@ -359,7 +363,7 @@ namespace Elp.Config
                     var prop = option.GetProperty(propName);
 
                     // 空文字分岐
-                    if (prop.Value.Count() == 0)
+                    if (prop == null || prop.Value.Count() == 0)
                     {
                         // An empty value leaves the result at 0 instead of reaching int.Parse.
                         break;
