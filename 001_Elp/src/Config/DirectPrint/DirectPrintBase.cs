@@ -49,13 +49,19 @@ namespace Elp.Config.DirectPrint
                 // driver, the field stays null and the next access scans the queues again.
                 if (_virtualDriverFriendlyName == null)
                 {
-                    PrintServer printServer = new PrintServer();
-                    foreach (PrintQueue queue in printServer.GetPrintQueues())
+                    using (PrintServer printServer = new PrintServer())
+                    using (PrintQueueCollection queues = printServer.GetPrintQueues())
                     {
-                        if (queue.QueueDriver.Name == PrintDefines.VIRTUAL_PRINTER_DRIVER_NAME)
+                        foreach (PrintQueue queue in queues)
                         {
-                            _virtualDriverFriendlyName = queue.Name;
-                            break;
+                            using (queue)
+                            {
+                                if (queue.QueueDriver.Name == PrintDefines.VIRTUAL_PRINTER_DRIVER_NAME)
+                                {
+                                    _virtualDriverFriendlyName = queue.Name;
+                                    break;
+                                }
+                            }
                         }
                     }
                 }
