@@ -1076,8 +1076,8 @@ namespace Elp.Config.ELEFile
             {
                 xpsFiles = configManagement.FileManageCollection.ToList();
             });
-            // Only files whose copies all succeeded are added; a failing copy skips that file's
-            // clone and moves on.
+            // Only files whose copies all succeeded are added; a failing copy stops the backup and
+            // the exception propagates.
             List<XPSFile> clonedXpsFiles = new List<XPSFile>();
             foreach (var xpsFile in xpsFiles)
             {
@@ -1113,7 +1113,7 @@ namespace Elp.Config.ELEFile
                 }
                 catch
                 {
-
+                    throw;
                 }
             }
 
