@@ -71,6 +71,8 @@ namespace Elp.Config
             this.PixelGutter = source.PixelGutter;
             this.PosterSplitRowCount = source.PosterSplitRowCount;
             this.PosterSplitColumnCount = source.PosterSplitColumnCount;
+            this.PosterTotalSizeWidth = source.PosterTotalSizeWidth;
+            this.PosterTotalSizeHeight = source.PosterTotalSizeHeight;
             this.SelectedFrameBorder = source.SelectedFrameBorder;
             this.SelectedGutterEdge = source.SelectedGutterEdge;
             this.SelectedDuplex = source.SelectedDuplex;
