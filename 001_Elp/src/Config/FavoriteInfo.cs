@@ -155,11 +155,11 @@ namespace Elp.Config
             info.AddValue("EnumModeType", EnumModeType);
             info.AddValue("ModeName", ModeName);
             info.AddValue("ELPSettingInfo", this.ELPSettingInfo, typeof(ELPSettingInfo));
-            System.Text.Encoding.UTF8.GetBytes(CpptXml);
+            System.Text.Encoding.UTF8.GetBytes(CpptXml ?? string.Empty);
 
             // Only the encrypted form of CpptXml goes into the stream; the deserialization
             // constructor decrypts it using the same key field.
-            info.AddValue("CpptXml", Cipher.Encryption(CpptXml, cipherKey));
+            info.AddValue("CpptXml", Cipher.Encryption(CpptXml ?? string.Empty, cipherKey));
 
             // Serialのための置き換え
             info.AddValue("PageMediaType", PageMediaType);
@@ -282,6 +282,11 @@ namespace Elp.Config
             this.PrintGuide = source.PrintGuide;
             this.Collate = source.Collate;
             this.CopyCount = source.CopyCount;
+            this.Center = source.Center;
+            this.WhiteSpace = source.WhiteSpace;
+            this.BorderLineType = source.BorderLineType;
+            this.PaperSaving = source.PaperSaving;
+            this.Glue = source.Glue;
 
             this.PrinterModelName = source.printerModelName;
         }
