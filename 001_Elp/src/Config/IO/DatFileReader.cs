@@ -11,7 +11,7 @@ namespace Elp.Config.IO
         //特定段にある数値を読み込む
         public int ReadIntValue(string datFilePath, DatValueNumberJobPageInfo datValueType, int line = 1)
         {
-            return int.Parse(ReadTextValue(datFilePath, datValueType, line));
+            return ParseInt(ReadTextValue(datFilePath, datValueType, line));
         }
 
         //特定段にあるテキストを読み込む
@@ -66,6 +66,11 @@ namespace Elp.Config.IO
                 {
                     lineText = (objFileStreamReader.ReadLine());//objFileStreamReader一段読み込む
                     lineNumber++;
+                }
+
+                if (lineText == null)
+                {
+                    throw new Util.FLPException(ExceptionValue.Type.NOT_FOUND_FILE);
                 }
 
                 values = lineText.Split(SplitColumn);
