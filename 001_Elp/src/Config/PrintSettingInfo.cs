@@ -115,7 +115,9 @@ namespace Elp.Config {
                 queue = value;
                 queue?.Refresh();
                 CreateCppt();
-                SetPrinterDefaultValues();
+                if (CPPT != null) {
+                    SetPrinterDefaultValues();
+                }
                 // Switching printer discards the current ELP settings, and the ELPInfo setter
                 // disposes the old instance.
                 ResetElpInfo();
@@ -124,6 +126,9 @@ namespace Elp.Config {
                 NotifyPropertyChanged("Queue");
                 // A snapshot belongs to one printer, so all three slots are replaced with empty
                 // ModelSetting objects.
+                foreach (var oldSetting in modelSetting.Values) {
+                    oldSetting.Dispose();
+                }
                 modelSetting.Clear();
                 modelSetting.Add(EnumModeType.PictureDocument, new ModelSetting());
                 modelSetting.Add(EnumModeType.FreeLayout, new ModelSetting());
@@ -170,6 +175,7 @@ namespace Elp.Config {
             ModelSetting modelSetting = null;
             this.modelSetting.TryGetValue(modeType, out modelSetting);
             if (modelSetting != null) {
+                modelSetting.ElpInfo?.Dispose();
                 modelSetting.ElpInfo = new ELPSettingInfo(this.ELPInfo); ;
                 modelSetting.CpptXml = this.CPPT.CurrentPrintTicketXml;
             }
@@ -331,6 +337,7 @@ namespace Elp.Config {
 
                     var inumVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
                     var regVersion = subKey.GetValue(PrintDefines.REGVALUE_SUPPORTVERSION_NAME, "").ToString();
+                    subKey.Close();
                     if (regVersion.Equals("")) {
                         return true;
                     }
