@@ -293,6 +293,8 @@ namespace Elp.Config {
 				}
 				finally
 				{
+					Elp.Log.Logger.InitLine = null;
+
 					// Restores the original ticket only when one was swapped in. Restore errors
 					// are ignored so that they cannot replace the method's outcome.
 					if (virtualPrinter != null && virtualdefaultPrintTicket != null)
