@@ -164,7 +164,10 @@ namespace Elp.Config
                 // Created on first read with one slot, so only one holder at a time; every wait on
                 // it has to be paired with Release.
                 if (semaphore == null) {
-                    semaphore = new SemaphoreSlim(1, 1);
+                    var created = new SemaphoreSlim(1, 1);
+                    if (Interlocked.CompareExchange(ref semaphore, created, null) != null) {
+                        created.Dispose();
+                    }
                 }
 
                 return semaphore;
