@@ -179,12 +179,13 @@ namespace Elp.DL
                     }
 
                     // Destruction runs on a thread-pool task, so DownloadFile returns without
-                    // waiting for the native teardown, and the field is zeroed only when that task
-                    // finishes.
+                    // waiting for the native teardown, and the field is zeroed before that task
+                    // starts.
+                    IntPtr target = instance;
+                    instance = IntPtr.Zero;
                     Task.Run(() =>
                     {
-                        DLLCNWHDL_DestroyInstance(instance);
-                        instance = IntPtr.Zero;
+                        DLLCNWHDL_DestroyInstance(target);
                     });
                 }
             }
