@@ -57,7 +57,7 @@ namespace Elp.Log.Extensions
             // Items are joined with '|', so the whole dictionary appears on one line after the
             // name, and each item carries its own timestamp.
             return loggingFormat.LayoutFormat(dicName
-                , null
+                , _notes
                 , _rtnList);
         }
     }
