@@ -35,7 +35,10 @@ namespace Elp.Log.Extensions
             if (wkEnum.MoveNext())
             {
                 object wkObj = wkEnum.Current;
-                wkNotes.Add("type", wkObj.GetType().Name);
+                if (wkObj != null)
+                {
+                    wkNotes.Add("type", wkObj.GetType().Name);
+                }
                 foreach (object item in list)
                 {
                     // A null format is replaced by a new TextLoggingFormat inside
