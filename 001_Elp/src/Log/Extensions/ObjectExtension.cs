@@ -81,7 +81,7 @@ namespace Elp.Log.Extensions
                 retVal = wkLoggingFormat.DetailsFormat(title, obj.ToString(), wkNotes);
             }
             // toStringPropertiesListに指定されているnamespaceのどれかを含むクラスの場合
-            else if (toStringPropertiesList.Any(i => obj.GetType().Namespace.Contains(i)))
+            else if (toStringPropertiesList.Any(i => (obj.GetType().Namespace ?? string.Empty).Contains(i)))
             {
                 // The namespace is matched by substring, so any namespace containing Elp.Command,
                 // child namespaces included, is expanded; only readable public instance properties
