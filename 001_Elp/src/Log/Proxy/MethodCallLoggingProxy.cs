@@ -144,7 +144,7 @@ namespace Elp.Log.Proxy
                 | BindingFlags.NonPublic))
             {
                 var snapshots = prop.GetValue(this.target) as List<EditSnapShot>;
-                foreach (var item in snapshots)
+                foreach (var item in snapshots ?? new List<EditSnapShot>())
                 {
                     logs.Add("---EditSnapShot---" + Environment.NewLine);
                     logs.Add(item.EditContainer.ToStringProperties("EditContainer"));
