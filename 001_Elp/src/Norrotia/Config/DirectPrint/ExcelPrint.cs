@@ -98,6 +98,7 @@ namespace Norrotia.Config.DirectPrint
                         portName = name;
                     }
                 }
+                rkCurrents.Close();
 
                 if (string.IsNullOrEmpty(portName))
                 {
@@ -124,6 +125,7 @@ namespace Norrotia.Config.DirectPrint
                 // The target name must exist as a value under the Devices key; its port fills {1},
                 // so setting "Q" whose value ends in ",Ne03:" sends "Q on Ne03:" to Excel.
                 string newNumber = ((string)rkCurrents.GetValue(value)).Split(',')[1];
+                rkCurrents.Close();
                 string setValue = string.Format(this.m_formatString, value, newNumber);
                 this.ExcelObj.ActivePrinter = setValue;
             }
