@@ -92,7 +92,7 @@ namespace Norrotia.Config.DirectPrint
             int paperNum = NativeMethods.DeviceCapabilities(printerName, "", NativeMethods.DeviceCapabilitiesFlags.PAPERS, IntPtr.Zero, IntPtr.Zero);
             // With a null output buffer the call returns how many papers the printer reports; zero
             // leaves the existing list untouched and reports failure.
-            if (paperNum == 0)
+            if (paperNum <= 0)
             {
                 return false;   //利用可能な用紙なし    
             }
