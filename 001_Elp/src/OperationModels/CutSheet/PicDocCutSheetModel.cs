@@ -669,7 +669,7 @@ namespace Elp.OperationModels.CutSheet
                     // plus gutter, the same as a 1-in-1 sheet would get.
                     PhysicalPage clipPPInfo = CreatePhysicalPage(selectImageInfo, curPaperWidth, curPaperHeight);
                     LogicalPage clipLPInfo = CreateLogicalPage(PrintMarginPlusGutter(), curPaperWidth, curPaperHeight);
-                    clipLPInfo.Add(selectImageInfo);
+                    clipLPInfo.Add(new ImageInfo(selectImageInfo));
                     clipPPInfo.Add(clipLPInfo);
 
                     // Nin1ClipInfo is built from the selected page through the LogicalPage
