@@ -894,7 +894,7 @@ namespace Elp.OperationModels.CutSheet
                 // Borderless layouts start from minus the bleed, because the target area begins
                 // that far outside the paper.
                 difPoint.X = -this.BorderlessArea.Width;
-                difPoint.Y = -this.BorderlessArea.Width;
+                difPoint.Y = -this.BorderlessArea.Height;
             }
 
             // Half the leftover centres the image. For the inscribed example the offset is (0,
@@ -1754,7 +1754,7 @@ namespace Elp.OperationModels.CutSheet
             else
             {
                 printPageWidth += this.BorderlessArea.Width * 2;
-                printPageHeight += this.BorderlessArea.Width * 2;
+                printPageHeight += this.BorderlessArea.Height * 2;
             }
 
             // TILE_FIT is added when one image dimension equals the target and the other does not
