@@ -1497,7 +1497,7 @@ namespace Elp.Pages
 									throw e.ErrorException;
 								};
 								newbitmapSource.BeginInit();
-								newbitmapSource.CacheOption = BitmapCacheOption.None;
+								newbitmapSource.CacheOption = BitmapCacheOption.OnLoad;
 								newbitmapSource.StreamSource = memoryStream;
 								newbitmapSource.EndInit();
 								newbitmapSource.Freeze();
