@@ -127,7 +127,7 @@ namespace Elp.Pages
 			// The first child's rate stands for the whole page, since the setter gives every child
 			// the same value. The restore constructor reads no rate for the page itself, so it
 			// comes from the children.
-			get => this.ObjectCollection.FirstOrDefault().ViewScaleRate;
+			get => this.ObjectCollection?.FirstOrDefault()?.ViewScaleRate ?? 0.0;
 			// Passes the rate to each child, so nested logical pages spread it through their own
 			// children.
 			set => this.ObjectCollection?.ToList().ForEach(o => o.ViewScaleRate = value);
