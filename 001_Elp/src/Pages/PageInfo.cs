@@ -136,18 +136,27 @@ namespace Elp.Pages
 		/// <param name="e">NotifyCollectionChangedEventArgsクラスのインスタンス</param>
 		private void OnPrintPageCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
+			e.OldItemsAction<PrintPage>(pp =>
+			{
+				pp.PhysicalPageCollectionChanged -= this.OnPhysicalPageCollectionChanged;
+			});
 			e.NewItemsAction<PrintPage>(pp =>
 			{
 				// Each print page handed over by NewItemsAction gets a handler that relays its
 				// physical-page changes. A page added twice is subscribed twice and so raises the
 				// event twice per change.
-				pp.PhysicalPageCollectionChanged += (pps, ppe) =>
-				{
-					this.InvokePrintPageCollectionChanged();
-				};
+				pp.PhysicalPageCollectionChanged += this.OnPhysicalPageCollectionChanged;
 			});
 			// Raised once for every change to the print page list itself, after any new pages have
 			// been wired.
+			this.InvokePrintPageCollectionChanged();
+		}
+
+		/// <summary>
+		/// 印刷ページの物理ページコレクションの変更を中継します。
+		/// </summary>
+		private void OnPhysicalPageCollectionChanged(object sender, EventArgs e)
+		{
 			this.InvokePrintPageCollectionChanged();
 		}
 	}
