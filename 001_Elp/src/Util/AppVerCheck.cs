@@ -137,12 +137,19 @@ namespace Elp.Util {
 				ObjectQuery q = new ObjectQuery("SELECT * FROM Win32_OperatingSystem");
 				
 				ManagementObjectSearcher searcher = new ManagementObjectSearcher(ms, q);
-				ManagementObjectCollection result = searcher.Get();
-				if (result.Count != 1) throw new ManagementException();
+				ManagementObjectCollection result = null;
+				uint productType;
+				try {
+					result = searcher.Get();
+					if (result.Count != 1) throw new ManagementException();
 
-				uint productType = (uint)result.OfType<ManagementObject>().First().Properties["ProductType"].Value;
-				searcher.Dispose();
-				result.Dispose();
+					using (ManagementObject mo = result.OfType<ManagementObject>().First()) {
+						productType = (uint)mo.Properties["ProductType"].Value;
+					}
+				} finally {
+					if (result != null) result.Dispose();
+					searcher.Dispose();
+				}
 
 				// WMI ProductType 1 is a workstation, 2 a domain controller and 3 a server, so
 				// both 2 and 3 count as a server OS.
@@ -188,12 +195,12 @@ namespace Elp.Util {
 				}
 
 				// Trace "1.2.3": after major and minor, "3" remains, giving 1.2.3.0. "1.2" leaves
-				// an empty string, so Convert.ToInt32 throws, and callers turn that into false.
+				// an empty string, so build stays 0, giving 1.2.0.0.
 				if (verStr.Contains(".")) {
 					//	4つめがある場合
 					build = Convert.ToInt32(verStr.Substring(0, verStr.IndexOf(".")));
 					revision = Convert.ToInt32(verStr.Substring(verStr.IndexOf(".") + 1, verStr.Length - (verStr.IndexOf(".") + 1)));
-				} else {
+				} else if (verStr.Length > 0) {
 					build = Convert.ToInt32(verStr);
 				}
 
