@@ -35,9 +35,9 @@ namespace Elp.Util {
         /// <returns>用紙の長さ</returns>
         [System.CLSCompliant(false)]
         public static double GetPaperLength(this CanonPrintingPrintTicket self, string optDispName = null) {
-            // Reads the same width property that GetMediaSize uses, so it equals
-            // GetMediaSize(optDispName).Width.
-            return CpptOperations.GetOptionPropertyByPixel(self, CPPTDefine.PAGE_MEDIA_SIZE, CPPTDefine.PROP_SIZE_WIDTH, optDispName);
+            // Reads the same height property that GetMediaSize uses, so it equals
+            // GetMediaSize(optDispName).Height.
+            return CpptOperations.GetOptionPropertyByPixel(self, CPPTDefine.PAGE_MEDIA_SIZE, CPPTDefine.PROP_SIZE_HEIGHT, optDispName);
         }
 
         [System.CLSCompliant(false)]
