@@ -171,7 +171,7 @@ namespace Elp.Util
                 });
                 this.width = this.startWidth = this.baseWidth = iiList[0].Width;
                 this.height = this.startHeight = this.baseHeight = iiList[0].Height;
-                this.scaleRate = iiList[0].ScaleRate * 100;
+                this.scaleRate = this.startScale = iiList[0].ScaleRate * 100;
                 double maxHeight = 0;
                 double maxWidth = 0;
                 double minHeight = 0;
