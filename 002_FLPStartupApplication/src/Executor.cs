@@ -36,12 +36,14 @@ namespace FLPStartupApplication
                 // 起動アプリのフルパス名組み合わせ
                 string executablePath = appDir + "\\" + Define.targetAppName;
 
-                Process process = new Process();
-                process.StartInfo.FileName = executablePath;
-                process.StartInfo.Arguments = Define.targetAppArgument;
-                // Start returns once the process has been launched and does not wait for it to
-                // exit.
-                process.Start();
+                using (Process process = new Process())
+                {
+                    process.StartInfo.FileName = executablePath;
+                    process.StartInfo.Arguments = Define.targetAppArgument;
+                    // Start returns once the process has been launched and does not wait for it to
+                    // exit.
+                    process.Start();
+                }
 
                 return true;
             }
