@@ -38,7 +38,7 @@ namespace EasyLayoutPrint.Utils
             
             // AwayFromZero sends midpoints up, so 12.25 mm becomes 12.3 rather than the 12.2 of
             // banker's rounding.
-            double result = Math.Round(SizeUnitConvertUtil.ConvertFromPixel(pixel, destinationTypes), accuracy, MidpointRounding.AwayFromZero);
+            double result = Math.Round(SizeUnitConvertUtil.ConvertFromPixel(pixel * SizeUnitConvertUtil.DOT_PER_INCH / dpi, destinationTypes), accuracy, MidpointRounding.AwayFromZero);
 
             string unit = string.Empty;
             if (SizeUnitDefines.SIZE_UNIT_DIC.ContainsKey(destinationTypes))
