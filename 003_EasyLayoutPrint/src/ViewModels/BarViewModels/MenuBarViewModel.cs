@@ -735,6 +735,7 @@ namespace EasyLayoutPrint.ViewModels.BarViewModels
             // enable state agree when the view reacts.
             this.UpdatePrintHistoryList();
             NotifyPropertyChanged(nameof(IsEnableRestoreHistory));
+            Application.Current?.Dispatcher?.Invoke(() => this.restorePrintHistoryCommand?.OnCanExecuteChanged());
         }
 
         /// <summary>
