@@ -1,7 +1,8 @@
 /*
  * Turns a StatusBarArgs snapshot and the shared option settings into the left and right status-bar
  * texts. Setting StatusArgs recomputes both texts at once. A later change of the option's
- * ViewSizeUnit recomputes them only when the current args have NeedUpdate set. A change of the
+ * ViewSizeUnit recomputes them only when the current args have NeedUpdate set or name the custom
+ * media size. A change of the
  * option's StatusBarVisibility is passed on under the same property name, while the visibility
  * value itself lives only in the option object. The handler attached in the constructor stays
  * attached until Dispose removes it.
@@ -123,9 +124,10 @@ namespace EasyLayoutPrint.ViewModels.BarViewModels
             switch (e.PropertyName)
             {
                 case "ViewSizeUnit":
-                    // Only the custom-size text depends on the unit, so args with NeedUpdate false
-                    // keep their texts when the unit changes.
-                    if ((null != StatusArgs) && StatusArgs.NeedUpdate)
+                    // Only the custom-size text depends on the unit, so other args with NeedUpdate
+                    // false keep their texts when the unit changes.
+                    if ((null != StatusArgs) && (StatusArgs.NeedUpdate ||
+                        Elp.Defines.CPPTDefine.OPTION_NAME_CUSTOM_MEDIA_SIZE.Equals(StatusArgs.MediaSizeName)))
                     {
                         UpdateStatusBar();
                     }
