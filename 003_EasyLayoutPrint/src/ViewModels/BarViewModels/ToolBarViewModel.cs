@@ -1263,6 +1263,18 @@ namespace EasyLayoutPrint.ViewModels.BarViewModels
                 this.WhitePageInsertBtnVisibility = currentModeType.GetWhitePageInsertBtnVisibility();
                 this.ViewLineBtnVisibility = currentModeType.GetViewLineBtnVisibility();
 
+                foreach (var name in new[] { "UndoRedoBtnVisibility", "ArrangeBtnVisibility", "ClipBoardBtnVisibility",
+                    "FitBtnVisibility", "InscribedBtnVisibility", "CircumscribedBtnVisibility", "ObjectSelectedBtnVisibility",
+                    "GridBtnVisibility", "ChangeObjectSizeBtnVisibility", "MarginCutBtnVisibility", "ObjectTurnBtnVisibility",
+                    "TrimmingBtnVisibility", "ViewScaleBtnVisibility", "WhitePageInsertBtnVisibility", "ViewLineBtnVisibility",
+                    "UndoRedoOperationSeparatorVisibility", "ObjectPageOperationSeparatorVisibility",
+                    "WhitePageInsertOperationSeparatorVisibility", "FitOperationSeparatorVisibility",
+                    "ArrangeOperationSeparatorVisibility", "ViewOperationSeparatorVisibility",
+                    "ObjectSelectedOperationSeparatorVisibility" })
+                {
+                    this.NotifyPropertyChanged(name);
+                }
+
             }
         }
 
