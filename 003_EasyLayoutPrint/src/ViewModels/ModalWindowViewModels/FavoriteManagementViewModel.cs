@@ -165,7 +165,7 @@ namespace EasyLayoutPrint.ViewModels.ModalWindowViewModels
             get
             {
                 FavoriteInfo favoriteInfo = this.CurrentFavoriteInfo();
-                return favoriteInfo.Nin1Mode !=string.Empty ? favoriteInfo.Nin1FrameBorder : ElpItemDictionary.COB_NIN1FRAMEBORDER[favoriteInfo.ELPSettingInfo.SelectedNin1FrameBorder];
+                return favoriteInfo.Nin1FrameBorder !=string.Empty ? favoriteInfo.Nin1FrameBorder : ElpItemDictionary.COB_NIN1FRAMEBORDER[favoriteInfo.ELPSettingInfo.SelectedNin1FrameBorder];
             }
         }
 
