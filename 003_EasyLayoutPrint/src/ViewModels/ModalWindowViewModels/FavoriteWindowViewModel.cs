@@ -307,7 +307,7 @@ namespace EasyLayoutPrint.ViewModels.ModalWindowViewModels
             fav.TryChangeCppt(this.PrinterName);
 
             // The entry is added before saving because SaveFavorite persists the collection. If
-            // the save fails, the entry added here remains in FavoriteCollection.
+            // the save fails, the entry added here is removed from FavoriteCollection again.
             MainModel.ConfigManagement.FavoriteCollection.Add(fav);
             // The add_favorite event is sent once the entry has been added and before the save
             // runs, so it is sent whether or not the save succeeds.
@@ -320,6 +320,7 @@ namespace EasyLayoutPrint.ViewModels.ModalWindowViewModels
             }
             catch (FLPException exception)
             {
+                MainModel.ConfigManagement.FavoriteCollection.Remove(fav);
                 // The error code is sent as an event and shown in an error dialog. The early
                 // return then skips the ALM notification below.
                 MainModel.OnAPSendEvent("error_message", "Error", exception.ErrorCode.ToString());
