@@ -119,10 +119,9 @@ namespace EasyLayoutPrint.ViewModels.OperationAreaViewModels
 			this.PaperWidthRange = new EffectiveRange<double>(this.GetPaperWidthMinValue(), this.GetPaperWidthMaxValue());
 			this.PaperLengthRange = new EffectiveRange<double>(this.GetPaperLengthMinValue(), this.GetPaperLengthMaxValue());
 			// Seeds the custom width and length on ELPInfo from the printer defaults. Each value
-			// is first converted from micrometres to the display unit and then passed through
-			// ConvertToPixel with that same unit.
-			this.ELPInfo.MicrometerCustomWidth = Elp.Util.SizeUnitConvertUtil.ConvertToPixel(this.GetPaperWidthDefValue(), this.SizeUnitType);
-			this.ELPInfo.MicrometerCustomLength = Elp.Util.SizeUnitConvertUtil.ConvertToPixel(this.GetPaperLengthDefValue(), this.SizeUnitType);
+			// is stored in micrometres as given by the printer defaults.
+			this.ELPInfo.MicrometerCustomWidth = this.mainModel.PrintSettingInfo.PrinterDefaultValues.PaperDefWidthMicrometer;
+			this.ELPInfo.MicrometerCustomLength = this.mainModel.PrintSettingInfo.PrinterDefaultValues.PaperDefLengthMicrometer;
 			// Called last so that the assignments above reach the handler only if it was already
 			// attached earlier.
 			this.ElpInfoPropertyChanged();
@@ -1249,6 +1248,7 @@ namespace EasyLayoutPrint.ViewModels.OperationAreaViewModels
 					break;
 				case "SelectedNin1Mode":
 					this.NotifyPropertyChanged("IsNin1Mode");
+					this.NotifyPropertyChanged("CobPageOrder");
 					break;
 
 				case "MEDIA_TYPE_CHANGE":    //用紙の種類変更
