@@ -270,12 +270,12 @@ namespace EasyLayoutPrint.ViewModels.OperationAreaViewModels
             // Resolves lazily and caches the result in CurrentFavorite until something clears it.
             // A negative SelectedIndex or an empty collection leaves an empty new FavoriteInfo as
             // the result. For example, SelectedIndex 2 with three favorites yields the third one.
-            // The index is used as given, so it must stay below the collection count.
+            // An index at or beyond the collection count also leaves the empty FavoriteInfo.
             if (CurrentFavorite == null)
             {
                 CurrentFavorite = new FavoriteInfo();
 
-                if ((SelectedIndex >= 0) && FavoriteCollection.Any())
+                if ((SelectedIndex >= 0) && (SelectedIndex < FavoriteCollection.Count))
                     CurrentFavorite = FavoriteCollection[SelectedIndex];
             }
 
