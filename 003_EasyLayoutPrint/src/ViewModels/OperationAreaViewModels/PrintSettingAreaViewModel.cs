@@ -285,9 +285,12 @@ namespace EasyLayoutPrint.ViewModels.OperationAreaViewModels
                         {
                             // Any type other than All reparses the stored PrintRangeText over
                             // pages 1 to PhysicalPageCount, giving one flag per page, and selects
-                            // those segments.
+                            // those segments when the text is valid.
                             bool[] selectedSegment = this.PrintPagesRange(this.PrintRangeText, 1, this.mainModel.ModeModel.PhysicalPageCount);
-                            (this.mainModel.ModeModel as PosterCutSheetModel).SelectSegment(selectedSegment);
+                            if (selectedSegment != null)
+                            {
+                                (this.mainModel.ModeModel as PosterCutSheetModel).SelectSegment(selectedSegment);
+                            }
                         }
 
                         // The range type is stored only after the segments are selected; the
