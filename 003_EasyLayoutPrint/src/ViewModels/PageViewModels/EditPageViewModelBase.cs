@@ -2280,6 +2280,33 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels
                     });
                 });
 
+            e.OldItemsAction<PrintPage>(
+                // 削除された用紙に対しての処理を追加
+                oldItem =>
+                {
+                    oldItem.PhysicalPageCollection.CollectionChanged -= OnPhysicalPageCollectionChanged;
+
+                    oldItem.PhysicalPageCollection.CastedCollectionDoAction<PhysicalPage, PhysicalPage>(pp =>
+                    {
+                        pp.PageElementCollection.CollectionChanged -= OnLogicalPageCollectionChanged;
+
+                        pp.PageElementCollection.CastedCollectionDoAction<PageElement, LogicalPage>(lp =>
+                        {
+                            lp.ObjectCollection.CollectionChanged -= OnObjectCollectionChanged;
+                            lp.ObjectCollection.OfType<PageElement>().ToList().ForEach(obj =>
+                            {
+                                RemoveDictionaryItems(ImageInfoListBoxItemDic, obj);
+                                RemoveDictionaryItems(ImageInfoCanvasDic, obj);
+                            });
+                            RemoveDictionaryItems(LogicalPageListBoxItemDic, lp);
+                            RemoveDictionaryItems(LogicalPageCanvasDic, lp);
+                        });
+
+                        RemoveDictionaryItems(PhysicalPageListBoxItemDic, pp);
+                        RemoveDictionaryItems(PhysicalPageCanvasDic, pp);
+                    });
+                });
+
             // リセットされた場合はコレクションから個々の情報が削除されるイベントは発生しないので、リソース解放もここで行う
             if (e.Action == NotifyCollectionChangedAction.Reset)
             {
