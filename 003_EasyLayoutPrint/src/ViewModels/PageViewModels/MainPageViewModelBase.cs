@@ -857,16 +857,17 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels {
         calcWidth += firstPage.OrgWidth * currentViewScalingRate;
       }
 
-      // The returned width is the viewer width, less the bar width when a vertical bar shows.
-      calcWidth = this.ScrollViewerSize.Width;
+      // The returned width is the larger of the scaled page width and the viewer width, less the
+      // bar width when a vertical bar shows.
+      var viewerWidth = this.ScrollViewerSize.Width;
 
       // ScrollViewParam.ScrollViewerSizeを使っているが、
       // 実際に表示されているスクロールエリアからはみ出す値が一時的に入ってくる場合がある
       if (this.IsDisplayScrollBar.YDirValue) {
-        calcWidth -= PageLayoutDefine.SCROLL_BAR_SIZE;
+        viewerWidth -= PageLayoutDefine.SCROLL_BAR_SIZE;
       }
 
-      return calcWidth;
+      return Math.Max(calcWidth, viewerWidth);
     }
 
     /// <summary>
