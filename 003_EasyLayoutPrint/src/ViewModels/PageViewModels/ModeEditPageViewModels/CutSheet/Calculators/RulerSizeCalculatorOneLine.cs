@@ -4,6 +4,7 @@
  */
 using EasyLayoutPrint.ViewModels.Defines;
 using Elp.Pages;
+using System;
 using System.Collections.Generic;
 using System.Windows;
 
@@ -46,9 +47,9 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
         /// <returns>行数</returns>
         public override int CalcPhysicalPageRowCount()
         {
-            // One row per sheet. An empty list gives 0 rows, and then the base height uses a row
-            // count of -1.
-            return this.PhysicalPageCount;
+            // One row per sheet, and at least one row, as with the column count, so an empty list
+            // keeps the base height from going negative.
+            return Math.Max(1, this.PhysicalPageCount);
         }
 
         #endregion
