@@ -50,7 +50,11 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
         public override int CalcPhysicalPageRowCount()
         {
             // This is the row count rounded up to whole rows: 5 sheets give 2+1 = 3 rows, 4 sheets
-            // give 2 rows, and 0 sheets give 0 rows.
+            // give 2 rows, and 0 sheets give 1 row, as with the column count, so the ruler height has no gap.
+            if (this.PhysicalPageCount < 1)
+            {
+                return 1;
+            }
             return (this.PhysicalPageCount / 2) + (this.PhysicalPageCount % 2);
         }
 
