@@ -1222,6 +1222,19 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
         /// </summary>
         private void OnElapsedTimer(object sender, ElapsedEventArgs e)
         {
+            // The tick is handled on the UI thread; a tick arriving after the timer was stopped is
+            // ignored.
+            if (!Application.Current.Dispatcher.CheckAccess())
+            {
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => this.OnElapsedTimer(sender, e)));
+                return;
+            }
+
+            if (!this.arrowKeyDownTimer.Enabled)
+            {
+                return;
+            }
+
             // The first tick replaces the minimum with OBJECT_MOVE_AMOUNT_OFFSET and each later
             // tick adds another offset, so after n ticks the step is n times the offset.
             if (this.ObjectMovingValue == EditLimitationDefine.OBJECT_MOVE_AMOUNT_MIN)
@@ -1659,7 +1672,10 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
 
             ImageInfo firstSelectedImageInfo = this.SelectedImageInfoCollection.FirstOrDefault();
             this.SelectedImageInfoCollection.Clear();
-            this.SelectedImageInfoCollection.Add(firstSelectedImageInfo);
+            if (firstSelectedImageInfo != null)
+            {
+                this.SelectedImageInfoCollection.Add(firstSelectedImageInfo);
+            }
             //もし複数選択されていたら、トリミングは実行しない
             this.IsTrimmingMode = this.SelectedImageInfoCollection.Count == 1 && !this.IsTrimmingMode;
             // Reset each time the mode is toggled.
@@ -2098,10 +2114,11 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
                 return;
             }
 
-            // The page is not marked as edited after a cut, unlike after paste or delete.
+            // The page is marked as edited after a cut, as after paste or delete.
             this.ModeModel.Cut();
 
             this.ResetScrollableAreaWidth(true);
+            ModeModel.IsUserObjectChanged = true;
         }
 
         /// <summary>
