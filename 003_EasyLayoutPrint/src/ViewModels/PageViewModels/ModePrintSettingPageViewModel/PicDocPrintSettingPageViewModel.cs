@@ -82,7 +82,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModePrintSettingPageViewMode
             double org_width = ModeModel.PhysicalPageCollection.First().OrgWidth;
             double print_width = PageLayoutDefine.PRINT_PAGE_MARGIN.SumHorizontalThickness();
 
-            FitWidthScalingRate = (GetScrollViewerPreviewAreaSize(ScrollViewerSize.Width, IsDisplayScrollBar.YDirValue) - print_width - print_width) / org_width;
+            FitWidthScalingRate = (GetScrollViewerPreviewAreaSize(ScrollViewerSize.Width, IsDisplayScrollBar.YDirValue) - print_width) / org_width;
 
             return FitWidthScalingRate;
         }
