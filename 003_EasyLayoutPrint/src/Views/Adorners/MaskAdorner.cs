@@ -58,6 +58,10 @@ namespace EasyLayoutPrint.Views.Adorners
         public void UpdateMask(FrameworkElement maskingVisual, double opacity, Brush maskBrush)
         {
             // グレーの長方形でマスキング
+            if (maskElement != null)
+            {
+                RemoveVisualChild(maskElement);
+            }
             maskElement = new Rectangle()
             {
                 Width = maskingVisual.ActualWidth,
@@ -66,6 +70,7 @@ namespace EasyLayoutPrint.Views.Adorners
                 Fill = maskBrush,
                 Opacity = opacity
             };
+            AddVisualChild(maskElement);
 
             // The offset must be stored before the layout update, because the update reads it
             // through GetDesiredTransform.
