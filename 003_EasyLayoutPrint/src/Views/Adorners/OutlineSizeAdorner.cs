@@ -38,6 +38,7 @@ namespace EasyLayoutPrint.Views.Adorners
             : base(owner)
         {
             this.child = outlineControl;
+            this.AddVisualChild(this.child);
         }
 
         /// <summary>
