@@ -165,17 +165,25 @@ namespace EasyLayoutPrint.Views.Adorners
                 ResizeAdorner ra = new ResizeAdorner(me, null);
 
                 // An element that is not yet initialized may have no adorner layer, so adding
-                // waits for its Loaded event. Each Loaded raised afterwards runs this add again.
+                // waits for its Loaded event. Each later Loaded adds it again until a newer
+                // template has replaced it; the handler then removes itself.
                 if (me.IsInitialized)
                 {
                     ra.AddToAdornerLayer();
                 }
                 else
                 {
-                    me.Loaded += (s, ea) =>
+                    RoutedEventHandler onLoaded = null;
+                    onLoaded = (s, ea) =>
                     {
+                        if (me.GetValue(TemplateProperty) != e.NewValue)
+                        {
+                            me.Loaded -= onLoaded;
+                            return;
+                        }
                         ra.AddToAdornerLayer();
                     };
+                    me.Loaded += onLoaded;
                 }
 
                 var newTemplate = e.NewValue as ControlTemplate;
