@@ -142,17 +142,25 @@ namespace EasyLayoutPrint.Views.Adorners
                 var irignitePinAdorner = new TransparentImageAdorner(me, null);
 
                 // An element that is not yet initialized may have no adorner layer, so adding
-                // waits for Loaded. The handler runs again on every later Loaded.
+                // waits for Loaded. Each later Loaded adds it again until a newer template has
+                // replaced it; the handler then removes itself.
                 if (me.IsInitialized)
                 {
                     irignitePinAdorner.AddToAdornerLayer();
                 }
                 else
                 {
-                    me.Loaded += (s, ea) =>
+                    RoutedEventHandler onLoaded = null;
+                    onLoaded = (s, ea) =>
                     {
+                        if (me.GetValue(TemplateProperty) != e.NewValue)
+                        {
+                            me.Loaded -= onLoaded;
+                            return;
+                        }
                         irignitePinAdorner.AddToAdornerLayer();
                     };
+                    me.Loaded += onLoaded;
                 }
 
                 var newTemplate = e.NewValue as ControlTemplate;
