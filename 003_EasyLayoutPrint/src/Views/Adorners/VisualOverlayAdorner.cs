@@ -118,7 +118,12 @@ namespace EasyLayoutPrint.Views.Adorners
                 };
                 rect.Fill = overlayBrush;
             }
+            if (this.overlay != null)
+            {
+                this.RemoveVisualChild(this.overlay);
+            }
             this.overlay = rect;
+            this.AddVisualChild(rect);
             this.UpdateOffset(overlaySrcVisual);
         }
 
