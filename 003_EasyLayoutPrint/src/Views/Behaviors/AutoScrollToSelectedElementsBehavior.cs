@@ -104,10 +104,20 @@ namespace EasyLayoutPrint.Views.Behaviors
 
             // Creates a new command on each attach, which replaces any value set earlier.
             this.UpdateAutoScrollCommand = new DelegateCommand(UpdateAutoScrollCommandExecute, null);
+
+            if (this.EditPage != null)
+            {
+                this.EditPage.SelectedListBoxItemCollection.CollectionChanged -= this.OnSelectedElementsCollectionChanged;
+                this.EditPage.SelectedListBoxItemCollection.CollectionChanged += this.OnSelectedElementsCollectionChanged;
+            }
         }
 
         protected override void OnDetaching()
         {
+            if (this.EditPage != null)
+            {
+                this.EditPage.SelectedListBoxItemCollection.CollectionChanged -= this.OnSelectedElementsCollectionChanged;
+            }
             base.OnDetaching();
         }
 
@@ -215,8 +225,8 @@ namespace EasyLayoutPrint.Views.Behaviors
                     }
 
                     // Each later element can move the rectangle's X or Y, or reset its Width or
-                    // Height from that element's own corners, wherever it extends past the current
-                    // rectangle.
+                    // Height measured from the rectangle's left or top, wherever it extends past
+                    // the current rectangle.
                     if (elementsRect.TopLeft.X > partsAreaLeftTop.X)
                     {
                         elementsRect.X = partsAreaLeftTop.X;
@@ -229,12 +239,12 @@ namespace EasyLayoutPrint.Views.Behaviors
 
                     if (elementsRect.BottomRight.X < partsAreaBottomRight.X)
                     {
-                        elementsRect.Width = partsAreaBottomRight.X - partsAreaLeftTop.X;
+                        elementsRect.Width = partsAreaBottomRight.X - elementsRect.X;
                     }
 
                     if (elementsRect.BottomRight.Y < partsAreaBottomRight.Y)
                     {
-                        elementsRect.Height = partsAreaBottomRight.Y - partsAreaLeftTop.Y;
+                        elementsRect.Height = partsAreaBottomRight.Y - elementsRect.Y;
                     }
                 });
                 // Grows the rectangle by SCROLLABLE_AREA_MAGIN on every side, so the scroll leaves
