@@ -114,6 +114,12 @@ namespace EasyLayoutPrint.Views.Behaviors
         protected override void OnAttached()
         {
             base.OnAttached();
+
+            if (this.EditPage != null)
+            {
+                this.EditPage.SelectedListBoxItemCollection.CollectionChanged -= this.OnSelectedElementsCollectionChanged;
+                this.EditPage.SelectedListBoxItemCollection.CollectionChanged += this.OnSelectedElementsCollectionChanged;
+            }
         }
 
         /// <summary>
@@ -121,6 +127,11 @@ namespace EasyLayoutPrint.Views.Behaviors
         /// </summary>
         protected override void OnDetaching()
         {
+            if (this.EditPage != null)
+            {
+                this.EditPage.SelectedListBoxItemCollection.CollectionChanged -= this.OnSelectedElementsCollectionChanged;
+            }
+
             base.OnDetaching();
         }
         #endregion
