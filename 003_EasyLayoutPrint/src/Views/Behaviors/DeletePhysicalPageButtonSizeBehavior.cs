@@ -202,7 +202,11 @@ namespace EasyLayoutPrint.Views.Behaviors
                     buttonSize = professionalDeleteButtonSize + fixedButtonSize;
                 }
 
-                var baseMargin = PageLayoutDefine.PHYSICAL_PAGE_DELETE_BUTTON_MARGIN;
+                var baseMargin = new Thickness(
+                    Math.Floor(PageLayoutDefine.PHYSICAL_PAGE_DELETE_BUTTON_MARGIN.Left / this.ViewScalingRate),
+                    Math.Floor(PageLayoutDefine.PHYSICAL_PAGE_DELETE_BUTTON_MARGIN.Top / this.ViewScalingRate),
+                    Math.Floor(PageLayoutDefine.PHYSICAL_PAGE_DELETE_BUTTON_MARGIN.Right / this.ViewScalingRate),
+                    Math.Floor(PageLayoutDefine.PHYSICAL_PAGE_DELETE_BUTTON_MARGIN.Bottom / this.ViewScalingRate));
 
                 // 中心座標の差が正の場合は、超えていないので変更しない
                 if (centerDiffX.SafeLessThan(0))
@@ -223,7 +227,7 @@ namespace EasyLayoutPrint.Views.Behaviors
                 AssociatedObject.Height = Math.Floor(buttonSize);
 
                 // Only the sides found too small are recalculated here; the other sides of
-                // baseMargin keep the values of PHYSICAL_PAGE_DELETE_BUTTON_MARGIN.
+                // baseMargin keep the values of PHYSICAL_PAGE_DELETE_BUTTON_MARGIN divided by the rate.
                 AssociatedObject.Margin = baseMargin;
 
                 return;
