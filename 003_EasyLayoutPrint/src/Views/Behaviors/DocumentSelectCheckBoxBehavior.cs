@@ -163,6 +163,9 @@ namespace EasyLayoutPrint.Views.Behaviors
             // Rows recycled by virtualization unload, and this removes their handlers from the
             // shared list box and item.
             this.OnDetaching();
+
+            // 再ロード時に再度フックするため、ロードイベントのみ戻す
+            this.AssociatedObject.Loaded += this.AssociatedObject_Loaded;
         }
 
         /// <summary>
@@ -173,6 +176,12 @@ namespace EasyLayoutPrint.Views.Behaviors
         /// <param name="e">送信引数</param>
         private void AssociatedObject_Loaded(object sender, RoutedEventArgs e)
         {
+            // アンロードで外したチェックボックス自身のイベントを戻す（重複登録を避ける）
+            this.AssociatedObject.GotFocus -= this.AssociatedObject_GotFocus;
+            this.AssociatedObject.GotFocus += this.AssociatedObject_GotFocus;
+            this.AssociatedObject.Unloaded -= this.AssociatedObject_Unloaded;
+            this.AssociatedObject.Unloaded += this.AssociatedObject_Unloaded;
+
             // CheckBox→ContentPresenter→ListBoxItem
             var frameworkElement = this.AssociatedObject.TemplatedParent as FrameworkElement;
             // The CheckBox sits in a ContentPresenter inside the ListBoxItem, so two
