@@ -633,8 +633,14 @@ namespace EasyLayoutPrint.Views.Behaviors
         {
 
             // NOTE:実行条件に合致した場合のみ、ドラッグ部品から解放された際の応答メソッドを呼ぶ
+            if (e.ChangedButton != MouseButton.Left)
+            {
+                return;
+            }
+
             if (IsTrimmingMode || dragGhost == null)
             {
+                if (!IsTrimmingMode) this.AssociatedObject.ReleaseMouseCapture();
                 return;
             }
 
