@@ -858,13 +858,14 @@ namespace EasyLayoutPrint.Views.Behaviors
 
         /// <summary>
         /// Keeps an index that is already valid for this list across ghost rebuilds, and looks it
-        /// up only when it is -1 or out of range. It stays -1 when DragItem's data has no adorner
-        /// element in the list.
+        /// up only when it is -1, out of range, or points at an element of another item. It stays
+        /// -1 when DragItem's data has no adorner element in the list.
         /// </summary>
         private void KeepDragItemIndex(List<FrameworkElement> selectedItemCanvasList)
         {//ドラッグ対象が画像１つ（複数ページ跨ぎ画像トリミング）かそれ以外か判別
             if (this.dragItemIndex < 0 ||
-                this.dragItemIndex > selectedItemCanvasList.Count - 1)
+                this.dragItemIndex > selectedItemCanvasList.Count - 1 ||
+                selectedItemCanvasList[this.dragItemIndex].DataContext != (this.DragItem as FrameworkElement)?.DataContext)
             {
                 object? dragItemDataContext = null;
                 if (this.DragItem is FrameworkElement)
