@@ -230,7 +230,7 @@ namespace EasyLayoutPrint.Views.Behaviors
 		{
 			// The size is only computed when the right and bottom edge items are pages. Otherwise
 			// a zero Size is returned.
-			if( rightEdgeObj.DataContext is LogicalPage && bottomEdgeObj.DataContext is LogicalPage )
+			if( rightEdgeObj?.DataContext is LogicalPage && bottomEdgeObj?.DataContext is LogicalPage )
 			{
 				var rightEleLogic  = (LogicalPage)rightEdgeObj.DataContext;
 				var bottomEleLogic = (LogicalPage)bottomEdgeObj.DataContext;
