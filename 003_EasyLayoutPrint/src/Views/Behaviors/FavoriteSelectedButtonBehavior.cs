@@ -80,12 +80,13 @@ namespace EasyLayoutPrint.Views.Behaviors
         }
 
         /// <summary>
-        /// Also reached from the Unloaded handler; removing a handler that is not subscribed does
-        /// nothing, so running this twice is harmless.
+        /// Removes every handler, Loaded included; removing a handler that is not subscribed does
+        /// nothing, so running this after Unloaded is harmless.
         /// </summary>
         protected override void OnDetaching()
         {
             RemoveEventHandler();
+            this.AssociatedObject.Loaded -= AssociatedObject_Loaded;
             base.OnDetaching();
         }
 
@@ -113,7 +114,7 @@ namespace EasyLayoutPrint.Views.Behaviors
         {
             // Everything except Loaded is unsubscribed, so the button's next Loaded restores the
             // handlers.
-            this.OnDetaching();
+            RemoveEventHandler();
         }
 
         /// <summary>
