@@ -45,7 +45,7 @@ namespace EasyLayoutPrint.Views.Behaviors
             DependencyProperty.RegisterAttached("MaxLength"
                                                 , typeof(int)
                                                 , typeof(InputSuppressingComboBoxBehavior)
-                                                , new UIPropertyMetadata(1, OnMaxLengthChanged));
+                                                , new UIPropertyMetadata(0, OnMaxLengthChanged));
 
         /// <summary>
         /// Enter時に前後のコントロールにフォーカスするのか判定するDependencyProperty
