@@ -76,6 +76,7 @@ namespace EasyLayoutPrint.Views.Behaviors
         {
             // The state after the change decides, so removing the last selected item restores full
             // opacity.
+            if (this.AssociatedObject == null) { return; }
             if (EditPage.SelectedListBoxItemCollection.Any())
             {
                 this.AssociatedObject.Opacity = 0.5;
