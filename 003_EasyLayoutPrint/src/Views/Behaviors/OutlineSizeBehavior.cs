@@ -394,15 +394,27 @@ namespace EasyLayoutPrint.Views.Behaviors
             var owner = d?.AsCast<OutlineSizeBehavior>();
             if (owner != null)
             {
-                // Whichever of the two properties changed, the handlers are added to both current
-                // collections.
+                // Whichever of the two properties changed, the handlers leave the replaced
+                // collection and are attached once to both current collections.
+                if (e.OldValue is ObservableCollection<ImageInfo> oldImages)
+                {
+                    oldImages.CollectionChanged -= owner.OnSelectedImageinfoChanged;
+                }
+
+                if (e.OldValue is ObservableCollection<PhysicalPage> oldPages)
+                {
+                    oldPages.CollectionChanged -= owner.OnSelectedPhysicalPageChanged;
+                }
+
                 if (owner.SelectedImageInfoCollection != null)
                 {
+                    owner.SelectedImageInfoCollection.CollectionChanged -= owner.OnSelectedImageinfoChanged;
                     owner.SelectedImageInfoCollection.CollectionChanged += owner.OnSelectedImageinfoChanged;
                 }
 
                 if (owner.SelectedPhysicalPageCollection != null)
                 {
+                    owner.SelectedPhysicalPageCollection.CollectionChanged -= owner.OnSelectedPhysicalPageChanged;
                     owner.SelectedPhysicalPageCollection.CollectionChanged += owner.OnSelectedPhysicalPageChanged;
                 }
             }
@@ -584,10 +596,12 @@ namespace EasyLayoutPrint.Views.Behaviors
                 if (Mouse.LeftButton == MouseButtonState.Pressed)
                 {
                     // ドラッグ後にマウスを離したタイミングでテンプレートを起動して表示（キャンセルされる可能性もある）
+                    this.AssociatedObject.PreviewMouseUp -= this.TryDeferredCommand;
                     this.AssociatedObject.PreviewMouseUp += this.TryDeferredCommand;
                     // Added on every single-item selection made with the button down.
                     // MultiSelectedDeleteProtrudingWidth removes itself only once the selection
                     // has grown past one item by mouse-up.
+                    this.AssociatedObject.PreviewMouseUp -= this.MultiSelectedDeleteProtrudingWidth;
                     this.AssociatedObject.PreviewMouseUp += this.MultiSelectedDeleteProtrudingWidth;
 
                     // Bound to MouseButtonEventArgs, so it runs on the PreviewMouseUp passed
@@ -743,7 +757,7 @@ namespace EasyLayoutPrint.Views.Behaviors
 
         private void DeferredInitAdorner()
         {
-            this.AssociatedObject.MouseUp -= this.TryDeferredCommand;
+            this.AssociatedObject.PreviewMouseUp -= this.TryDeferredCommand;
 
             // HACK 例外対策
             // CollectionChangedイベントがほぼ同時に複数渡された場合に、this.PageCanvasDic.Add()が
@@ -920,11 +934,12 @@ namespace EasyLayoutPrint.Views.Behaviors
         private void ScrollViewer_SizeChanged(object sender, SizeChangedEventArgs e)
         {
             // Debounce: the timer is static and shared by every instance. Each resize drops the
-            // previous timer's handler, hides the adorner layer and starts a fresh 300 ms timer,
-            // so only the last resize of a burst repositions the label.
+            // previous timer's handler and stops it, hides the adorner layer and starts a fresh
+            // 300 ms timer, so only the last resize of a burst repositions the label.
             if (timer != null)
             {
                 timer.Tick -= this.OnIntervalElapsed;
+                timer.Stop();
                 timer = null;
             }
 
@@ -1062,7 +1077,7 @@ namespace EasyLayoutPrint.Views.Behaviors
                 // Rotated: top is the first selected image's Left minus the label height plus
                 // margin, divided by ViewScalingRate. Example: Left 10, label height 20 and rate
                 // 0.5 give top = 10 - 24/0.5 = -38.
-                var top = this.SelectedImageInfoCollection.FirstOrDefault().Left - (this.outlineAdorner.ActualHeight + this.outlineMargn) / this.ViewScalingRate;
+                var firstImage = this.SelectedImageInfoCollection.FirstOrDefault();
 
                 if (this.placementAxis.X < 0)
                 {
@@ -1070,6 +1085,13 @@ namespace EasyLayoutPrint.Views.Behaviors
                     // re-entered.
                     this.placementAxis = new Point(this.outlineMargn, this.placementAxis.Y);
                 }
+
+                if (firstImage == null)
+                {
+                    return;
+                }
+
+                var top = firstImage.Left - (this.outlineAdorner.ActualHeight + this.outlineMargn) / this.ViewScalingRate;
 
                 // Example: with top -38, LeftGridAreaWidth 30 and width 0, the threshold is -30,
                 // so the width becomes |-38 + 30 - 0| = 8. With top -20 it would be 0.
