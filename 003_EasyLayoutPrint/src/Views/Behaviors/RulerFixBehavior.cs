@@ -80,7 +80,12 @@ namespace EasyLayoutPrint.Views.Behaviors
     private static void OnScrollViewerAttached(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       if (d is RulerFixBehavior behavior)
-        behavior.ScrollViewer.LayoutUpdated += behavior.OnLayoutUpdate;
+      {
+        if (e.OldValue is ScrollViewer oldViewer)
+          oldViewer.LayoutUpdated -= behavior.OnLayoutUpdate;
+        if (e.NewValue is ScrollViewer newViewer)
+          newViewer.LayoutUpdated += behavior.OnLayoutUpdate;
+      }
     }
 
 
