@@ -194,9 +194,9 @@ namespace EasyLayoutPrint.Views.Behaviors
         // offset cannot leave content shifted on an axis the user cannot scroll.
         if (behavior.AssociatedObject.DataContext is ImageSelectPageViewModelBase)
         {
-          if (behavior.IsDisplayScrollBar.XDirValue == false)
+          if ((behavior.IsViewRotate ? behavior.IsDisplayScrollBar.YDirValue : behavior.IsDisplayScrollBar.XDirValue) == false)
             offset.X = 0;
-          if (behavior.IsDisplayScrollBar.YDirValue == false)
+          if ((behavior.IsViewRotate ? behavior.IsDisplayScrollBar.XDirValue : behavior.IsDisplayScrollBar.YDirValue) == false)
             offset.Y = 0;
         }
 
