@@ -47,6 +47,10 @@ namespace EasyLayoutPrint.Views.Behaviors
     {
       // Only lists that raise change notifications are followed. Items already in the list are
       // synced at once if the dictionary is present.
+      if (d is SelectionChangedBehavior oldBehavior && e.OldValue is INotifyCollectionChanged oldList)
+      {
+        oldList.CollectionChanged -= oldBehavior.OnSelectedItemCollectionCollectionChanged;
+      }
       if (d is SelectionChangedBehavior behavior && e.NewValue is IList list && e.NewValue is INotifyCollectionChanged)
       {
         ((INotifyCollectionChanged)e.NewValue).CollectionChanged += behavior.OnSelectedItemCollectionCollectionChanged;
@@ -61,7 +65,11 @@ namespace EasyLayoutPrint.Views.Behaviors
     private static void OnListBoxItemDicChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       if (!(d is SelectionChangedBehavior behavior)) { return; }
-      if (behavior.SelectedItemCollection != null && behavior.SelectedItemCollection.Count > 0)
+      if (e.OldValue is ObservableDictionary<object, FrameworkElement> oldDic)
+      {
+        oldDic.CollectionChanged -= behavior.OnListBoxItemDicCollectionChanged;
+      }
+      if (behavior.ListBoxItemDic != null && behavior.SelectedItemCollection != null && behavior.SelectedItemCollection.Count > 0)
       {
         behavior.SyncSelectionListBoxItem();
       }
