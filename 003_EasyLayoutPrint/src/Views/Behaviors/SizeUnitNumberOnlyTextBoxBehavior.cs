@@ -318,6 +318,7 @@ namespace EasyLayoutPrint.Views.Behaviors
             {
                 txtBox.Text = string.Format(SizeTextCreateUtil.ConvertViewStringFormatUnit(value, obj2.SizeUnitType));
             }
+            obj2.isTextChanged = true;
         }
 
         /// <summary>
@@ -351,6 +352,7 @@ namespace EasyLayoutPrint.Views.Behaviors
             {
                 txtBox.Text = "";
             }
+            obj2.isTextChanged = true;
         }
 
         private void AssociatedObject_PreviewTextInput(object sender, TextCompositionEventArgs e)
@@ -371,10 +373,10 @@ namespace EasyLayoutPrint.Views.Behaviors
                     {
                         var selectionNum = textBox.SelectionStart;
                         var sepNum = textBox.Text.IndexOf(Separator);
-                        // A second separator is refused when the caret is just after or just
-                        // before the existing one; in "12.5" the separator is at index 2, so caret
-                        // 2 or 3 rejects it.
-                        if (sepNum == selectionNum - 1 || sepNum == selectionNum)
+                        // A second separator is refused when the existing one is not inside the
+                        // selection, and also when the caret is just after or just before it; in
+                        // "12.5" the separator is at index 2, so caret 2 or 3 rejects it.
+                        if (sepNum == selectionNum - 1 || sepNum == selectionNum || (sepNum != -1 && (sepNum < selectionNum || sepNum >= selectionNum + textBox.SelectionLength)))
                         {
                             // The keystroke is swallowed, the box normalised and selected, and the
                             // flag restored because this keystroke adds no text.
@@ -591,8 +593,8 @@ namespace EasyLayoutPrint.Views.Behaviors
 
         /// <summary>
         /// Predicts whether Backspace or Delete would leave only the separator. With a selection,
-        /// it trims any of the selected characters from the start, or from the end if the start is
-        /// unchanged; "5." with "5" selected leaves ".", so true. With no selection and two
+        /// it removes the selected range from the text; "5." with "5" selected leaves ".", so
+        /// true. With no selection and two
         /// characters, the deleted character is at the caret for Delete or before it for Backspace.
         /// In ".5", Backspace at caret 2 deletes index 1 rather than separator index 0, so true.
         /// </summary>
@@ -607,7 +609,7 @@ namespace EasyLayoutPrint.Views.Behaviors
                     if (textBox.SelectedText.Length != 0)
                     {
                         string copyText = string.Copy(textBox.Text);
-                        string convertText = copyText.TrimStart(textBox.SelectedText.ToCharArray());
+                        string convertText = copyText.Remove(textBox.SelectionStart, textBox.SelectionLength);
                         if (convertText.Equals(copyText))
                         {
                             convertText = copyText.TrimEnd(textBox.SelectedText.ToCharArray());
