@@ -161,9 +161,12 @@ namespace EasyLayoutPrint.Views.Behaviors
         {
             // Same three handlers that the change callback subscribed, so the item no longer
             // points back to this behavior.
-            this.SelectedListBoxItem.Selected -= OnSelectedListBoxItem;
-            this.SelectedListBoxItem.Unselected -= OnUnselectedListBoxItem;
-            this.SelectedListBoxItem.Unloaded -= OnUnloadedSelectedListBoxItem;
+            if (this.SelectedListBoxItem != null)
+            {
+                this.SelectedListBoxItem.Selected -= OnSelectedListBoxItem;
+                this.SelectedListBoxItem.Unselected -= OnUnselectedListBoxItem;
+                this.SelectedListBoxItem.Unloaded -= OnUnloadedSelectedListBoxItem;
+            }
             // Setting SelectedListBoxItem to null fires the change callback, which subscribes to
             // nothing for a null value.
             this.ImageElement = null;
@@ -226,6 +229,7 @@ namespace EasyLayoutPrint.Views.Behaviors
                     else
                     {
                         // GridをLoadイベント時にUIElementをセットする
+                        this.AssociatedObject.Loaded -= OnAssociateObjectLoaded;
                         this.AssociatedObject.Loaded += OnAssociateObjectLoaded;
                     }
                 }
