@@ -220,7 +220,12 @@ namespace EasyLayoutPrint.Views.Behaviors
             {
                 // Taking the adorner out of the layer before releasing it keeps a stale overlay
                 // from remaining on screen after unload.
-                AdornerLayer.GetAdornerLayer(DecoratingVisual).Remove(overlayGhost);
+                var layer = AdornerLayer.GetAdornerLayer(DecoratingVisual);
+                if (isVisible && layer != null)
+                {
+                    layer.Remove(overlayGhost);
+                }
+                this.isVisible = false;
                 overlayGhost = null;
             }
             if (EventObserveCanvas != null)
