@@ -80,8 +80,8 @@ namespace EasyLayoutPrint.Views.Controls.Common
                 return;
 
             // srcIndex becomes the last accepted index. dstIndex stays -1 until a change has been
-            // accepted, and until then SelectedIndex is used.
-            srcIndex = dstIndex >= 0 ? dstIndex : SelectedIndex;
+            // accepted, which restores the empty selection.
+            srcIndex = dstIndex;
             // With no subscribers the change cannot be cancelled, but srcIndex is already updated.
             if (SelectionChanging == null)
                 return;
