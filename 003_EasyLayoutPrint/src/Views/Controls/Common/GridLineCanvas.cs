@@ -292,7 +292,7 @@ namespace EasyLayoutPrint.Views.Controls.Common
 			// returned unchanged.
 			uint i = 1;
 			// 表示上の指定間隔が閾値未満なら
-			while( ( gridWidth * this.ViewRate ) < LineReductionThreshold )
+			while( ( gridWidth * this.ViewRate ) > 0 && ( gridWidth * this.ViewRate ) < LineReductionThreshold )
 			{
 				// 閾値を超える間隔なら
 				if( ( ( gridWidth * this.ViewRate ) * i ) > LineReductionThreshold )
