@@ -53,13 +53,13 @@ namespace EasyLayoutPrint.Views.Controls.Common
                     // Scales layout units to source pixels: with Source.Height 1000,
                     // ImageOrgHeight 500 and a first gap at Y 100, the first crop is 200 rows
                     // tall.
-                    int srcHeight = (int)((this.Source.Height * height) / info.ImageOrgHeight);
+                    int srcHeight = (int)((((BitmapSource)this.Source).PixelHeight * height) / info.ImageOrgHeight);
                     // Stays empty when the first strip has no height, so the next crop starts at
                     // source row 0.
                     Int32Rect srcRect = new Int32Rect();
                     if (srcHeight > 0)
                     {
-                        srcRect = new Int32Rect(0, 0, (int)this.Source.Width, srcHeight);
+                        srcRect = new Int32Rect(0, 0, ((BitmapSource)this.Source).PixelWidth, srcHeight);
                         CroppedBitmap cBitmap = new CroppedBitmap((BitmapSource)this.Source, srcRect);
                         dc.DrawImage(cBitmap, new Rect(0, 0, this.Width, height));
                     }
@@ -78,25 +78,25 @@ namespace EasyLayoutPrint.Views.Controls.Common
                         if (endPoint == default(Point)) // last
                         {
                             height = this.Height - disPoint.Y;
-                            srcHeight = (int)(this.Source.Height - lastPos);
+                            srcHeight = (int)(((BitmapSource)this.Source).PixelHeight - lastPos);
                         }
                         else
                         {
                             height = endPoint.Y - disPoint.Y;
-                            srcHeight = (int)(this.Source.Height * height / info.ImageOrgHeight);
+                            srcHeight = (int)(((BitmapSource)this.Source).PixelHeight * height / info.ImageOrgHeight);
                         }
 
                         // 指定のGap長より小さい場合は設定しない
-                        if ((this.Height - (disPoint.Y + height)) < info.GapLength || lastPos + srcHeight > this.Source.Height)
+                        if ((this.Height - (disPoint.Y + height)) < info.GapLength || lastPos + srcHeight > ((BitmapSource)this.Source).PixelHeight)
                         {
                             height = this.Height - disPoint.Y - (gapCount - gapIndex) * info.GapLength;
-                            srcHeight = (int)(this.Source.Height - lastPos);
+                            srcHeight = (int)(((BitmapSource)this.Source).PixelHeight - lastPos);
                         }
                         // Skips empty or negative crops; CroppedBitmap needs a positive size
                         // inside the source.
                         if (lastPos >= 0 && srcHeight > 0)
                         {
-                            srcRect = new Int32Rect(0, lastPos, (int)this.Source.Width, srcHeight);
+                            srcRect = new Int32Rect(0, lastPos, ((BitmapSource)this.Source).PixelWidth, srcHeight);
                             CroppedBitmap cBitmap = new CroppedBitmap((BitmapSource)this.Source, srcRect);
                             dc.DrawImage(cBitmap, new Rect(0, disPoint.Y, this.Width, height));
                         }
@@ -112,11 +112,11 @@ namespace EasyLayoutPrint.Views.Controls.Common
                     // Same scaling as the vertical case, using widths: with Source.Width 1000,
                     // ImageOrgWidth 500 and a first gap at X 100, the first crop is 200 columns
                     // wide.
-                    int srcWidth = (int)((this.Source.Width * width) / info.ImageOrgWidth);
+                    int srcWidth = (int)((((BitmapSource)this.Source).PixelWidth * width) / info.ImageOrgWidth);
                     Int32Rect srcRect2 = new Int32Rect();
                     if (srcWidth > 0)
                     {
-                        srcRect2 = new Int32Rect(0, 0, srcWidth, (int)this.Source.Height);
+                        srcRect2 = new Int32Rect(0, 0, srcWidth, ((BitmapSource)this.Source).PixelHeight);
                         CroppedBitmap cBitmap = new CroppedBitmap((BitmapSource)this.Source, srcRect2);
                         dc.DrawImage(cBitmap, new Rect(0, 0, width, this.Height));
                     }
@@ -131,23 +131,23 @@ namespace EasyLayoutPrint.Views.Controls.Common
                         if (endPoint == default(Point)) // last
                         {
                             width = this.Width - disPoint.X;
-                            srcWidth = (int)(this.Source.Width - lastPos);
+                            srcWidth = (int)(((BitmapSource)this.Source).PixelWidth - lastPos);
                         }
                         else
                         {
                             width = endPoint.X - disPoint.X;
-                            srcWidth = (int)(this.Source.Width * width / info.ImageOrgWidth);
+                            srcWidth = (int)(((BitmapSource)this.Source).PixelWidth * width / info.ImageOrgWidth);
                         }
 
                         // 指定のGap長より小さい場合は設定しない
-                        if ((this.Width - (disPoint.X + width)) < info.GapLength || lastPos + srcWidth > this.Source.Width)
+                        if ((this.Width - (disPoint.X + width)) < info.GapLength || lastPos + srcWidth > ((BitmapSource)this.Source).PixelWidth)
                         {
                             width = this.Width - disPoint.X - (gapCount - gapIndex) * info.GapLength;
-                            srcWidth = (int)(this.Source.Width - lastPos);
+                            srcWidth = (int)(((BitmapSource)this.Source).PixelWidth - lastPos);
                         }
                         if (lastPos >= 0 && srcWidth > 0)
                         {
-                            srcRect2 = new Int32Rect(lastPos, 0, srcWidth, (int)this.Source.Height);
+                            srcRect2 = new Int32Rect(lastPos, 0, srcWidth, ((BitmapSource)this.Source).PixelHeight);
                             CroppedBitmap cBitmap = new CroppedBitmap((BitmapSource)this.Source, srcRect2);
                             dc.DrawImage(cBitmap, new Rect(disPoint.X, 0, width, this.Height));
                         }
