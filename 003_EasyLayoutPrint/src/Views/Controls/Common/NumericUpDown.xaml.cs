@@ -230,7 +230,7 @@ namespace EasyLayoutPrint.Views.Controls.Common
 				// Decimal arithmetic keeps a sum such as 12.3 + 0.1 exact before converting back
 				// to double.
 				decimal value = (decimal)CountValue + (decimal)(StepValue * this.StepValueWeight);
-				if (value >= (decimal)MaxCountValue)
+				if ((MaxCountValue != 0) && (value >= (decimal)MaxCountValue))
 				{
 					value = (decimal)MaxCountValue;
 				}
@@ -343,8 +343,9 @@ namespace EasyLayoutPrint.Views.Controls.Common
 				//ブランクが許可されていて　且つ　入力された値が"0"の場合
 				if (this.IsZeroSetsBlank == true)
 				{
-					// Empty text is tested first, so it never reaches double.Parse.
-					if ((string)sender == "" || double.Parse((string)sender) == 0.0)
+					// Empty or non-numeric text counts as 0, as in SetCountValueText.
+					double enteredValue;
+					if ((string)sender == "" || !double.TryParse((string)sender, out enteredValue) || enteredValue == 0.0)
 					{
 						//"0"はブランクにする
 						CountValueText = "";
