@@ -39,8 +39,7 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
         #region プロパティ
         /// <summary>
         /// Setting a ScrollViewer here subscribes its ScrollChanged and Unloaded events to this
-        /// canvas. Setting null or any other value returns without subscribing or unsubscribing
-        /// anything.
+        /// canvas. The previous ScrollViewer, if any, has both events unsubscribed first.
         /// </summary>
         public static readonly DependencyProperty OwnerScrollViewerProperty =DependencyProperty.Register(
             "OwnerScrollViewer",
@@ -333,10 +332,17 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
         private static void DoOnOwnerScrollViewerPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
             if (!(obj is RelativeCanvas)) return;
+            if (e.OldValue is ScrollViewer)
+            {
+                ((ScrollViewer)e.OldValue).ScrollChanged -= ((RelativeCanvas)obj).OnScrollChanged;
+                ((ScrollViewer)e.OldValue).Unloaded -= ((RelativeCanvas)obj).OnUnLoaded;
+            }
             if (!(e.NewValue is ScrollViewer)) return;
             RelativeCanvas target = (RelativeCanvas)obj;
             ScrollViewer oldCollection = (ScrollViewer)e.NewValue;
+            oldCollection.ScrollChanged -= target.OnScrollChanged;
             oldCollection.ScrollChanged += target.OnScrollChanged;
+            oldCollection.Unloaded -= target.OnUnLoaded;
             oldCollection.Unloaded += target.OnUnLoaded;            
         }
         
