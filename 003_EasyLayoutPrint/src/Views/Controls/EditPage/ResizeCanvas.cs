@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Media;
 using EasyLayoutPrint.Views.Adorners;
 
 namespace EasyLayoutPrint.Views.Controls.EditPage
@@ -268,6 +269,8 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
             // Setup is deferred to Loaded. It needs ResizeHandleTemplate, DecoratingVisual and
             // ObservedListBoxItem.
             this.Loaded += OnLoaded;
+            this.Loaded += OnReloaded;
+            this.Unloaded += OnUnloaded;
         }
         #endregion
 
@@ -310,6 +313,16 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
             // covers GetAdornerLayer returning null when no layer exists above the visual.
             if (resizeAdorner != null && !resizeAdorner.IsArrangeValid && resizeAdorner.Parent != null)
                 AdornerLayer.GetAdornerLayer(DecoratingVisual)?.InvalidateArrange();
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            if (isVisibleResizeAdorner) RemoveResizeAdorner();
+        }
+
+        private void OnReloaded(object sender, RoutedEventArgs e)
+        {
+            if (ObservedListBoxItem != null && ObservedListBoxItem.IsSelected) AddResizeAdorner();
         }
 
         private void OnSelectedObservedListBoxItem(object sender, RoutedEventArgs e)
@@ -359,14 +372,15 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
             // Returns without a decorating visual, or in the state marked shown but with no
             // adorner. When nothing is shown, the rest only hides the canvas.
             if (DecoratingVisual == null || (isVisibleResizeAdorner && resizeAdorner == null)) return;
-            AdornerLayer adornerLayer = AdornerLayer.GetAdornerLayer(DecoratingVisual);
+            AdornerLayer adornerLayer = (resizeAdorner != null ? VisualTreeHelper.GetParent(resizeAdorner) as AdornerLayer : null)
+                                        ?? AdornerLayer.GetAdornerLayer(DecoratingVisual);
 
             if (isVisibleResizeAdorner)
             {
                 // Undoes each step of AddResizeAdorner: unregisters this canvas's context, removes
                 // the adorner, clears the flag and stops the layout hook.
                 multicastManager.Remove(this);
-                adornerLayer.Remove(resizeAdorner);
+                adornerLayer?.Remove(resizeAdorner);
                 isVisibleResizeAdorner =false;
                 DecoratingVisual.LayoutUpdated -= OnLayoutUpdated;
             }
