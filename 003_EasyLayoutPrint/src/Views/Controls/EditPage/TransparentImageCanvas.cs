@@ -319,7 +319,7 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
                 this.AddAdorner();
             }
 
-            // Unhooking makes the setup run only once, so the selection handlers are not
+            // Unhooking makes the setup run once per load, so the selection handlers are not
             // subscribed twice.
             this.Loaded -= this.OnLoaded;
             this.Unloaded += this.OnUnloaded;
@@ -518,14 +518,15 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
         }
 
         /// <summary>
-        /// Clears the adorner reference and unhooks the selection events; Loaded was unhooked in
-        /// OnLoaded, so a second load does not rebuild the adorner.
+        /// Clears the adorner reference and unhooks the selection events; Loaded is hooked again,
+        /// so a second load rebuilds the adorner.
         /// </summary>
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
             this.imageAdorner = null;
 
             this.Unloaded -= this.OnUnloaded;
+            this.Loaded += this.OnLoaded;
 
             this.ObservedListBoxItem.Selected -= this.OnSelectedObservedListBoxItem;
             this.ObservedListBoxItem.Unselected -= this.OnUnselectedObservedListBoxItem;
