@@ -184,7 +184,7 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
             // (nothing is flagged) and Add puts the adorner in the layer. Going from true to
             // false, Remove takes the adorner out and Add just collapses the canvas. An unselected
             // item is left alone, and its next selection applies the current mode.
-            if (itemsControl.ObservedListBoxItem.IsSelected)
+            if (itemsControl.ObservedListBoxItem != null && itemsControl.ObservedListBoxItem.IsSelected)
             {
                 // 上書きのため、いったん取り外して付ける
                 itemsControl.RemoveTrimmingAdorner();
