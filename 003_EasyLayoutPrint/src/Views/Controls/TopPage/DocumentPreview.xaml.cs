@@ -193,7 +193,7 @@ namespace EasyLayoutPrint.Views.Controls.TopPage
         /// <param name="e">変更された依存プロパティの情報</param>
         private static void OnThumbnailSourceChanged(System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
         {
-            // A null new value fails the type test, so none of the steps below run.
+            // A null new value fails the type test and is handled by the branch after this one.
             if (d is DocumentPreview && e.NewValue is ObservableCollection<Elp.Config.Thumbnail>)
             {
                 DocumentPreview self = (DocumentPreview)d;
@@ -215,6 +215,16 @@ namespace EasyLayoutPrint.Views.Controls.TopPage
                 // ThumbnailSource already holds newValue here, so the new collection is the one
                 // subscribed.
                 self.ThumbnailSource.CollectionChanged += self.ThumbnailSource_CollectionChanged;
+            }
+            else if (d is DocumentPreview && e.NewValue == null)
+            {
+                DocumentPreview self = (DocumentPreview)d;
+                if (e.OldValue is ObservableCollection<Elp.Config.Thumbnail> oldValue)
+                {
+                    oldValue.CollectionChanged -= self.ThumbnailSource_CollectionChanged;
+                }
+                self.PageCount = 0;
+                self.HasThumbnailSource = false;
             }
         }
 
