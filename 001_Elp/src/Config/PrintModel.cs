@@ -276,6 +276,7 @@ namespace Elp.Config
                             _virtualDriverQueue = queue;
                             break;
                         }
+                        queue.Dispose();
                     }
                 }
 
@@ -413,6 +414,7 @@ namespace Elp.Config
                 {
                     return queue;
                 }
+                queue.Dispose();
             }
 
             return null;
