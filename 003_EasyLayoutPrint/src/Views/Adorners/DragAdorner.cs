@@ -89,6 +89,7 @@ namespace EasyLayoutPrint.Views.Adorners
             rect.Fill = brush;
 
             child = rect;
+            this.AddVisualChild(child);
         }
 
         /// <summary>
