@@ -82,6 +82,7 @@ namespace EasyLayoutPrint.Views.Behaviors
         {
             // Any() looks at the collection as it stands after the change, whatever kind of change
             // it was.
+            if (this.AssociatedObject == null) { return; }
             if (EditPage.SelectedListBoxItemCollection.Any())
             {
                 this.Opacity = 0.5;
