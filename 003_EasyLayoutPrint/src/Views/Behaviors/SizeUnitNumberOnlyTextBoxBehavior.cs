@@ -48,7 +48,7 @@ namespace EasyLayoutPrint.Views.Behaviors
             DependencyProperty.RegisterAttached("MaxLength"
                                                 , typeof(int)
                                                 , typeof(SizeUnitNumberOnlyTextBoxBehavior)
-                                                , new UIPropertyMetadata(1, OnMaxLengthChanged));
+                                                , new UIPropertyMetadata(0, OnMaxLengthChanged));
 
         /// <summary>
         /// 文字列のフォーマットを判定するDependencyProperty
@@ -273,7 +273,7 @@ namespace EasyLayoutPrint.Views.Behaviors
                 return;
             }
 
-            // The callback runs only when the value differs from the default of 1, so a box where
+            // The callback runs only when the value differs from the default of 0, so a box where
             // it is never set keeps TextBox's own MaxLength.
             txtBox.MaxLength = (int)args.NewValue;
         }
