@@ -65,6 +65,7 @@ namespace EasyLayoutPrint.Views.Behaviors
 
             //対象のコントロールのアンロードイベントを削除
             this.AssociatedObject.Unloaded -= this.AssociatedObject_Unloaded;
+            this.AssociatedObject.Loaded -= OnLoadedAssosiatedObject;
 
             base.OnDetaching();
         }
