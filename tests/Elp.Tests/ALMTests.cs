@@ -56,6 +56,33 @@ namespace Elp.Tests
         }
 
         [Fact]
+        public void ADamagedRecordFile_IsReadAsEmptyAndWrittenAgain()
+        {
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            string module = Path.Combine(dir, "libAlmCount.so");
+            File.Copy(Path.Combine(Path.GetDirectoryName(typeof(ALMTests).Assembly.Location), "libAlmCount.so"), module);
+            SetModulePath(module);
+            FilePathUtil.SafeCreateUserDirectory();
+            File.WriteAllText(ALMManager.ALM_TMP_FILE_PATH, "not a record");
+            try
+            {
+                using (var alm = new ALMManager())
+                {
+                    Assert.Equal("0", alm.GetPropertiesValue(ALMManager.ALMTag.PRINT_FL));
+                    alm.CountUp(ALMManager.ALMTag.PRINT_FL);
+                    Assert.True(alm.Save(true));
+                    Assert.Equal("1", alm.GetPropertiesValue(ALMManager.ALMTag.PRINT_FL));
+                }
+            }
+            finally
+            {
+                SetModulePath(null);
+                File.Delete(ALMManager.ALM_TMP_FILE_PATH);
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
         public void WithoutTheModule_NothingIsCountedOrSaved()
         {
             SetModulePath(null);

@@ -56,6 +56,30 @@ namespace Elp.Tests
         }
 
         [Fact]
+        public void Favorites_SaveAFavouriteWhoseTicketXmlWasNeverSet()
+        {
+            var writer = NewConfigManagement();
+            writer.FavoriteCollection = new ObservableCollection<FavoriteInfo> {
+                new FavoriteInfo { FavoriteSettingName = "Poster A3", PrinterName = "Printer 1", CpptXml = "<psf:PrintTicket>A3</psf:PrintTicket>" },
+                new FavoriteInfo { FavoriteSettingName = "Photo", PrinterName = "Printer 1" },
+            };
+            try
+            {
+                writer.SaveFavorite();
+
+                var reader = NewConfigManagement();
+                Load(reader, "LoadFavorite");
+                Assert.Equal(2, reader.FavoriteCollection.Count);
+                Assert.Equal("<psf:PrintTicket>A3</psf:PrintTicket>", reader.FavoriteCollection[0].CpptXml);
+                Assert.Equal("Photo", reader.FavoriteCollection[1].FavoriteSettingName);
+            }
+            finally
+            {
+                File.Delete(FavoriteDefine.FAVORITE_FILE_PATH);
+            }
+        }
+
+        [Fact]
         public void Favorites_RoundTripWithTheTicketEncrypted()
         {
             var writer = NewConfigManagement();

@@ -41,6 +41,12 @@ namespace Elp.Tests
         }
 
         [Fact]
+        public void StrToVersion_ReadsATwoPartVersion()
+        {
+            Assert.Equal(new Version(1, 10, 0, 0), AppVerCheck.StrToVersion("1.10"));
+        }
+
+        [Fact]
         public void HasNewVersion_IsFalseWhenTheServerHasNoList()
         {
             using (var server = new LoopbackServer())
