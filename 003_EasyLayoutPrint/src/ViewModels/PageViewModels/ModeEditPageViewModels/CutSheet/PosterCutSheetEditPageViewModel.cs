@@ -1116,6 +1116,17 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
         #endregion
         #region OnElapsedTimer
         private void OnElapsedTimer(object sender, ElapsedEventArgs e) {
+            // The tick is handled on the UI thread; a tick arriving after the timer was stopped is
+            // ignored.
+            if (!Application.Current.Dispatcher.CheckAccess()) {
+                Application.Current.Dispatcher.BeginInvoke(new Action(() => this.OnElapsedTimer(sender, e)));
+                return;
+            }
+
+            if (!this.arrowKeyDownTimer.Enabled) {
+                return;
+            }
+
             // The first tick replaces the minimum step with OBJECT_MOVE_AMOUNT_OFFSET, and each
             // later tick adds another OFFSET, so after n ticks the step is n × OFFSET. The timer
             // stops once the step reaches or passes OBJECT_MOVE_AMOUNT_MAX. Because the check
