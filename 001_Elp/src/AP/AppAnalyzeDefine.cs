@@ -212,7 +212,7 @@ namespace Elp.AP
             /// <summary>
             /// フリーレイアウト冊子印刷設定確認画面（印刷後）
             /// </summary>
-            public const string FreelayoutPrintŞetting_After_Print = "Freelayout_PrintSetting_After_Print";
+            public const string FreelayoutPrintSetting_After_Print = "Freelayout_PrintSetting_After_Print";
 
             /// <summary>
             /// 画像・ポスター印刷画面
