@@ -50,7 +50,7 @@ namespace EasyLayoutPrint.Views.Controls.Common
                 case 0:
                 case 180:
                     double height = startPoint.Y;
-                    // Scales layout units to source pixels: with Source.Height 1000,
+                    // Scales layout units to source pixels: with PixelHeight 1000,
                     // ImageOrgHeight 500 and a first gap at Y 100, the first crop is 200 rows
                     // tall.
                     int srcHeight = (int)((((BitmapSource)this.Source).PixelHeight * height) / info.ImageOrgHeight);
@@ -109,7 +109,7 @@ namespace EasyLayoutPrint.Views.Controls.Common
                 case 90:
                 case 270:
                     double width = startPoint.X;
-                    // Same scaling as the vertical case, using widths: with Source.Width 1000,
+                    // Same scaling as the vertical case, using widths: with PixelWidth 1000,
                     // ImageOrgWidth 500 and a first gap at X 100, the first crop is 200 columns
                     // wide.
                     int srcWidth = (int)((((BitmapSource)this.Source).PixelWidth * width) / info.ImageOrgWidth);
