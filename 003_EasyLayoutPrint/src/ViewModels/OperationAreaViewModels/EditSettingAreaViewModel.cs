@@ -1604,7 +1604,6 @@ namespace EasyLayoutPrint.ViewModels.OperationAreaViewModels
 
 		private double GetPaperWidthDefValue()
 		{
-			// Used only by the constructor to seed the custom width.
 			var mic = this.mainModel.PrintSettingInfo.PrinterDefaultValues.PaperDefWidthMicrometer;
 			var max = Elp.Util.SizeUnitConvertUtil.ConvertFromMicrometer(mic, this.SizeUnitType);
 			return max;
