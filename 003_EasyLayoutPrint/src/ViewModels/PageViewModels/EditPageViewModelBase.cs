@@ -2293,7 +2293,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels
                         pp.PageElementCollection.CastedCollectionDoAction<PageElement, LogicalPage>(lp =>
                         {
                             lp.ObjectCollection.CollectionChanged -= OnObjectCollectionChanged;
-                            lp.ObjectCollection.OfType<PageElement>().ToList().ForEach(obj =>
+                            lp.ObjectCollection.ToList().ForEach(obj =>
                             {
                                 RemoveDictionaryItems(ImageInfoListBoxItemDic, obj);
                                 RemoveDictionaryItems(ImageInfoCanvasDic, obj);
