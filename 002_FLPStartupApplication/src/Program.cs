@@ -19,20 +19,20 @@ namespace FLPStartupApplication
         {
             try
             {
-                string iCntMutexName = Application.ProductName;
+                string mutexName = Application.ProductName;
                 Mutex hMutexInstance = null;
-                bool hasHandle = false;
+                bool isAlreadyRunning = false;
 
                 // The mutex is named after Application.ProductName and created unowned, and
                 // WaitOne(0) tries to take it without waiting. An AbandonedMutexException still
-                // grants ownership, so hasHandle stays false and this process runs.
-                hMutexInstance = new Mutex( false, iCntMutexName );
+                // grants ownership, so isAlreadyRunning stays false and this process runs.
+                hMutexInstance = new Mutex( false, mutexName );
                 try
                 {
                     // ミューテックスが取得できているかどうか?
                     if( hMutexInstance.WaitOne( 0, false ) == false)
                     {
-                        hasHandle = true;  
+                        isAlreadyRunning = true;  
                     }
                 }
                 catch( System.Threading.AbandonedMutexException )
@@ -40,7 +40,7 @@ namespace FLPStartupApplication
                 }
 
                 // ミューテックスが取得できているかどうか?
-                if( hasHandle == false )
+                if( isAlreadyRunning == false )
                 {
                     //  スプーラ監視起動
                     Startup startup = new Startup();
