@@ -1592,40 +1592,34 @@ namespace EasyLayoutPrint.ViewModels.OperationAreaViewModels
 		{
 			// The paper limits come from the printer defaults in micrometres and are converted to
 			// the display unit on each call.
-			var min = Elp.Util.SizeUnitConvertUtil.ConvertFromMicrometer(this.mainModel.PrintSettingInfo.PrinterDefaultValues.PaperMinWidthMicrometer, this.SizeUnitType);
-			return min;
+			return Elp.Util.SizeUnitConvertUtil.ConvertFromMicrometer(this.mainModel.PrintSettingInfo.PrinterDefaultValues.PaperMinWidthMicrometer, this.SizeUnitType);
 		}
 
 		private double GetPaperWidthMaxValue()
 		{
-			var max = Elp.Util.SizeUnitConvertUtil.ConvertFromMicrometer(this.mainModel.PrintSettingInfo.PrinterDefaultValues.PaperMaxWidthMicrometer, this.SizeUnitType);
-			return max;
+			return Elp.Util.SizeUnitConvertUtil.ConvertFromMicrometer(this.mainModel.PrintSettingInfo.PrinterDefaultValues.PaperMaxWidthMicrometer, this.SizeUnitType);
 		}
 
 		private double GetPaperWidthDefValue()
 		{
 			var mic = this.mainModel.PrintSettingInfo.PrinterDefaultValues.PaperDefWidthMicrometer;
-			var max = Elp.Util.SizeUnitConvertUtil.ConvertFromMicrometer(mic, this.SizeUnitType);
-			return max;
+			return Elp.Util.SizeUnitConvertUtil.ConvertFromMicrometer(mic, this.SizeUnitType);
 		}
 
 		private double GetPaperLengthMinValue()
 		{
-			var min = Elp.Util.SizeUnitConvertUtil.ConvertFromMicrometer(this.mainModel.PrintSettingInfo.PrinterDefaultValues.PaperMinLengthMicrometer, this.SizeUnitType);
-			return min;
+			return Elp.Util.SizeUnitConvertUtil.ConvertFromMicrometer(this.mainModel.PrintSettingInfo.PrinterDefaultValues.PaperMinLengthMicrometer, this.SizeUnitType);
 		}
 
 		private double GetPaperLengthMaxValue()
 		{
-			var max = Elp.Util.SizeUnitConvertUtil.ConvertFromMicrometer(this.mainModel.PrintSettingInfo.PrinterDefaultValues.PaperMaxLengthMicrometer, this.SizeUnitType);
-			return max;
+			return Elp.Util.SizeUnitConvertUtil.ConvertFromMicrometer(this.mainModel.PrintSettingInfo.PrinterDefaultValues.PaperMaxLengthMicrometer, this.SizeUnitType);
 		}
 
 		private double GetPaperLengthDefValue()
 		{
 			double mic = this.mainModel.PrintSettingInfo.PrinterDefaultValues.PaperDefLengthMicrometer;
-			var max = Elp.Util.SizeUnitConvertUtil.ConvertFromMicrometer(mic, this.SizeUnitType);
-			return max;
+			return Elp.Util.SizeUnitConvertUtil.ConvertFromMicrometer(mic, this.SizeUnitType);
 		}
 
 		#endregion
@@ -1699,9 +1693,9 @@ namespace EasyLayoutPrint.ViewModels.OperationAreaViewModels
 			this.GlueWidthRange = GetGlueWidthRange();
 			this.GapQuantityRange = GetGapQuantityRange();
 
-			var yMDlg = new GlueWidthWindowViewModel(this.mainModel, this.GlueWidthRange);
+			var vm = new GlueWidthWindowViewModel(this.mainModel, this.GlueWidthRange);
 
-			win.DataContext = yMDlg;
+			win.DataContext = vm;
 			// The dialog is modal and works on mainModel directly. Its result reaches this panel
 			// through the model's change notifications, not through a return value.
 			win.ShowDialog();
@@ -1719,8 +1713,8 @@ namespace EasyLayoutPrint.ViewModels.OperationAreaViewModels
 				Owner = Application.Current.MainWindow
 			};
 			// The gutter dialog gets the current range, which depends only on the unit.
-			var yMDlg = new GutterWindowViewModel(this.mainModel, this.GutterRange);
-			win.DataContext = yMDlg;
+			var vm = new GutterWindowViewModel(this.mainModel, this.GutterRange);
+			win.DataContext = vm;
 			win.ShowDialog();
 		}
 
