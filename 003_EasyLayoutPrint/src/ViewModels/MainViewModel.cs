@@ -1068,7 +1068,7 @@ namespace EasyLayoutPrint.ViewModels
                                             IconType.None),
                 (m) =>
                 {
-                    this.mainModel.OnAPSendEvent("error_message", "Warning", 97.ToString());
+                    this.mainModel.OnAPSendEvent("error_message", "Warning", ((int)Defines.CommonErrorCode.ERR_PRINTER_UNCONNECTED).ToString());
                 });
                 return;
             }
@@ -1085,7 +1085,7 @@ namespace EasyLayoutPrint.ViewModels
                                             IconType.None),
                 (m) =>
                 {
-                    this.mainModel.OnAPSendEvent("error_message", "Warning", 97.ToString());
+                    this.mainModel.OnAPSendEvent("error_message", "Warning", ((int)Defines.CommonErrorCode.ERR_PRINTER_UNCONNECTED).ToString());
                     this.DataImportAndSwitchModePage(sender, null);
                 });
                 return;
@@ -1517,7 +1517,7 @@ namespace EasyLayoutPrint.ViewModels
                             {
                             });
                         });
-                        mainModel.OnAPSendEvent("error_message", "Warning", 41.ToString());
+                        mainModel.OnAPSendEvent("error_message", "Warning", errCode.ToString());
                     }
 
                     // The mutex is closed straight after the check; it guards only the moment of
