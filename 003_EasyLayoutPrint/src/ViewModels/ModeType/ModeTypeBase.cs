@@ -27,14 +27,14 @@ namespace EasyLayoutPrint.ViewModels.ModeType
         /// <returns>現在表示中のページ情報</returns>
         public IPageType GetCurrentPageType()
         {
-            return this.CurretPage as IPageType;
+            return this.CurretPage;
         }
 
         /// <summary>モードごとのVMとCtrlの対応表を取得</summary>
         /// <returns>VMとCtrlの対応表</returns>
         public Dictionary<Type, Type> GetVMDictionary()
         {
-            return this.VMDictionary as Dictionary<Type, Type>;
+            return this.VMDictionary;
         }
 
         /// <summary>遷移するページ情報を変更</summary>

@@ -1305,12 +1305,12 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels
                 // through them.
                 MainModel.ConfigManagement.OptionInfo.PropertyChanged -= OnPropertyChanged;
                 PrintPageCollection.CollectionChanged -= OnPrintPageCollectionChanged;
-                PrintPageCollection.OfType<PrintPage>().ToList().ForEach(pp => pp.PhysicalPageCollection.CollectionChanged -= OnPhysicalPageCollectionChanged);
+                PrintPageCollection.ToList().ForEach(pp => pp.PhysicalPageCollection.CollectionChanged -= OnPhysicalPageCollectionChanged);
                 // Physical and logical pages are reached through the mode model's flat
                 // PhysicalPageCollection and LogicalPageCollection, not by walking the print page
                 // tree; ToList takes a snapshot before handlers are removed.
-                MainModel.ModeModel.PhysicalPageCollection.OfType<PhysicalPage>().ToList().ForEach(pp => pp.PageElementCollection.CollectionChanged -= OnLogicalPageCollectionChanged);
-                MainModel.ModeModel.LogicalPageCollection.OfType<LogicalPage>().ToList().ForEach(lp => lp.ObjectCollection.CollectionChanged -= OnObjectCollectionChanged);
+                MainModel.ModeModel.PhysicalPageCollection.ToList().ForEach(pp => pp.PageElementCollection.CollectionChanged -= OnLogicalPageCollectionChanged);
+                MainModel.ModeModel.LogicalPageCollection.ToList().ForEach(lp => lp.ObjectCollection.CollectionChanged -= OnObjectCollectionChanged);
             }
 
             // Base disposal runs last, after every handler that touches MainModel has been

@@ -203,7 +203,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels
                         {
                             // Runs when the dialog's callback fires and reports the warning with
                             // its message number as a string.
-                            this.MainModel.OnAPSendEvent("error_message", new string[] { "Warning", ((int)Message.R_CNELE_PDL_4011_MsgErrIncompatibleLowerVersion).ToString() });
+                            this.MainModel.OnAPSendEvent("error_message", new string[] { "Warning", Message.R_CNELE_PDL_4011_MsgErrIncompatibleLowerVersion.ToString() });
                         });
                     });
                 });
