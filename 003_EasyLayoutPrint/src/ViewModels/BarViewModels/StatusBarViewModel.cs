@@ -250,8 +250,7 @@ namespace EasyLayoutPrint.ViewModels.BarViewModels
             // goes to {1}.
             object[] printInfo = this.GetPrintInfoList(statusType);
 
-            string result = string.Format(format, printInfo);
-            return result;
+            return string.Format(format, printInfo);
         }
 
         /// <summary>

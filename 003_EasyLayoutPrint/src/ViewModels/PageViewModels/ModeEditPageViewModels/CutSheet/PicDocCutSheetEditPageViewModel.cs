@@ -1233,8 +1233,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
             {
                 if (ModeModel.CanExecuteRotate(-90))
                 {
-                    var param = -90;
-                    ModeModel.Rotate(param);
+                    ModeModel.Rotate(-90);
                 }
                 ResetScrollableAreaWidth();
                 EasyLayoutPrint.Utils.WindowUtility.WaitForUpdateLayout();
@@ -1252,8 +1251,7 @@ namespace EasyLayoutPrint.ViewModels.PageViewModels.ModeEditPageViewModels.CutSh
             {
                 if (ModeModel.CanExecuteRotate(90))
                 {
-                    var param = 90;
-                    ModeModel.Rotate(param);
+                    ModeModel.Rotate(90);
                 }
                 ResetScrollableAreaWidth();
                 EasyLayoutPrint.Utils.WindowUtility.WaitForUpdateLayout();
