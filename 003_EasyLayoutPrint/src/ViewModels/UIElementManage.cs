@@ -26,16 +26,16 @@ namespace EasyLayoutPrint.ViewModels
 
         /// <summary>
         /// The notification string must match the property name exactly, spelling included, or
-        /// bindings to ItemCntorolGrid will not refresh.
+        /// bindings to ItemControlGrid will not refresh.
         /// </summary>
-        private UIElement itemCntorolGrid;
-        public UIElement ItemCntorolGrid
+        private UIElement itemControlGrid;
+        public UIElement ItemControlGrid
         {
-            get { return itemCntorolGrid; }
+            get { return itemControlGrid; }
             set
             {
-                itemCntorolGrid = value;
-                NotifyPropertyChanged("ItemCntorolGrid");
+                itemControlGrid = value;
+                NotifyPropertyChanged("ItemControlGrid");
             }
         }
 

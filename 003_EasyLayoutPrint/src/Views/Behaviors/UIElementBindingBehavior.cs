@@ -300,7 +300,7 @@ namespace EasyLayoutPrint.Views.Behaviors
                 var uiManage = new UIElementManage
                 {
                     EditAreaOverallGrid = this.RootGrid,
-                    ItemCntorolGrid = this.ViewBoxContainsGrid,
+                    ItemControlGrid = this.ViewBoxContainsGrid,
                     PrintPageBindItemsControl = this.PrintPageItemsControl,
                     ImageInfoBindCanvas = this.ImagesContainCanvas,
                     ObjectImage = this.ImageElement,
