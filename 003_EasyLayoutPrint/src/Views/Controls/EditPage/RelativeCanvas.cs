@@ -339,11 +339,11 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
             }
             if (!(e.NewValue is ScrollViewer)) return;
             RelativeCanvas target = (RelativeCanvas)obj;
-            ScrollViewer oldCollection = (ScrollViewer)e.NewValue;
-            oldCollection.ScrollChanged -= target.OnScrollChanged;
-            oldCollection.ScrollChanged += target.OnScrollChanged;
-            oldCollection.Unloaded -= target.OnUnLoaded;
-            oldCollection.Unloaded += target.OnUnLoaded;            
+            ScrollViewer newViewer = (ScrollViewer)e.NewValue;
+            newViewer.ScrollChanged -= target.OnScrollChanged;
+            newViewer.ScrollChanged += target.OnScrollChanged;
+            newViewer.Unloaded -= target.OnUnLoaded;
+            newViewer.Unloaded += target.OnUnLoaded;            
         }
         
         /// <summary>
