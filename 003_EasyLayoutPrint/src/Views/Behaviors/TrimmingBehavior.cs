@@ -181,11 +181,11 @@ namespace EasyLayoutPrint.Views.Behaviors
                 if (adorned is TrimmingCanvas)
                 {
                     var tri = (TrimmingCanvas)adorned;
-                    var trimmingThumb = TrimmingDescription;
+                    var trimmingDescription = TrimmingDescription;
                     // The moving flag is cleared before any early return, so it never stays on
                     // after a release.
                     tri.IsMovingTrimmingCursol = false;
-                    if (trimmingThumb == null)
+                    if (trimmingDescription == null)
                     {
                         return;
                     }
@@ -220,7 +220,7 @@ namespace EasyLayoutPrint.Views.Behaviors
 
                     EasyLayoutPrint.ViewModels.Descriptions.EventArgs.TrimmingEventArgs args
                             = new EasyLayoutPrint.ViewModels.Descriptions.EventArgs.TrimmingEventArgs(tri, adorned, imageLeftTop, imageRightBottom);
-                    (trimmingThumb as EasyLayoutPrint.ViewModels.Descriptions.TrimmingDescription)?.OnTrimmingExcue(sender, args);
+                    trimmingDescription?.OnTrimmingExcue(sender, args);
                     // After a commit, the frame goes back to covering the whole image at zero
                     // offset, using the gap-inclusive height, ready for the next drag.
                     tri.ScaleCanvasTop = 0;
