@@ -448,9 +448,9 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
                 return;
             }
 
-            var itemsControl = (TransparentImageCanvas)obj;
+            var canvas = (TransparentImageCanvas)obj;
             // ターゲットの指定サイズに更新する
-            itemsControl.DoClip(itemsControl.TargetWidth, null);
+            canvas.DoClip(canvas.TargetWidth, null);
         }
 
         private static void OnTargetHeightChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
@@ -460,9 +460,9 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
                 return;
             }
 
-            var itemsControl = (TransparentImageCanvas)obj;
+            var canvas = (TransparentImageCanvas)obj;
             // ターゲットの指定サイズに更新する
-            itemsControl.DoClip(null, itemsControl.TargetHeight);
+            canvas.DoClip(null, canvas.TargetHeight);
         }
 
         private static void OnIsMovingTrimmingCursolChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
@@ -472,17 +472,17 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
                 return;
             }
 
-            var itemsControl = (TransparentImageCanvas)obj;
+            var canvas = (TransparentImageCanvas)obj;
 
             // Starting a crop drag does nothing; only releasing it re-clips, with both target
             // sizes and forced.
-            if (itemsControl.IsMovingTrimmingCursol)
+            if (canvas.IsMovingTrimmingCursol)
             {
                 return;
             }
 
             // トリミングカーソルを離したときのクリッピング処理変更
-            itemsControl.DoClip(itemsControl.TargetWidth, itemsControl.TargetHeight, true);
+            canvas.DoClip(canvas.TargetWidth, canvas.TargetHeight, true);
         }
 
         private static void OnIsTrimmingModeChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
@@ -492,17 +492,17 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
                 return;
             }
 
-            var itemsControl = (TransparentImageCanvas)obj;
+            var canvas = (TransparentImageCanvas)obj;
 
             // Entering crop mode is left to the next DoClip, which detects it through isTrimming;
             // only leaving it resizes the canvas to the targets at once.
-            if (itemsControl.IsTrimmingMode)
+            if (canvas.IsTrimmingMode)
             {
                 return;
             }
 
             // トリミングモードが解除されたときのクリッピング処理変更
-            itemsControl.UpdateStatus(itemsControl.TargetWidth, itemsControl.TargetHeight);
+            canvas.UpdateStatus(canvas.TargetWidth, canvas.TargetHeight);
         }
 
         private static void OnTargetPointsChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
@@ -512,9 +512,9 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
                 return;
             }
 
-            var itemsControl = (TransparentImageCanvas)obj;
+            var canvas = (TransparentImageCanvas)obj;
             // ターゲットの指定サイズに更新する
-            itemsControl.DoClip(itemsControl.TargetWidth, itemsControl.TargetHeight, true);
+            canvas.DoClip(canvas.TargetWidth, canvas.TargetHeight, true);
         }
 
         /// <summary>

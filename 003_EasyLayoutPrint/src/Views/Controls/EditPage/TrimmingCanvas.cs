@@ -178,17 +178,17 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
                 return;
             }
 
-            var itemsControl = (TrimmingCanvas)d;
+            var canvas = (TrimmingCanvas)d;
 
             // Example with the item selected: going from false to true, Remove only collapses
             // (nothing is flagged) and Add puts the adorner in the layer. Going from true to
             // false, Remove takes the adorner out and Add just collapses the canvas. An unselected
             // item is left alone, and its next selection applies the current mode.
-            if (itemsControl.ObservedListBoxItem != null && itemsControl.ObservedListBoxItem.IsSelected)
+            if (canvas.ObservedListBoxItem != null && canvas.ObservedListBoxItem.IsSelected)
             {
                 // 上書きのため、いったん取り外して付ける
-                itemsControl.RemoveTrimmingAdorner();
-                itemsControl.AddTrimmingAdorner();
+                canvas.RemoveTrimmingAdorner();
+                canvas.AddTrimmingAdorner();
             }
         }
 
