@@ -130,8 +130,8 @@ namespace EasyLayoutPrint.Views.Behaviors
         {
             // The callback is static, so the instance is recovered from d. Anything other than
             // this behavior is ignored.
-            var itemCol = d as AutoScrollToSelectedElementsBehavior;
-            if (itemCol == null)
+            var behavior = d as AutoScrollToSelectedElementsBehavior;
+            if (behavior == null)
             {
                 return;
             }
@@ -141,12 +141,12 @@ namespace EasyLayoutPrint.Views.Behaviors
             {
                 // The subscription to the new page is added first, so a change that arrives in
                 // between is never missed.
-                newValue.SelectedListBoxItemCollection.CollectionChanged += itemCol.OnSelectedElementsCollectionChanged;
+                newValue.SelectedListBoxItemCollection.CollectionChanged += behavior.OnSelectedElementsCollectionChanged;
             }
 
             if (oldValue != null)
             {
-                oldValue.SelectedListBoxItemCollection.CollectionChanged -= itemCol.OnSelectedElementsCollectionChanged;
+                oldValue.SelectedListBoxItemCollection.CollectionChanged -= behavior.OnSelectedElementsCollectionChanged;
             }
         }
 
