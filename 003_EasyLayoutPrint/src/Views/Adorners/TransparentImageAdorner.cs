@@ -139,14 +139,14 @@ namespace EasyLayoutPrint.Views.Adorners
             {
                 var me = (FrameworkElement)d;
                 // The handle is built below from the new template and assigned to content.
-                var irignitePinAdorner = new TransparentImageAdorner(me, null);
+                var adorner = new TransparentImageAdorner(me, null);
 
                 // An element that is not yet initialized may have no adorner layer, so adding
                 // waits for Loaded. Each later Loaded adds it again until a newer template has
                 // replaced it; the handler then removes itself.
                 if (me.IsInitialized)
                 {
-                    irignitePinAdorner.AddToAdornerLayer();
+                    adorner.AddToAdornerLayer();
                 }
                 else
                 {
@@ -158,7 +158,7 @@ namespace EasyLayoutPrint.Views.Adorners
                             me.Loaded -= onLoaded;
                             return;
                         }
-                        irignitePinAdorner.AddToAdornerLayer();
+                        adorner.AddToAdornerLayer();
                     };
                     me.Loaded += onLoaded;
                 }
@@ -166,10 +166,10 @@ namespace EasyLayoutPrint.Views.Adorners
                 var newTemplate = e.NewValue as ControlTemplate;
                 // A plain Control whose whole look comes from the attached template.
                 Control newHandle = new Control() { Template = newTemplate };
-                irignitePinAdorner.content = newHandle;
-                irignitePinAdorner.AddVisualChild(newHandle);
-                irignitePinAdorner.AddLogicalChild(newHandle);
-                irignitePinAdorner.InvalidateVisual();
+                adorner.content = newHandle;
+                adorner.AddVisualChild(newHandle);
+                adorner.AddLogicalChild(newHandle);
+                adorner.InvalidateVisual();
             }
         }
 
