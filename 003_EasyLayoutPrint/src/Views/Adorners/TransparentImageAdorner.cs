@@ -67,10 +67,10 @@ namespace EasyLayoutPrint.Views.Adorners
 
             // The target's top-left in the adorned element's coordinates, so both rectangles share
             // one space.
-            Point argetPos = target.TranslatePoint(new Point(), this.AdornedElement);
-            Size argetSize = new Size(target.ActualWidth, target.ActualHeight);
+            Point targetPos = target.TranslatePoint(new Point(), this.AdornedElement);
+            Size targetSize = new Size(target.ActualWidth, target.ActualHeight);
 
-            RectangleGeometry argetGeometry = new RectangleGeometry(new Rect(argetPos, argetSize));
+            RectangleGeometry targetGeometry = new RectangleGeometry(new Rect(targetPos, targetSize));
 
             // Missing sizes default to the adorned element's desired size. Example: element
             // 400x300 with a 100x50 target at (20,10) clips to the 400x300 area minus the
@@ -87,7 +87,7 @@ namespace EasyLayoutPrint.Views.Adorners
 
             CombinedGeometry combinedGeometry = new CombinedGeometry();
             combinedGeometry.Geometry1 = geometry;
-            combinedGeometry.Geometry2 = argetGeometry;
+            combinedGeometry.Geometry2 = targetGeometry;
             // Exclude keeps Geometry1 minus Geometry2, so only the target's area becomes a hole.
             combinedGeometry.GeometryCombineMode = GeometryCombineMode.Exclude;
 
