@@ -759,21 +759,21 @@ namespace EasyLayoutPrint.Views.Behaviors
         {
             Logger.WriteLine($"CreateGhostSingleParent");
 
-            var dataContexts = this.CreateSelectedItemCanvasList();
+            var selectedItemCanvasList = this.CreateSelectedItemCanvasList();
 
-            var adornerLeft = dataContexts.Min(canvas => (canvas.DataContext as ImageInfo)!.Left);
-            var adornerTop = dataContexts.Min(canvas => (canvas.DataContext as ImageInfo)!.Top);
-            var adornerRight = dataContexts.Max(canvas => (canvas.DataContext as ImageInfo)!.PointsWithGaps[PointDefine.RIGHT_BOTTOM_INDEX].X);
-            var adornerBottom = dataContexts.Max(canvas => (canvas.DataContext as ImageInfo)!.PointsWithGaps[PointDefine.RIGHT_BOTTOM_INDEX].Y);
+            var adornerLeft = selectedItemCanvasList.Min(canvas => (canvas.DataContext as ImageInfo)!.Left);
+            var adornerTop = selectedItemCanvasList.Min(canvas => (canvas.DataContext as ImageInfo)!.Top);
+            var adornerRight = selectedItemCanvasList.Max(canvas => (canvas.DataContext as ImageInfo)!.PointsWithGaps[PointDefine.RIGHT_BOTTOM_INDEX].X);
+            var adornerBottom = selectedItemCanvasList.Max(canvas => (canvas.DataContext as ImageInfo)!.PointsWithGaps[PointDefine.RIGHT_BOTTOM_INDEX].Y);
             // For example, images with Left 10 and 50 whose right-bottom points reach x 110 and
             // 200 give a canvas width of 190.
             var adornerCanvasSize = new Size(adornerRight - adornerLeft, adornerBottom - adornerTop);
             // Edge objects are the first images whose corner exactly equals the extreme; when none
             // matches exactly, FirstOrDefault gives null.
-            var leftEdgeObj = dataContexts.Where(ii => (ii.DataContext as ImageInfo)!.PointsWithGaps[PointDefine.LEFT_TOP_INDEX].X == adornerLeft).FirstOrDefault();
-            var rightEdgeObj = dataContexts.Where(ii => (ii.DataContext as ImageInfo)!.PointsWithGaps[PointDefine.RIGHT_BOTTOM_INDEX].X == adornerRight).FirstOrDefault();
-            var topEdgeObj = dataContexts.Where(ii => (ii.DataContext as ImageInfo)!.PointsWithGaps[PointDefine.LEFT_TOP_INDEX].Y == adornerTop).FirstOrDefault();
-            var bottomEdgeObj = dataContexts.Where(ii => (ii.DataContext as ImageInfo)!.PointsWithGaps[PointDefine.RIGHT_BOTTOM_INDEX].Y == adornerBottom).FirstOrDefault();
+            var leftEdgeObj = selectedItemCanvasList.Where(ii => (ii.DataContext as ImageInfo)!.PointsWithGaps[PointDefine.LEFT_TOP_INDEX].X == adornerLeft).FirstOrDefault();
+            var rightEdgeObj = selectedItemCanvasList.Where(ii => (ii.DataContext as ImageInfo)!.PointsWithGaps[PointDefine.RIGHT_BOTTOM_INDEX].X == adornerRight).FirstOrDefault();
+            var topEdgeObj = selectedItemCanvasList.Where(ii => (ii.DataContext as ImageInfo)!.PointsWithGaps[PointDefine.LEFT_TOP_INDEX].Y == adornerTop).FirstOrDefault();
+            var bottomEdgeObj = selectedItemCanvasList.Where(ii => (ii.DataContext as ImageInfo)!.PointsWithGaps[PointDefine.RIGHT_BOTTOM_INDEX].Y == adornerBottom).FirstOrDefault();
 
             // Distance from the box corner to the pressed image. For example, a pressed image at
             // 80,40 inside a box whose corner is 10,20 gives 70,20, which is added to OrgPos for
@@ -781,10 +781,10 @@ namespace EasyLayoutPrint.Views.Behaviors
             var adornerOffset = new Vector(((ImageInfo)this.AssociatedObject.DataContext).Left - adornerLeft, ((ImageInfo)this.AssociatedObject.DataContext).Top - adornerTop);
 
             //アドーナー
-            this.VisualSourceCanvas = this.CreateAdornerCanvas(dataContexts, adornerCanvasSize);
+            this.VisualSourceCanvas = this.CreateAdornerCanvas(selectedItemCanvasList, adornerCanvasSize);
 
             //ドラッグ対象が画像１つ（複数ページ跨ぎ画像トリミング）かそれ以外か判別
-            this.KeepDragItemIndex(dataContexts);
+            this.KeepDragItemIndex(selectedItemCanvasList);
 
             var apparentSize = this.GetApparentSize(leftEdgeObj, topEdgeObj, rightEdgeObj, bottomEdgeObj);
             var ghostPos = this.OrgPos + adornerOffset; //ゴーストではなく、アドーナー（＝不透明なゴースト）
@@ -801,7 +801,7 @@ namespace EasyLayoutPrint.Views.Behaviors
         {
             Logger.WriteLine($"CreateGhostMultiParent");
 
-            var dataContexts = this.CreateSelectedItemCanvasList();
+            var selectedItemCanvasList = this.CreateSelectedItemCanvasList();
 
             Size adornerCanvasSize = new Size();
             FrameworkElement? leftEdgeObj = null;
@@ -813,15 +813,15 @@ namespace EasyLayoutPrint.Views.Behaviors
 
             if (this.isNotChangeParent)
             {
-                var adornerLeft = dataContexts.Min(canvas => canvas.TranslatePoint(new Point(), this.AssociatedObject).X);
-                var adornerTop = dataContexts.Min(canvas => canvas.TranslatePoint(new Point(), this.AssociatedObject).Y);
-                var adornerRight = dataContexts.Max(canvas => canvas.TranslatePoint(new Point(canvas.Width, canvas.Height), this.AssociatedObject).X);
-                var adornerBottom = dataContexts.Max(canvas => canvas.TranslatePoint(new Point(canvas.Width, canvas.Height), this.AssociatedObject).Y);
+                var adornerLeft = selectedItemCanvasList.Min(canvas => canvas.TranslatePoint(new Point(), this.AssociatedObject).X);
+                var adornerTop = selectedItemCanvasList.Min(canvas => canvas.TranslatePoint(new Point(), this.AssociatedObject).Y);
+                var adornerRight = selectedItemCanvasList.Max(canvas => canvas.TranslatePoint(new Point(canvas.Width, canvas.Height), this.AssociatedObject).X);
+                var adornerBottom = selectedItemCanvasList.Max(canvas => canvas.TranslatePoint(new Point(canvas.Width, canvas.Height), this.AssociatedObject).Y);
                 adornerCanvasSize = new Size(adornerRight - adornerLeft, adornerBottom - adornerTop);
-                leftEdgeObj = dataContexts.Where(canvas => canvas.TranslatePoint(new Point(), this.AssociatedObject).X == adornerLeft).FirstOrDefault();
-                rightEdgeObj = dataContexts.Where(canvas => canvas.TranslatePoint(new Point(canvas.Width, canvas.Height), this.AssociatedObject).X == adornerRight).FirstOrDefault();
-                topEdgeObj = dataContexts.Where(canvas => canvas.TranslatePoint(new Point(), this.AssociatedObject).Y == adornerTop).FirstOrDefault();
-                bottomEdgeObj = dataContexts.Where(canvas => canvas.TranslatePoint(new Point(canvas.Width, canvas.Height), this.AssociatedObject).Y == adornerBottom).FirstOrDefault();
+                leftEdgeObj = selectedItemCanvasList.Where(canvas => canvas.TranslatePoint(new Point(), this.AssociatedObject).X == adornerLeft).FirstOrDefault();
+                rightEdgeObj = selectedItemCanvasList.Where(canvas => canvas.TranslatePoint(new Point(canvas.Width, canvas.Height), this.AssociatedObject).X == adornerRight).FirstOrDefault();
+                topEdgeObj = selectedItemCanvasList.Where(canvas => canvas.TranslatePoint(new Point(), this.AssociatedObject).Y == adornerTop).FirstOrDefault();
+                bottomEdgeObj = selectedItemCanvasList.Where(canvas => canvas.TranslatePoint(new Point(canvas.Width, canvas.Height), this.AssociatedObject).Y == adornerBottom).FirstOrDefault();
 
                 // Translating AssociatedObject to itself gives the origin, so this offset is the
                 // negated bounding-box corner relative to the pressed element.
@@ -833,10 +833,10 @@ namespace EasyLayoutPrint.Views.Behaviors
                 // example, three 100x80 items give 160x140.
                 double w = 0;
                 double h = 0;
-                for (int i = 0; i < dataContexts.Count; i++)
+                for (int i = 0; i < selectedItemCanvasList.Count; i++)
                 {
-                    w = Math.Max(w, dataContexts[i].Width + 30 * i);
-                    h = Math.Max(h, dataContexts[i].Height + 30 * i);
+                    w = Math.Max(w, selectedItemCanvasList[i].Width + 30 * i);
+                    h = Math.Max(h, selectedItemCanvasList[i].Height + 30 * i);
                 }
 
                 adornerCanvasSize = new Size(w, h);
@@ -844,10 +844,10 @@ namespace EasyLayoutPrint.Views.Behaviors
                 adornerOffset = new Vector();
             }
 
-            this.VisualSourceCanvas = this.CreateAdornerCanvasForMultiParent(dataContexts, adornerCanvasSize);
+            this.VisualSourceCanvas = this.CreateAdornerCanvasForMultiParent(selectedItemCanvasList, adornerCanvasSize);
 
             //ドラッグ対象が画像１つ（複数ページ跨ぎ画像トリミング）かそれ以外か判別
-            this.KeepDragItemIndex(dataContexts);
+            this.KeepDragItemIndex(selectedItemCanvasList);
 
             // Uses the local GetApparentSize overload, which calls the base version only while
             // over the parent page; the edge objects are null in stacked mode.
