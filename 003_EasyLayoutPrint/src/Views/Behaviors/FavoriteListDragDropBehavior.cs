@@ -167,17 +167,17 @@ namespace EasyLayoutPrint.Views.Behaviors
         /// <param name="e"></param>
         private void AssociatedObject_MouseLeftButtonDown( object sender, MouseButtonEventArgs e )
         {
-            var lsbItem = sender as ListBox;
+            var listBox = sender as ListBox;
 
             // リストアイテムにIndexが取得出来れば・・・(＝リストのどこにあるか)
             if( GetListBoxItem( e.GetPosition( this.AssociatedObject ) as Point? ?? new Point() ) != null )
             {
 
-                if( lsbItem?.SelectedItem != null )
+                if( listBox?.SelectedItem != null )
                 {
 
                     // The index is -1 when ItemsSource is not an IList. Drop then makes no move.
-                    var idx    = (AssociatedObject.ItemsSource as IList)?.IndexOf( lsbItem.SelectedItem ) ?? -1;
+                    var idx    = (AssociatedObject.ItemsSource as IList)?.IndexOf( listBox.SelectedItem ) ?? -1;
                     StartDragProcess( idx );
 
                     var wheelProc = new NativeMethods.HookProc( this.HookProc );
@@ -188,7 +188,7 @@ namespace EasyLayoutPrint.Views.Behaviors
                     hHook         = NativeMethods.SetWindowsHookEx( (int)NativeMethods.HookType.WH_MOUSE_LL, (NativeMethods.HookProc)gch.Target, hInst, 0 );
                     // DoDragDrop blocks until the item is dropped or the drag is cancelled. The
                     // hook and the drag handlers are therefore active only during this call.
-                    var effect    = DragDrop.DoDragDrop( lsbItem, lsbItem.SelectedItem, DragDropEffects.Move | DragDropEffects.Scroll );
+                    var effect    = DragDrop.DoDragDrop( listBox, listBox.SelectedItem, DragDropEffects.Move | DragDropEffects.Scroll );
 
                     if( hHook != IntPtr.Zero )
                     {
