@@ -328,7 +328,7 @@ namespace EasyLayoutPrint.Views.Behaviors
                         // 120 per notch. A delta of 240 gives 2, which is negated to -2, so
                         // rolling forward scrolls up by two. Horizontal wheel messages also move
                         // the vertical offset.
-                        int count       = ( msLLHookStruct.mouseData >> 16 ) / 120 * -1;
+                        int count       = ( msLLHookStruct.mouseData >> 16 ) / NativeMethods.WHEELDELTA * -1;
 
                         double offset   = this.scrollViewer.VerticalOffset + count;
                         this.scrollViewer.ScrollToVerticalOffset( offset );
