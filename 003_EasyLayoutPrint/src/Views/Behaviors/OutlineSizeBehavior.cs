@@ -1047,7 +1047,7 @@ namespace EasyLayoutPrint.Views.Behaviors
             {
                 // Inch values keep 2 decimals and every other unit 1. Each value first passes
                 // ToHalfAdjust(5), then ToRoundDown when IsBorderless or ToRoundUp otherwise.
-                var decimals = this.SizeUnit == SizeUnitTypes.Inch ? 2 : 1;
+                var decimals = this.SizeUnit == SizeUnitTypes.Inch ? SizeUnitConvertUtil.INCH_DIGIT : SizeUnitConvertUtil.MILLI_DIGIT;
 
                 outlineWidth = outlineWidth.ToHalfAdjust(5);
                 outlineHeight = outlineHeight.ToHalfAdjust(5);
