@@ -835,8 +835,8 @@ namespace EasyLayoutPrint.Views.Behaviors
                 double h = 0;
                 for (int i = 0; i < selectedItemCanvasList.Count; i++)
                 {
-                    w = Math.Max(w, selectedItemCanvasList[i].Width + 30 * i);
-                    h = Math.Max(h, selectedItemCanvasList[i].Height + 30 * i);
+                    w = Math.Max(w, selectedItemCanvasList[i].Width + EditLimitationDefine.DROP_STACK_OBJECT_OFFSET * i);
+                    h = Math.Max(h, selectedItemCanvasList[i].Height + EditLimitationDefine.DROP_STACK_OBJECT_OFFSET * i);
                 }
 
                 adornerCanvasSize = new Size(w, h);
@@ -934,7 +934,7 @@ namespace EasyLayoutPrint.Views.Behaviors
                 {
                     Canvas.SetLeft(child, dstPos.X + x);
                     Canvas.SetTop(child, dstPos.Y + x);
-                    x += 30;
+                    x += EditLimitationDefine.DROP_STACK_OBJECT_OFFSET;
                 }
             }
             return adornerCanvas;
