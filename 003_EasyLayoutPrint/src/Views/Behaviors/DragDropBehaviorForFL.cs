@@ -460,8 +460,8 @@ namespace EasyLayoutPrint.Views.Behaviors
             var brWind = AdornerGrid.TranslatePoint(brAdorn, parentWindow);
 
             // windowの座標軸に対してあるべき矩形を算出
-            var targetElmsWidth = Math.Abs((double)(brWind.X - tlWind.X));
-            var targetElmsHeight = Math.Abs((double)(brWind.Y - tlWind.Y));
+            var targetElmsWidth = Math.Abs(brWind.X - tlWind.X);
+            var targetElmsHeight = Math.Abs(brWind.Y - tlWind.Y);
             // 矩形の外形
             var size = !IsViewRotate ? new Size(targetElmsWidth, targetElmsHeight) : new Size(targetElmsHeight, targetElmsWidth);
 

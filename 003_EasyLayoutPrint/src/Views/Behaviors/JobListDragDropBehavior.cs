@@ -353,7 +353,7 @@ namespace EasyLayoutPrint.Views.Behaviors
                     if(null != scrollViewer)
                     {
                         // WHEELDELTA（120）で割ってスクロール量を何行分か調べる
-                        int delta = ((int)msll.mouseData >> 16) / NativeMethods.WHEELDELTA * -1;
+                        int delta = (msll.mouseData >> 16) / NativeMethods.WHEELDELTA * -1;
 
                         // 取得したスクロール量を元にスクロール位置を計算する
                         double scrollOffset = scrollViewer.VerticalOffset + delta;

@@ -78,7 +78,7 @@ namespace EasyLayoutPrint.Views.Controls.Common
                         if (endPoint == default(Point)) // last
                         {
                             height = this.Height - disPoint.Y;
-                            srcHeight = (int)(((BitmapSource)this.Source).PixelHeight - lastPos);
+                            srcHeight = ((BitmapSource)this.Source).PixelHeight - lastPos;
                         }
                         else
                         {
@@ -90,7 +90,7 @@ namespace EasyLayoutPrint.Views.Controls.Common
                         if ((this.Height - (disPoint.Y + height)) < info.GapLength || lastPos + srcHeight > ((BitmapSource)this.Source).PixelHeight)
                         {
                             height = this.Height - disPoint.Y - (gapCount - gapIndex) * info.GapLength;
-                            srcHeight = (int)(((BitmapSource)this.Source).PixelHeight - lastPos);
+                            srcHeight = ((BitmapSource)this.Source).PixelHeight - lastPos;
                         }
                         // Skips empty or negative crops; CroppedBitmap needs a positive size
                         // inside the source.
@@ -131,7 +131,7 @@ namespace EasyLayoutPrint.Views.Controls.Common
                         if (endPoint == default(Point)) // last
                         {
                             width = this.Width - disPoint.X;
-                            srcWidth = (int)(((BitmapSource)this.Source).PixelWidth - lastPos);
+                            srcWidth = ((BitmapSource)this.Source).PixelWidth - lastPos;
                         }
                         else
                         {
@@ -143,7 +143,7 @@ namespace EasyLayoutPrint.Views.Controls.Common
                         if ((this.Width - (disPoint.X + width)) < info.GapLength || lastPos + srcWidth > ((BitmapSource)this.Source).PixelWidth)
                         {
                             width = this.Width - disPoint.X - (gapCount - gapIndex) * info.GapLength;
-                            srcWidth = (int)(((BitmapSource)this.Source).PixelWidth - lastPos);
+                            srcWidth = ((BitmapSource)this.Source).PixelWidth - lastPos;
                         }
                         if (lastPos >= 0 && srcWidth > 0)
                         {

@@ -202,7 +202,7 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
                         // With Height 20 and segmentHeight 10: Up draws long ticks from 0 to 10
                         // and short ones from 0 to 5. Down draws long ticks from 20 to 10 and
                         // short ones from 20 to 15.
-                        if ((int)Marks == (int)MarksLocation.Up)
+                        if (Marks == MarksLocation.Up)
                         {
                             startY = 0;
                             endY = (isInterval) ? segmentHeight : (segmentHeight / 2);
@@ -247,7 +247,7 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
         private void DrawScaleText(DrawingContext drawingContext, RulerDefine rulerDefine, double scaleCount, double drawStartX)
         {
             FormattedText sText = ScaleText(scaleCount, rulerDefine.SCALE_FORMAT);
-            if ((int)Marks == (int)MarksLocation.Up)
+            if (Marks == MarksLocation.Up)
             {
                 drawingContext.DrawText(sText, new Point(drawStartX, Height - sText.Height));
             }

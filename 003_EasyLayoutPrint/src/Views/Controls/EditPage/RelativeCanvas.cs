@@ -86,7 +86,7 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
 
         public object TargetItem
         {
-            get { return (object)GetValue(TargetItemProperty); }
+            get { return GetValue(TargetItemProperty); }
             set { SetValue(TargetItemProperty, value); }
         }
 
