@@ -182,7 +182,6 @@ namespace EasyLayoutPrint.Views.Behaviors
             // element still selected; an empty selection does nothing.
             if (this.EnableAutoScroll && this.EditPage.SelectedListBoxItemCollection.Any())
             {
-                ScrollViewer scollViewer = this.AssociatedObject;
                 this.EditPage.SelectedListBoxItemCollection.ForEach(
                     element =>
                     {

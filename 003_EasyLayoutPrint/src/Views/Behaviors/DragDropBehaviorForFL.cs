@@ -151,7 +151,6 @@ namespace EasyLayoutPrint.Views.Behaviors
 
             var tl = DragGhost.TranslatePoint(new Point(0, 0), axisBaseElement);
             var br = DragGhost.TranslatePoint(new Point(DragGhost.ActualWidth, DragGhost.ActualHeight), axisBaseElement);
-            Rect dragGhostBounds = new Rect(tl, br);
 
             // printAreaElem ends as the last LogicalPage in iteration order whose ObjectCollection
             // is non-empty, and it stays null if every page is empty; that one element is what

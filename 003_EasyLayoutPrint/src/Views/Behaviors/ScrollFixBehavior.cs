@@ -97,7 +97,6 @@ namespace EasyLayoutPrint.Views.Behaviors
       double posY = this.IsViewRotate ? point.X : point.Y;
 
       double parentViewportHeight = this.IsViewRotate ? this.ParentScrollViewer.ViewportWidth : this.ParentScrollViewer.ViewportHeight;
-      Thickness objectMargin = this.AssociatedObject.Margin;
 
       // Subtracts the margin applied earlier, converted to parent units, so the position is the
       // element's unshifted one and successive passes do not compound.

@@ -158,7 +158,6 @@ namespace EasyLayoutPrint.Views.Behaviors
                     // updated when the canvas shows an ImageInfo.
                     if (dataContext is ImageInfo)
                     {
-                        ImageInfo parentImageModel = (ImageInfo)dataContext;
 
                         // トリミングキャンバスのサイズを保持しておく
                         this.oldSize = new Size(trimming.Width, trimming.Height);
