@@ -123,9 +123,7 @@ namespace EasyLayoutPrint.Views.Adorners
         {
             // Subtracting the grab point keeps it under the pointer. Example: pointer y=300 with
             // yCenter 25 gives a top offset of 275.
-            double offsePos = yPos - yCenter;
-
-            return offsePos;
+            return yPos - yCenter;
         }
         /// <summary>
         /// 指定座標に表示するためのX位置オフセットを計算する
@@ -134,9 +132,7 @@ namespace EasyLayoutPrint.Views.Adorners
         /// <returns></returns>
         public double CalcLeftOffset(double xPos)
         {
-            double offsePos = xPos - xCenter;
-
-            return offsePos;
+            return xPos - xCenter;
         }
         /// <summary>
         /// Y位置オフセット情報をセットする

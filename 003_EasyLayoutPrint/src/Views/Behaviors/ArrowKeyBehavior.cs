@@ -467,9 +467,7 @@ namespace EasyLayoutPrint.Views.Behaviors
         private Rect GetObjectAreaOnScrollViewer(FrameworkElement canvas)
         {
             var rectBasis = new Rect(new Point(0, 0), new Point(canvas.ActualWidth, canvas.ActualHeight));
-            var bounds = canvas.TransformToAncestor(ScrollViewer).TransformBounds(rectBasis);
-
-            return bounds;
+            return canvas.TransformToAncestor(ScrollViewer).TransformBounds(rectBasis);
         }
 
         /// <summary>

@@ -947,9 +947,7 @@ namespace EasyLayoutPrint.Views.Behaviors
             // For example, orgPos (10, 5) for an item at Left 200, Top 60 in a selection starting
             // at (120, 40) gives (90, 25).
             var neomousepoint = orgPos + offsetVector;
-            var item = new DragAdorner(this.AdornerGrid, VisualSourceCanvas, 0.5, neomousepoint, apparentSize, IsViewRotate);
-
-            return item;
+            return new DragAdorner(this.AdornerGrid, VisualSourceCanvas, 0.5, neomousepoint, apparentSize, IsViewRotate);
         }
 
         #endregion

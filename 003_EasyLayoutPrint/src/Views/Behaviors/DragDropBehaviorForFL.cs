@@ -377,8 +377,7 @@ namespace EasyLayoutPrint.Views.Behaviors
             var dragDropPosition = e.GetPosition(axisBaseElement);
             dragDropPosition.X += offsetLeft;
             dragDropPosition.Y += offsetTop;
-            var ret = new DragAcceptEventArgs(e, dragDstItem, dragDropPosition);
-            return ret;
+            return new DragAcceptEventArgs(e, dragDstItem, dragDropPosition);
         }
 
         /// <summary>

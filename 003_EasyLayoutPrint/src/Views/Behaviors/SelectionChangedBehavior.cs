@@ -198,8 +198,7 @@ namespace EasyLayoutPrint.Views.Behaviors
 
     private IEnumerable<object> GetCastedSelectedItemCollection()
     {
-      IEnumerable<object> castedSelectedItemCollection = this.SelectedItemCollection.Cast<object>();
-      return castedSelectedItemCollection;
+      return this.SelectedItemCollection.Cast<object>();
     }
 
 
