@@ -165,7 +165,7 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
                 {
                     foreach (var item in oldItemKvpArr)
                     {
-                        (item.Key as PhysicalPage).PropertyChanged -= OnOnTargetDicItemPropertyChanged;
+                        (item.Key as PhysicalPage).PropertyChanged -= OnTargetDicItemPropertyChanged;
                     }
                 }
             }
@@ -177,7 +177,7 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
                 {
                     foreach (var item in newItemKvpArr)
                     {
-                        (item.Key as PhysicalPage).PropertyChanged += OnOnTargetDicItemPropertyChanged;
+                        (item.Key as PhysicalPage).PropertyChanged += OnTargetDicItemPropertyChanged;
                     }
                 }
             }
@@ -189,7 +189,7 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
         /// ScrollViewer's next LayoutUpdated, so the rectangles are measured after layout applies
         /// the change.
         /// </summary>
-        private void OnOnTargetDicItemPropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void OnTargetDicItemPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (sender is PhysicalPage && e.PropertyName.Equals("Points"))
             {
