@@ -352,11 +352,11 @@ namespace EasyLayoutPrint.Views.Behaviors
         {
             var isEnableScrollBar = IsViewRotate;
             var isScrollLeft = targetKey.Equals(Key.Left);
-            var scrollUpOrDown = isScrollLeft ? -1 : 1;
+            var scrollLeftOrRight = isScrollLeft ? -1 : 1;
             var innerMargin = this.GetInnerMargin(ScrollViewer.ComputedVerticalScrollBarVisibility, isEnableScrollBar);
 
             var widthOrHeight = IsViewRotate ? new Func<Size, double>(s => s.Height) : new Func<Size, double>(s => s.Width);
-            var scrollAmount = CalcScrollAmount(ScrollViewer.ExtentWidth, widthOrHeight) * scrollUpOrDown;
+            var scrollAmount = CalcScrollAmount(ScrollViewer.ExtentWidth, widthOrHeight) * scrollLeftOrRight;
 
             if (isHold && holdKey == targetKey)
             {
@@ -484,7 +484,7 @@ namespace EasyLayoutPrint.Views.Behaviors
         /// <summary>
         /// The margin depends only on the scroll bar's visibility.
         /// </summary>
-        private double GetInnerMargin(Visibility visibility, bool isPresentRollPaper)
+        private double GetInnerMargin(Visibility visibility, bool isEnableScrollBar)
         {
             return GetScrollBarWidth(visibility);
         }
