@@ -666,7 +666,6 @@ namespace Elp.OperationModels.CutSheet
                 this.IsTrimmingMode = false;
             }
 
-            // ポスター処理 #490576対応
             if (this.IsBorderless)
             {
                 // In borderless mode the image's top-left and bottom-right corners are compared
@@ -1248,7 +1247,6 @@ namespace Elp.OperationModels.CutSheet
                 // command, flagged as coming from the dialog. Handle scaling uses ScaleCommand.
                 if (param is ObjectsSizeChange)
                 {
-                    // ポスター処理 #490583対応
                     scaleCommand = new ScaleCommandForFreelayoutMode(snapshotList);
                     ((ScaleCommandForFreelayoutMode)scaleCommand).DstIsScalChangeByDialog = true;
                 }
