@@ -891,7 +891,7 @@ namespace Elp {
             if (!CheckDiskSpaceUtil.CheckDiskSpace()) {
                 // The disk check comes after the tags are collected but before any is counted, so
                 // when it fails nothing is incremented or saved.
-                throw new FLPException(94);
+                throw new FLPException(ErrMsgID.I_MSG_CheckDiskSpace);
             }
 
             // Each tag is counted and saved in turn, so a failure partway leaves the earlier
@@ -1440,7 +1440,7 @@ namespace Elp {
                 } catch {
                     // Prefer not to log because this parameter is not used as an evaluation index.
                 }
-                this.AppHundler.setParamNumber("UserProperty", "form_db_num", (long)count);
+                this.AppHundler.setParamNumber("UserProperty", "form_db_num", count);
             }
 
             // Get update notification
@@ -2614,7 +2614,7 @@ namespace Elp {
                 YDirValue = GetResolution(datFilePath, false)
             };
 
-            // 2015/2/28 （軽減JIRA対応）分母が０のためゼロ割-∞となりアラートを抑止しているため
+            // 分母が０のためゼロ割-∞となりアラートを抑止しているため
             if (resolution.XDirValue == 0 || resolution.YDirValue == 0) {
                 throw new FLPException(24);
             }
