@@ -253,7 +253,7 @@ namespace Elp.Config
                 // discarding unsaved edits. Memory therefore matches disk again before the
                 // exception reaches the caller.
                 LoadFavorite();
-                throw new FLPException((int)ErrMsgID.I_MSG_CheckDiskSpace);
+                throw new FLPException(ErrMsgID.I_MSG_CheckDiskSpace);
             }
             BinaryFileWriter<ObservableCollection<FavoriteInfo>> writer =
                 new BinaryFileWriter<ObservableCollection<FavoriteInfo>>(FavoriteDefine.FAVORITE_FILE_PATH);
@@ -274,7 +274,7 @@ namespace Elp.Config
             }
             if (!CheckDiskSpaceUtil.CheckDiskSpace())
             {
-                throw new FLPException((int)ErrMsgID.I_MSG_CheckDiskSpace);
+                throw new FLPException(ErrMsgID.I_MSG_CheckDiskSpace);
             }
             XmlFileWriter<OptionInfo> writer = new XmlFileWriter<OptionInfo>(OptionDefine.OPTION_CONFIG_FILE_PATH);
             // The held OptionInfo takes the new values only when the write reports success and
@@ -303,7 +303,7 @@ namespace Elp.Config
             }
             if (!CheckDiskSpaceUtil.CheckDiskSpace())
             {
-                throw new FLPException((int)ErrMsgID.I_MSG_CheckDiskSpace);
+                throw new FLPException(ErrMsgID.I_MSG_CheckDiskSpace);
             }
             XmlFileWriter<string> writer = new XmlFileWriter<string>(PrinterOptionDefine.PRINTER_CONFIG_FILE_PATH);
             writer.WriteData(PrintSettingInfo.Queue.FullName);
@@ -321,7 +321,7 @@ namespace Elp.Config
 
             if (!CheckDiskSpaceUtil.CheckDiskSpace())
             {
-                throw new FLPException((int)ErrMsgID.I_MSG_CheckDiskSpace);
+                throw new FLPException(ErrMsgID.I_MSG_CheckDiskSpace);
             }
             XmlFileWriter<string> writer = new XmlFileWriter<string>(RecentSelectDirectoryDefine.RECENT_DIRECTORY_CONFIG_FILE_PATH);
             writer.WriteData(RecentSelectDirectory);
@@ -340,7 +340,7 @@ namespace Elp.Config
 
             if (!CheckDiskSpaceUtil.CheckDiskSpace())
             {
-                throw new FLPException((int)ErrMsgID.I_MSG_CheckDiskSpace);
+                throw new FLPException(ErrMsgID.I_MSG_CheckDiskSpace);
             }
             XmlFileWriter<string> writer = new XmlFileWriter<string>(RecentSelectProjectFileDirectoryDefine.CONFIG_FILE_PATH);
             writer.WriteData(RecentSelectProjectFileDirectory);
@@ -360,7 +360,7 @@ namespace Elp.Config
 
             if (!CheckDiskSpaceUtil.CheckDiskSpace())
             {
-                throw new FLPException((int)ErrMsgID.I_MSG_CheckDiskSpace);
+                throw new FLPException(ErrMsgID.I_MSG_CheckDiskSpace);
             }
             XmlFileWriter<AgreementInfo> writer = new XmlFileWriter<AgreementInfo>(Elp.AP.AppAnalyzeDefine.APConfigDefine.AP_CONFIG_FILE_PATH);
             writer.WriteData(AgInfo);
@@ -377,7 +377,7 @@ namespace Elp.Config
             }
             if (!CheckDiskSpaceUtil.CheckDiskSpace())
             {
-                throw new FLPException((int)ErrMsgID.I_MSG_CheckDiskSpace);
+                throw new FLPException(ErrMsgID.I_MSG_CheckDiskSpace);
             }
             XmlFileWriter<UpdateNotifInfo> writer = new XmlFileWriter<UpdateNotifInfo>(NotificationDefines.NOTIF_CONFIG_FILE_PATH);
             writer.WriteData(UpdateNotifInfo);

@@ -165,9 +165,7 @@ namespace Elp.Config
                 var historyInfo = ELEXmlUtil.ReadXmlFile(filePath, cancellationToken, eleFileReader.CorrectRestoreInfoForVersionDiff);
                 if (historyInfo != null)
                 {
-                    // A result that is not a RestoreInfo becomes null through the as cast before
-                    // it reaches the PrintHistoryInfo constructor.
-                    this.PrintHistoryInfo = new PrintHistoryInfo(historyInfo as RestoreInfo);
+                    this.PrintHistoryInfo = new PrintHistoryInfo(historyInfo);
                 }
             }
 #pragma warning restore 4014

@@ -916,7 +916,7 @@ namespace Elp.OperationModels
                      {
                          if (null != i)
                          {
-                             i.ToList().ForEach(j => { coll.Add(j as PhysicalPage); });
+                             i.ToList().ForEach(j => { coll.Add(j); });
                          }
                          return coll;
                      });

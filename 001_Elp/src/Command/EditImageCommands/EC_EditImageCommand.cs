@@ -176,7 +176,7 @@ namespace Elp.Command.EditImageCommands
 						container.Target = physical;
 						((PhysicalPage)container.Target).Add(logical);
 					}
-					((PhysicalPage)physical).UnloadContent();
+					physical.UnloadContent();
 				}
 				// Renumbers the remaining pages with the same count - i scheme that Do uses.
 				int pagecount = printPage.PhysicalPageCollection.Count;
@@ -222,7 +222,7 @@ namespace Elp.Command.EditImageCommands
 					list.AddRange(logical.ObjectCollection);
 
 					printPage.PhysicalPageCollection.Remove(physical);
-					((PhysicalPage)physical).UnloadContent();
+					physical.UnloadContent();
 
 					// When Target is empty, the removed logical page itself is attached to it.
 					// Otherwise the objects are appended to Target's first logical page.
