@@ -376,8 +376,8 @@ namespace Elp.Config.DirectPrint
         {
             // Area in square centimetres using 2.54 cm per inch. For example, 8.27 by 11.69 inches
             // gives about 21.0 by 29.7 cm, or 623.7 cm².
-            double width = pdfSizeInfo.widthInch * 2.54;
-            double height = pdfSizeInfo.heightInch * 2.54;
+            double width = pdfSizeInfo.widthInch * CentemeterOfInch;
+            double height = pdfSizeInfo.heightInch * CentemeterOfInch;
 
             return (width * height);
 
