@@ -47,7 +47,7 @@ namespace Elp.Defines
         /// <summary>
         /// 指定されたpixel値から表示上の見かけのpixel値を算出します。
         /// </summary>
-        public abstract double TypeToPixel(double pixel);
+        public abstract double PixelToType(double pixel);
         /// <summary>
         /// 指定されたstep値から画面表示上のpixel値に変換します。
         /// </summary>

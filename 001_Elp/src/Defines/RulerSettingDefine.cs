@@ -18,11 +18,11 @@ namespace Elp.Defines
         private const double CeilingThreshold = 10.0;
 
         /// <summary>
-        /// Despite its name, this turns pixels into inches at 96 pixels per inch: 192 gives 2.
+        /// Turns pixels into inches at 96 pixels per inch: 192 gives 2.
         /// </summary>
-        public override double TypeToPixel(double pixel)
+        public override double PixelToType(double pixel)
         {
-            return pixel / 96; // インチ
+            return pixel / PIXEL_PER_INCH; // インチ
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace Elp.Defines
         /// </summary>
         public override double StepToPixel(double step)
         {
-            return 96 * step;
+            return PIXEL_PER_INCH * step;
         }
 
         /// <summary>
@@ -82,9 +82,9 @@ namespace Elp.Defines
         /// Converts pixels to millimetres: dividing by 96 gives inches, and MILLI_PER_INCH from
         /// RulerDefine then scales the result.
         /// </summary>
-        public override double TypeToPixel(double pixel)
+        public override double PixelToType(double pixel)
         {
-            return pixel / 96 * MILLI_PER_INCH; // ミリメートル
+            return pixel / PIXEL_PER_INCH * MILLI_PER_INCH; // ミリメートル
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
         }
 
         /// <summary>
-        /// Length is passed through rulerDefine.TypeToPixel and CeilingValueTypeFormat to give the
+        /// Length is passed through rulerDefine.PixelToType and CeilingValueTypeFormat to give the
         /// drawing loop's upper bound.
         /// </summary>
         public static readonly DependencyProperty LengthProperty;
@@ -175,7 +175,7 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
             using (StreamGeometryContext ctx = geometry.Open())
             {
                 double value = 0;
-                double LENGTH = rulerDefine.TypeToPixel(Length);
+                double LENGTH = rulerDefine.PixelToType(Length);
                 double length = rulerDefine.CeilingValueTypeFormat(LENGTH);
                 double pixelPos = 0; // ルーラーを描画する位置。実寸とは一致しません
                 double startX = 0;
