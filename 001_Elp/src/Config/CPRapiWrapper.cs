@@ -65,11 +65,9 @@ namespace Elp.Config
             context = NativeMethods.CPR_initialize(null, dir);
 
             // ログ出力用に初期化する
-            string cprapiLogConfigDirectory = string.Empty;
-            // Despite its name the variable holds the full log file path: the temp folder combined
-            // with the log file name.
-            cprapiLogConfigDirectory = Path.Combine(logDirectory, LOG_FILE_NAME);
-            NativeMethods.CPR_log_config(context, cprapiLogConfigDirectory, 0, 1000000, 4);
+            string cprapiLogFilePath = string.Empty;
+            cprapiLogFilePath = Path.Combine(logDirectory, LOG_FILE_NAME);
+            NativeMethods.CPR_log_config(context, cprapiLogFilePath, 0, 1000000, 4);
 
             // ページサイズ参照元の設定 0：PDF内部に記載されているページサイズ / 1：定義ファイルの用紙情報
             int psmode = 1;

@@ -63,8 +63,8 @@ namespace Elp.Command.PageCollectionInfo
                                                                         // page elements are passed over.
                                                                         if (j is LogicalPage)
                                                                         {
-                                                                            var bj = (LogicalPage)j;
-                                                                            coll.Add(bj);
+                                                                            var logicalPage = (LogicalPage)j;
+                                                                            coll.Add(logicalPage);
                                                                         }
                                                                     });
                                                  return coll;
