@@ -1,4 +1,5 @@
 using Elp.Command.Scaling;
+using Elp.Defines;
 using Elp.Pages;
 using System;
 using System.Collections.Generic;
@@ -187,8 +188,7 @@ namespace Elp.Util
                     }
 
                     // 角度が0度か180度の場合
-                    int bent = 180;
-                    if (ii.RotateAngle % bent == 0) {
+                    if (ii.RotateAngle % RotateAngleDefine.ANGLE_180 == 0) {
                         this.ImageOrgSize = new Size(imgWidth, imgHeight);
                     }
                     else { // 90度と270度の場合
@@ -315,8 +315,7 @@ namespace Elp.Util
                         w = ii.ImageOrgWidth / 100 * this.ImageOrgScale;
                         h = ii.ImageOrgHeight / 100 * this.ImageOrgScale;
                     }
-                    int bent = 180;
-                    if (ii.RotateAngle % bent != 0) {
+                    if (ii.RotateAngle % RotateAngleDefine.ANGLE_180 != 0) {
                         double temp = w;
                         w = h;
                         h = temp;
