@@ -1564,8 +1564,7 @@ namespace Elp.OperationModels.CutSheet
         /// </summary>
         public override bool CanExecuteRotate(int rotateAngle)
         {
-            bool canExec = !IsDragProcessing;
-            return canExec;
+            return !IsDragProcessing;
         } // CanExecuteRotate
 
         /// <summary>
@@ -1573,14 +1572,12 @@ namespace Elp.OperationModels.CutSheet
         /// </summary>
         public override bool CanExecuteWhitePageInsert()
         {
-            bool canExec = !IsDragProcessing;
-            return canExec;
+            return !IsDragProcessing;
         } // CanExecuteWhitePageInsert
 
         public override bool CanExecuteViewLine()
         {
-            bool canExec = !IsDragProcessing;
-            return canExec;
+            return !IsDragProcessing;
         }
 
         /// <summary>
