@@ -1021,7 +1021,7 @@ namespace Elp.OperationModels.CutSheet
                     // Stack mode (Ctrl held) fans the images out by 30 units per item, scaled by
                     // the parameter. Example: the third item (i = 2) with parameter 1.0 lands at
                     // the end position + (60, 60); with 0.5 it is offset by (30, 30).
-                    var offset = new Vector(30, 30);
+                    var offset = new Vector(EditLimitationDefine.DROP_STACK_OBJECT_OFFSET, EditLimitationDefine.DROP_STACK_OBJECT_OFFSET);
                     newPos = newPos + (offset * i * parameter);
                 }
 
