@@ -20,13 +20,20 @@ namespace Elp.Tests
             }
         }
 
-        [Fact]
-        public void Counts_AreSavedReadBackAndHandedToTheModule()
+        /// <summary>Copies the count module into a new folder, points the registry at it and returns the folder.</summary>
+        private static string UseCopyOfTheModule()
         {
             string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
             string module = Path.Combine(dir, "libAlmCount.so");
             File.Copy(Path.Combine(Path.GetDirectoryName(typeof(ALMTests).Assembly.Location), "libAlmCount.so"), module);
             SetModulePath(module);
+            return dir;
+        }
+
+        [Fact]
+        public void Counts_AreSavedReadBackAndHandedToTheModule()
+        {
+            string dir = UseCopyOfTheModule();
             File.Delete(ALMManager.ALM_TMP_FILE_PATH);
             FilePathUtil.SafeCreateUserDirectory();
             try
@@ -58,10 +65,7 @@ namespace Elp.Tests
         [Fact]
         public void ADamagedRecordFile_IsReadAsEmptyAndWrittenAgain()
         {
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-            string module = Path.Combine(dir, "libAlmCount.so");
-            File.Copy(Path.Combine(Path.GetDirectoryName(typeof(ALMTests).Assembly.Location), "libAlmCount.so"), module);
-            SetModulePath(module);
+            string dir = UseCopyOfTheModule();
             FilePathUtil.SafeCreateUserDirectory();
             File.WriteAllText(ALMManager.ALM_TMP_FILE_PATH, "not a record");
             try
