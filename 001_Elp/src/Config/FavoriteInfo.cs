@@ -155,7 +155,6 @@ namespace Elp.Config
             info.AddValue("EnumModeType", EnumModeType);
             info.AddValue("ModeName", ModeName);
             info.AddValue("ELPSettingInfo", this.ELPSettingInfo, typeof(ELPSettingInfo));
-            System.Text.Encoding.UTF8.GetBytes(CpptXml ?? string.Empty);
 
             // Only the encrypted form of CpptXml goes into the stream; the deserialization
             // constructor decrypts it using the same key field.
