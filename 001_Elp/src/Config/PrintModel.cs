@@ -300,6 +300,7 @@ namespace Elp.Config
             PrintedPage = 0;
             IsCancelPrinting = false;
             ErrorCode = 0;
+            loadDocumentList = new ConcurrentBag<bool>();
 
             try
             {
@@ -538,12 +539,20 @@ namespace Elp.Config
                 }
             });
 
-            // This early exit only releases the canvases and their page views. It does not run
-            // ReleaseAndClearPrintDatas, so OnTerminatedPrint is not raised on this path.
+            // This early exit releases the canvases, their page views and the XPS documents. It
+            // does not run ReleaseAndClearPrintDatas, so OnTerminatedPrint is not raised on this path.
             if (token.IsCancellationRequested || ErrorCode != (int)FatalErrorCodeDefine.Code.Success)
             {
                 DeletePagesForPrintPrintPage(pagesForPrint);
                 pagesForPrint.Clear();
+                foreach (var doc in xpsDocumentDic.Values)
+                {
+                    if (doc != null)
+                    {
+                        doc.Close();
+                    }
+                }
+                xpsDocumentDic.Clear();
                 Logger.WriteLineFunctionEnd();
                 GC.Collect();
                 return;
