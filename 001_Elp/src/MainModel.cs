@@ -2130,13 +2130,15 @@ namespace Elp {
             if (targetJob == null) {
                 return;
             }
-            // Polls every 300 ms until the job is completed, printed or deleted, raising START
-            // each round to keep the wait cursor on.
-            while (true) {
-                targetJob.Refresh();
-                if (targetJob.JobStatus == PrintJobStatus.Completed ||
-                    targetJob.JobStatus == PrintJobStatus.Printed ||
-                    targetJob.JobStatus == PrintJobStatus.Deleted) {
+            // Polls every 300 ms until the job is completed, printed or deleted, has left the
+            // queue, or closing starts, raising START each round to keep the wait cursor on.
+            while (!this.isClosing) {
+                try {
+                    targetJob.Refresh();
+                } catch (Exception) {
+                    break;
+                }
+                if ((targetJob.JobStatus & (PrintJobStatus.Completed | PrintJobStatus.Printed | PrintJobStatus.Deleted)) != 0) {
                     break;
                 }
                 DropStateChangeEvent(this, new DropStateChangeEventArgs(DirectReadWaitDefine.START));
