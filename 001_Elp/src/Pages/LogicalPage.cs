@@ -53,12 +53,14 @@ namespace Elp.Pages
 				IEnumerable<PageElement> list = from i in logicalPage.ObjectCollection
 												select (i is LogicalPage)
 													? (PageElement)new LogicalPage(i as LogicalPage)
-													: new ImageInfo(i as ImageInfo);
+													: (i is LineInfo)
+														? (PageElement)new LineInfo(i as LineInfo)
+														: new ImageInfo(i as ImageInfo);
 
 				// The query above runs here, when the new collection enumerates it. Child
-				// LogicalPages are copied recursively through this constructor, and every other
-				// child goes through the ImageInfo copy constructor, so the copy holds new
-				// instances rather than shared ones.
+				// LogicalPages are copied recursively through this constructor, LineInfos through
+				// their own copy constructor, and every other child goes through the ImageInfo copy
+				// constructor, so the copy holds new instances rather than shared ones.
 				this.ObjectCollection = new ObservableCollection<PageElement>(list);
 				this.ObjectCollection.CollectionChanged += this.OnObjectCollectionChanged;
 				this.IsVisibleGlue = logicalPage.IsVisibleGlue;
