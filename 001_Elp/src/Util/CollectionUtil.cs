@@ -56,7 +56,6 @@ namespace Elp.Util {
 
         public static void ForEach<T>(this IEnumerable<T> items, Action<T> action) {
             using (var enumerator = items.GetEnumerator()) {
-                enumerator.Reset();
                 while (enumerator.MoveNext()) {
                     action(enumerator.Current);
                 }
