@@ -436,7 +436,7 @@ namespace EasyLayoutPrint.ViewModels
 
                 // The failure code is sent through OnAPSendEvent before the error dialog is shown
                 // on its own STA thread.
-                this.mainModel.OnAPSendEvent("error_message", "Error", errorCode.ToString());
+                this.mainModel?.OnAPSendEvent("error_message", "Error", errorCode.ToString());
                 ErrorUtil.ShowSTAErrorDialog(errorCode, param);
             }
             finally
@@ -3048,7 +3048,7 @@ namespace EasyLayoutPrint.ViewModels
                         {
                             this.DialogMessenger.Raise(new DialogMessage(Resources.WTLTitleName, DialogType.Message, exception.Message, IconType.Error), (m) =>
                             {
-                                this.mainModel.OnAPSendEvent("error_message", "Error", ((Elp.Util.FLPException)exception).ErrorCode.ToString());
+                                this.mainModel.OnAPSendEvent("error_message", "Error", exception.HResult.ToString());
                             });
                         }
                     }
@@ -3730,8 +3730,8 @@ namespace EasyLayoutPrint.ViewModels
             // with no pages printed yet.
             int oldPrintedPageCount = -1;
 
-            // Both waits poll every 10 ms (0x0a) and throw TimeoutException after 30 minutes each.
-            // An error code from the print model ends either wait early.
+            // Both waits poll every 10 ms (0x0a) and set the timeout error code after 30 minutes
+            // each. An error code from the print model ends either wait early.
             Task.Factory.StartNew(() =>
             {
                 // Xpsを作成する時間、印刷が先頭ページ出力の確認のタイムアウトまで 30分
@@ -3753,7 +3753,7 @@ namespace EasyLayoutPrint.ViewModels
                     System.Threading.Thread.Sleep(0x0a);
                     if ((xpsCreateTimeout -= 0x0a) < 0)
                     {
-                        throw new TimeoutException("PrintExecute timeout");
+                        this.PrintErrorCode = (int)FatalErrorCodeDefine.Code.TimeOut_TakingXPSatCreatingPrintDoc;
                     }
                 }
 
@@ -3764,7 +3764,7 @@ namespace EasyLayoutPrint.ViewModels
                     System.Threading.Thread.Sleep(0x0a);
                     if ((jobStartTimeout -= 0x0a) < 0)
                     {
-                        throw new TimeoutException("PrintExecute timeout");
+                        this.PrintErrorCode = (int)FatalErrorCodeDefine.Code.TimeOut_PrintJobInPrintRunProcess;
                     }
 
                     // プログレスバーが変化するごとに値変更
@@ -3806,7 +3806,6 @@ namespace EasyLayoutPrint.ViewModels
                     {
                         this.mainModel.OnAPSendEvent("error_message", "Error", exception.ErrorCode.ToString());
                         ErrorUtil.ShowSTAErrorDialog(exception.ErrorCode, exception.Params);
-                        return;
                     }
                 }
                 else if (this.mainModel.ConfigManagement.PrintModel.IsCancelPrinting && this.PrintErrorCode == 0)
