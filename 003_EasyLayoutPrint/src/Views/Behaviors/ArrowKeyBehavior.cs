@@ -214,8 +214,8 @@ namespace EasyLayoutPrint.Views.Behaviors
         private static bool isHold = false;
         private static Key holdKey = Key.None;
         /// <summary>
-        /// Set after every KeyDown, including non-arrow keys, and cleared on KeyUp. Auto-repeated
-        /// KeyDown events therefore skip KeyDownCommand.
+        /// Set after an arrow KeyDown and cleared on an arrow KeyUp, so other keys such as a held
+        /// modifier leave it alone. Auto-repeated KeyDown events therefore skip KeyDownCommand.
         /// </summary>
         private bool isKeyDown = false;
 
@@ -247,6 +247,7 @@ namespace EasyLayoutPrint.Views.Behaviors
                     || e.Key.Equals(Key.Down))
                 {
                     KeyDownCommand.Execute(null);
+                    isKeyDown = true;
                 }
             }
 
@@ -272,8 +273,6 @@ namespace EasyLayoutPrint.Views.Behaviors
                 // scroll a second time.
                 e.Handled = true;
             }
-
-            isKeyDown = true;
         }
 
         private void AssociatedObject_KeyUp(object sender, KeyEventArgs e)
@@ -283,13 +282,12 @@ namespace EasyLayoutPrint.Views.Behaviors
             isHold = false;
             holdKey = Key.None;
 
-            isKeyDown = false;
-
             if (e.Key.Equals(Key.Up)
                 || e.Key.Equals(Key.Right)
                 || e.Key.Equals(Key.Left)
                 || e.Key.Equals(Key.Down))
             {
+                isKeyDown = false;
                 KeyUpCommand.Execute(null);
             }
 
