@@ -4,7 +4,8 @@
  * rebuilt at once when the attached ScrollViewer scrolls or when TargetDic gains or loses entries.
  * When a page reports a Points change, or when the zoom or a margin-area size changes, the rebuild
  * waits for the ScrollViewer's next layout pass, so positions are read after layout has moved the
- * elements. Subscriptions made in the property callbacks are removed again on Unloaded.
+ * elements. Subscriptions made in the property callbacks are removed again on Unloaded and made
+ * again on Loaded.
  */
 using System;
 using System.Collections.Generic;
@@ -106,9 +107,28 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
         //------------------------------------
         public MaskGrid()
         {
+            Loaded += OnLoaded;
             Unloaded += OnUnloaded;
         }
 
+        /// <summary>
+        /// Makes again the subscriptions that OnUnloaded removed, when the grid is shown again, and
+        /// rebuilds the clip for what changed meanwhile.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (TargetDic != null)
+            {
+                TargetDic.CollectionChanged -= OnTargetDicCollectionChanged;
+                TargetDic.CollectionChanged += OnTargetDicCollectionChanged;
+            }
+            if (ScrollViewer != null)
+            {
+                ScrollViewer.ScrollChanged -= OnScrollChanged;
+                ScrollViewer.ScrollChanged += OnScrollChanged;
+            }
+            UpdateClipArea();
+        }
 
         /// <summary>
         /// Detaches the handlers added by the property callbacks, so the ScrollViewer and
@@ -116,9 +136,14 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
         /// </summary>
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            TargetDic.CollectionChanged -= OnTargetDicCollectionChanged;
-            ScrollViewer.ScrollChanged -= OnScrollChanged;
-            Unloaded -= OnUnloaded;
+            if (TargetDic != null)
+            {
+                TargetDic.CollectionChanged -= OnTargetDicCollectionChanged;
+            }
+            if (ScrollViewer != null)
+            {
+                ScrollViewer.ScrollChanged -= OnScrollChanged;
+            }
         }
 
         /// <summary>
@@ -140,14 +165,24 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
         }
 
         /// <summary>
-        /// Each assignment of TargetDic subscribes to that dictionary's CollectionChanged.
+        /// Each assignment of TargetDic moves the subscriptions from the old dictionary and its
+        /// pages to the new ones, as if the old entries had been removed and the new ones added.
         /// </summary>
         private static void OnTargetDicPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (d is MaskGrid)
             {
                 var maskGrid = (MaskGrid)d;
-                maskGrid.TargetDic.CollectionChanged += maskGrid.OnTargetDicCollectionChanged;
+                if (e.OldValue is ObservableDictionary<object, FrameworkElement> oldDic)
+                {
+                    oldDic.CollectionChanged -= maskGrid.OnTargetDicCollectionChanged;
+                    maskGrid.OnTargetDicCollectionChanged(oldDic, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, oldDic.ToList()));
+                }
+                if (maskGrid.TargetDic != null)
+                {
+                    maskGrid.TargetDic.CollectionChanged += maskGrid.OnTargetDicCollectionChanged;
+                    maskGrid.OnTargetDicCollectionChanged(maskGrid.TargetDic, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, maskGrid.TargetDic.ToList()));
+                }
             }
         }
 
@@ -203,7 +238,7 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
 
         private static void OnViewScalingRatePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (d is MaskGrid)
+            if (d is MaskGrid && ((MaskGrid)d).ScrollViewer != null)
             {
                 var maskGrid = (MaskGrid)d;
                 maskGrid.ScrollViewer.LayoutUpdated -= maskGrid.OnLayoutUpdated;
@@ -213,7 +248,7 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
 
         private static void OnGridAreaSizePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (d is MaskGrid)
+            if (d is MaskGrid && ((MaskGrid)d).ScrollViewer != null)
             {
                 var maskGrid = (MaskGrid)d;
                 maskGrid.ScrollViewer.LayoutUpdated -= maskGrid.OnLayoutUpdated;
