@@ -100,12 +100,10 @@ namespace EasyLayoutPrint.Views.Controls.EditPage
         }
 
         /// <summary>
-        /// Loaded is detached, so the scroll subscription is made only once. Unloaded removes it
-        /// again.
+        /// Each load makes the scroll subscription, and the following Unloaded removes it again.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            Loaded -= OnLoaded;
             Unloaded += OnUnloaded;
             OwnerScrollViewer.ScrollChanged += OwnerScrollViewer_ScrollChanged;
         }
