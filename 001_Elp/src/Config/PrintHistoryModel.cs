@@ -203,11 +203,15 @@ namespace Elp.Config
         /// <summary>
         /// ManagementSaveAsync runs its snapshot phase synchronously before it returns, so this
         /// call blocks the caller until the job state is captured. Only the disk work runs later,
-        /// on the task queued here.
+        /// on the task queued here. The queue is locked until the task is in it, so the task's own
+        /// dequeue always finds it.
         /// </summary>
         public void EnqueueSaveHistory(EnumModeType enumModeType, ConfigManagement configManagement, ModeModelBase modeModel)
         {
-            QueueSaveHistory.Enqueue(this.ManagementSaveAsync(enumModeType, configManagement, modeModel));
+            lock (QueueSaveHistory)
+            {
+                QueueSaveHistory.Enqueue(this.ManagementSaveAsync(enumModeType, configManagement, modeModel));
+            }
         }
 
         /// <summary>
@@ -865,7 +869,7 @@ namespace Elp.Config
                         historyFileInfo.PrinterModelName = configManagement.PrintSettingInfo.Queue.QueueDriver.Name;
                         historyFileInfo.PrinterMargin = configManagement.PrintSettingInfo.CPPT.GetPrinterMargin();
                         historyFileInfo.EnumModeType = enumModeType;
-                        historyFileInfo.FileCollection = configManagement.FileManageCollection.Select(f => new XPSFile(f)).ToList();
+                        historyFileInfo.FileCollection = configManagement.FileManageCollection?.Select(f => new XPSFile(f)).ToList() ?? new List<XPSFile>();
 
                         if (configManagement.FileManageCollection != null && configManagement.FileManageCollection.Count > 0)
                         {
@@ -997,11 +1001,14 @@ namespace Elp.Config
                     Monitor.Exit(LockTask);
                     // Removes one item from the queue as the count of pending saves; it need not
                     // be this task's own item.
-                    QueueSaveHistory.Dequeue();
-                    if (QueueSaveHistory.Count == 0)
+                    lock (QueueSaveHistory)
                     {
-                        // The result is passed as the sender, boxed as object.
-                        EventSaveHistoryCompleted?.Invoke(result, null);
+                        QueueSaveHistory.Dequeue();
+                        if (QueueSaveHistory.Count == 0)
+                        {
+                            // The result is passed as the sender, boxed as object.
+                            EventSaveHistoryCompleted?.Invoke(result, null);
+                        }
                     }
                 }
             });
