@@ -94,6 +94,11 @@ namespace Elp.Pages
             // The lazy Select runs here, once, so every copied page is created exactly once.
             this.PhysicalPageCollection = new ObservableCollection<PhysicalPage>(newList);
             this.PhysicalPageCollection.CollectionChanged += OnPhysicalPageCollectionChanged;
+            // The copied pages did not pass through the change handler, so they are hooked here.
+            foreach (var pp in this.PhysicalPageCollection)
+            {
+                pp.PageElementCollectionChanged += OnPageElementCollectionChanged;
+            }
         }
 
         /// <summary>
