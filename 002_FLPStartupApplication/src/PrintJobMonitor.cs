@@ -462,8 +462,8 @@ namespace FLPStartupApplication
                                             , ref IntPtr[] newChangeObjects )
         {
             // For each printer of the previous scan that is still present by name, the new entry
-            // is replaced by the previous one and its open handle goes into the same slot, so it
-            // is not registered twice. string.Equals compares ordinally and is case-sensitive, and
+            // is disposed and replaced by the previous one, and its open handle goes into the same
+            // slot, so it is not registered twice. string.Equals compares ordinally and is case-sensitive, and
             // previous printers missing from the new scan are not carried over.
             for( int i = 0; i < lastPrinterIconInfoList.Count; i++ )
             {
@@ -472,6 +472,7 @@ namespace FLPStartupApplication
                     if( lastPrinterIconInfoList[i].PrinterIconName.Equals( newPrinterIconInfoList[j].PrinterIconName ) )
                     {
                         // 以前に検出したプリンタが新規でも検出された
+                        newPrinterIconInfoList[j].Dispose();
                         newPrinterIconInfoList[j] = lastPrinterIconInfoList[i];
                         newChangeObjects[j] = lastPrinterIconInfoList[i].ChangeNotification;
                         break;
@@ -519,9 +520,15 @@ namespace FLPStartupApplication
                     IntPtr changeNotification = newPrinterIconInfoList[i].ChangeNotification;
                     if( changeNotification == IntPtr.Zero )
                     {
-                        // A zero handle ends this loop, which leaves that slot and the slots of
-                        // any later new printers at IntPtr.Zero.
-                        break;
+                        // A printer whose notification cannot be opened leaves this pass, entry and
+                        // slot, so no zero handle reaches the wait; the next rescan tries it again.
+                        newPrinterIconInfoList[i].Dispose();
+                        newPrinterIconInfoList.RemoveAt( i );
+                        List<IntPtr> slots = new List<IntPtr>( newChangeObjects );
+                        slots.RemoveAt( i );
+                        newChangeObjects = slots.ToArray();
+                        i--;
+                        continue;
                     }
                     newChangeObjects[i] = changeNotification;
                 }
