@@ -2360,18 +2360,13 @@ namespace Elp {
                 try {
 
                     // An FLPException aborts the rest of this batch after the entry is disposed, and
-                    // is raised as an error like the polling loop's own. Those jobs are already
-                    // recorded as seen, so they are not picked up again.
+                    // goes on to the polling loop's catch, which sends and raises it. Those jobs are
+                    // already recorded as seen, so they are not picked up again.
                     await this.InitImageInfo(item.Key, item.Value, xpsFileManage);
 
-                } catch (FLPException flpex) {
-                    // GoogleAnalyticsの送信項目を設定
-                    this.OnAPSendEvent("error_message", "Error", flpex.ErrorCode.ToString());
+                } catch (FLPException) {
                     xpsFileManage.Dispose();
-                    this.isClosing = true;
-                    var errArgs = new FLPErrorEventArgs(flpex.ErrorCode, flpex.Params);
-                    this.ErrorEvent?.Invoke(flpex.ErrorCode, errArgs);
-                    return;
+                    throw;
                 }
 
                 // 例外処理により、ループ処理を終了
